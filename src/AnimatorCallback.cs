@@ -2,15 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum AnimatorCallbackType
-{
-    Percentage,
-    EnterState,
-    ExitState,
-    StartAnim,
-    EndAnim
-}
-
 [Serializable]
 public struct AnimatorCallbackEvent
 {

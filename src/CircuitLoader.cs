@@ -72,7 +72,7 @@ public class CircuitLoader : Singleton<CircuitLoader>
             pieceConstruct.Moving(cell);
             pieceConstruct.FinishMoving();
 
-            CircuitPieceHud.Instance.HideHud(true);
+            CircuitPieceHud.Instance.HideHud(true, false);
         }
     }
 
@@ -252,7 +252,7 @@ public class CircuitLoader : Singleton<CircuitLoader>
             }
 
             // Playability is recomputed from the board on every save.
-            m_CurrentCircuitData.m_Playable = CircuitManager.Instance.IsCircuitPlayable();
+            m_CurrentCircuitData.m_Playable = CircuitManager.Instance.IsCircuitPlayable(false);
 
             // Clear building floors list
             m_CurrentCircuitData.m_CircuitPieceList = new List<PieceSave>();
@@ -345,12 +345,12 @@ public class CircuitLoader : Singleton<CircuitLoader>
     {
         // Replaces m_CustomList with whatever the stream holds; slot count is not checked against
         // m_CustomSaveCount.
-        Serialization.DravatroSerializerClass<List<CircuitSave>, CircuitSave>.Read(ao_InputStream, out m_CustomList);
+        DRAVATRO.Serialization.DravatroSerializerClass<List<CircuitSave>, CircuitSave>.Read(ao_InputStream, out m_CustomList);
     }
 
     private void SaveGameCustom(BinaryWriter ao_OutputStream)
     {
-        Serialization.DravatroSerializerClass<List<CircuitSave>, CircuitSave>.Write(ao_OutputStream, m_CustomList);
+        DRAVATRO.Serialization.DravatroSerializerClass<List<CircuitSave>, CircuitSave>.Write(ao_OutputStream, m_CustomList);
     }
 
     #endregion

@@ -276,7 +276,7 @@ public class CircuitPiece : BasePiece
         CircuitPieceItem itemFound = DataManager.Instance.m_CircuitPieceData.GetCircuitPiece(i_Data.m_PieceName);
         if (itemFound != null)
         {
-            GameObject circuitPieceObject = Instantiate(itemFound.m_Prefab);
+            GameObject circuitPieceObject = itemFound.m_Prefab.Instantiate();
             circuitPieceObject.name = i_Data.m_PieceName;
 
             CircuitPiece circuitPieceCreated = circuitPieceObject.GetComponent<CircuitPiece>();

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DRAVATRO;
 using DRAVATRO.Audio;
-using DRAVATRO.Tutorial;
 
 /// <summary>
 /// Floating pop-up above the selected editor piece with rotate and remove, in circuit and decor

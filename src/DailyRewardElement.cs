@@ -90,7 +90,7 @@ public class DailyRewardElement : MonoBehaviour
             piecePos        = m_PiecePos;
         }
 
-        if(m_Reward.m_RewardType == DailyRewardManager.DailyReward.RewardType.Coins)
+        if(m_Reward.m_RewardType == DailyRewardManager.RewardType.Coins)
         {
             coinsGO.SetActive(true);
             itemGO.SetActive(false);

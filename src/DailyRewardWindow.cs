@@ -46,7 +46,7 @@ public class DailyRewardWindow : BaseWindow
 		{
 			return;
 		}
-		if (m_Reward.m_RewardType == DailyRewardManager.DailyReward.Type.Coins)
+		if (m_Reward.m_RewardType == DailyRewardManager.RewardType.Coins)
 		{
 			DRAVATRO.Singleton<ProgressionManager>.Instance.Coins += m_Reward.m_Coins;
 		}

@@ -43,7 +43,7 @@ public class GAManager : DRAVATRO.Singleton<GAManager>
     /// The flag is never read; level and theme dimensions are added whenever the progression values
     /// are non-empty.
     /// </summary>
-    public void LogClickEvent(string i_EventCategory, string i_EventAction, string i_EventLabel, long i_Value, bool i_IncludeLevelAndTheme = false)
+    public void LogClickEvent(string i_EventCategory, string i_EventAction, string i_EventLabel = "", long i_Value = 0, bool i_IncludeLevelAndTheme = false)
     {
         EventHitBuilder eventBuilder = new EventHitBuilder();
         eventBuilder.SetEventCategory(i_EventCategory);

@@ -529,7 +529,7 @@ public class HUDWindow : BaseWindow
 
         // On Amazon Android the danger effect is never created, so m_AnimatorDanger stays null and
         // every use must check for it.
-        if (ApplicationSettings.GetPlatformType() != ApplicationSetting.PlatformType.Type_Android_Amazon)
+        if (ApplicationSettings.GetPlatformType() != DRAVATRO.ApplicationSetting.PlatformType.Type_Android_Amazon)
         {
             GameObject fxDanger = Instantiate(Resources.Load(m_HudDangerfxName, typeof(GameObject))) as GameObject;
             fxDanger.transform.SetParent(m_FxHolder);
@@ -669,7 +669,7 @@ public class HUDWindow : BaseWindow
 
             // Runs every frame, but SetHidden only touches the group when the state actually
             // changes.
-            if( (CircuitManager.Instance.CircuitState == CircuitManager.GameState.Pregame) || (CircuitManager.Instance.CircuitState == CircuitManager.GameState.Finish) )
+            if( (CircuitManager.Instance.CircuitState == CircuitManager.GameState.NotStarted) || (CircuitManager.Instance.CircuitState == CircuitManager.GameState.Finish) )
             {
                 SetHidden(true);
             }

@@ -3,7 +3,7 @@ using DRAVATRO;
 using DRAVATRO.Audio;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Circuit;
+using static Circuit;
 using System;
 using DRAVATRO.Attribute;
 
@@ -338,7 +338,7 @@ public class Kart : MonoBehaviour
 
 	public void SetupVisual(KartItem i_VehicleVisual, GoldfishData.GoldfishInfo i_Goldfish)
 	{
-		GameObject visualObject = i_VehicleVisual.InstantiateKart();
+		GameObject visualObject = i_VehicleVisual.InstantiateKart(true);
 		m_KartVisual = visualObject.transform;
 		m_KartVisual.SetParent(this.transform);
 		m_KartVisual.localPosition = Vector3.zero;
@@ -365,7 +365,7 @@ public class Kart : MonoBehaviour
 		m_KartAnim.SetTrigger(i_Trigger);
 	}
 
-	public void SetupInCircuit(Circuit.Circuit i_Circuit, CircuitActor i_CircuitActor)
+	public void SetupInCircuit(Circuit i_Circuit, CircuitActor i_CircuitActor)
 	{
 		m_VehicleActor = i_CircuitActor;
 		m_PosInfo = m_VehicleActor.Move(23f);

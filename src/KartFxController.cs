@@ -8,6 +8,8 @@ using DRAVATRO.Attribute;
 
 public class KartFxController : MonoBehaviour
 {
+    public enum SKID_STATE { NONE, NORMAL, MILESTONE_1, MILESTONE_2 }
+
     #region Variables Fx
     [Header("Timed Fx List")]
     public KartFx[] m_KartFxList;

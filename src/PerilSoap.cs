@@ -7,6 +7,6 @@ public class PerilSoap : PerilPiece {
     /// </summary>
     protected override void CollidedWithKart(Kart i_Vehicle, Vector3 i_CollisionPoint) {
         AudioManager.Instance.m_RaceAudioHandler.Play(AudioID_Global.obj_soap_rolledon, transform);
-        i_Vehicle.SoapCollision();
+        i_Vehicle.SoapCollision(false);
     }
 }

@@ -23,7 +23,7 @@ public class PiecePanel : MonoBehaviour
     /// Spawned piece while a drag from this panel is running; null otherwise.
     /// </summary>
     private PieceConstruct  m_LoadedPiece                   = null;
-    private PieceType       m_PieceType                     = PieceType.Track;
+    private PieceType       m_PieceType                     = PieceType.NONE;
 
     private bool            m_Lock;
 

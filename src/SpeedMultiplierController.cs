@@ -1,14 +1,5 @@
 using UnityEngine;
 
-public enum SpeedMultiplierType
-{
-	CollisionSlow,
-	BeginnerBoost,
-	Booster,
-	BoosterDrink,
-	Max,
-};
-
 [System.Serializable]
 public class SpeedMultiplier
 {
@@ -27,7 +18,7 @@ public class SpeedMultiplierController
 	public SpeedMultiplierController(Kart i_Vehicle, float i_BoosterMultiplier)
 	{
 		m_Vehicle = i_Vehicle;
-		m_SpeedMultipliers = new SpeedMultiplier[(int)SpeedMultiplierType.Max];
+		m_SpeedMultipliers = new SpeedMultiplier[(int)SpeedMultiplierType.COUNT];
 		for (int i = 0; i < m_SpeedMultipliers.Length; ++i)
 		{
 			m_SpeedMultipliers[i] = new SpeedMultiplier();

@@ -1,6 +1,6 @@
 using DRAVATRO;
 using DRAVATRO.Audio;
-using DRAVATRO.WindowID;
+using static DRAVATRO.WindowID;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

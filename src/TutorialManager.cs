@@ -206,6 +206,6 @@ public class TutorialManager : Singleton<TutorialManager>
 
     public void LoadGame(BinaryReader ao_InputStream)
     {
-        DravatroSerializer<List<int>, int>.Read(ao_InputStream, out m_CompletedTutorials);
+        DravatroSerializer<List<int>, int>.Read(ao_InputStream, ref m_CompletedTutorials);
     }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.IO;
-using DRAVATRO.Languages;
 using DRAVATRO.Serialization;
 
 namespace DRAVATRO

@@ -37,6 +37,7 @@ namespace DRAVATRO.ApplicationSetting
         /// </summary>
         Type_Net = 11,
         Type_Market = 12, // Both Apple & Google
+        Type_Android_Amazon = 13,
         #endregion // Defined in code
 
         #region Defined in config file

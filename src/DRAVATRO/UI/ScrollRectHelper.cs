@@ -56,7 +56,7 @@ namespace DRAVATRO.UI
         public GameObject               m_RightArrow = null;
 
         [Header("Sounds")]
-        [Attribute.Enum(typeof(AudioID_Global), true, AudioID_Global.id_Null)]
+        [Attribute.Enum(typeof(AudioID_Global), true, AudioID_Global.NONE)]
         public string m_ScrollSound;
 
         /// <summary>

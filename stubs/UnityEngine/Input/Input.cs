@@ -1,0 +1,58 @@
+// Stand-in for Unity's Input, Touch and TouchPhase (UnityEngine): touches, keys and mouse as the host sets them; down/up flags last one frame.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public TouchPhase phase { get; set; }
+		public int tapCount { get; set; }
+	}
+
+	public static class Input
+	{
+		internal static readonly List<Touch> m_Touches = new List<Touch>();
+		internal static readonly HashSet<KeyCode> m_KeysHeld = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> m_KeysDown = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> m_KeysUp = new HashSet<KeyCode>();
+		internal static readonly bool[] m_MouseHeld = new bool[3];
+		internal static readonly bool[] m_MouseDown = new bool[3];
+		internal static readonly bool[] m_MouseUp = new bool[3];
+		internal static Vector3 m_MousePosition;
+
+		public static int touchCount { get { return m_Touches.Count; } }
+		public static Touch[] touches { get { return m_Touches.ToArray(); } }
+		public static Touch GetTouch(int i_Index) { return m_Touches[i_Index]; }
+
+		public static Vector3 mousePosition { get { return m_MousePosition; } }
+		public static bool GetMouseButton(int i_Button) { return m_MouseHeld[i_Button]; }
+		public static bool GetMouseButtonDown(int i_Button) { return m_MouseDown[i_Button]; }
+		public static bool GetMouseButtonUp(int i_Button) { return m_MouseUp[i_Button]; }
+
+		public static bool GetKey(KeyCode i_Key) { return m_KeysHeld.Contains(i_Key); }
+		public static bool GetKeyDown(KeyCode i_Key) { return m_KeysDown.Contains(i_Key); }
+		public static bool GetKeyUp(KeyCode i_Key) { return m_KeysUp.Contains(i_Key); }
+
+		/// <summary>Called by the engine at each frame end: clears down/up flags, drops ended touches, the rest become Stationary.</summary>
+		internal static void EndFrame()
+		{
+			m_KeysDown.Clear();
+			m_KeysUp.Clear();
+			System.Array.Clear(m_MouseDown);
+			System.Array.Clear(m_MouseUp);
+			m_Touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
+			for (int i = 0; i < m_Touches.Count; i++)
+			{
+				Touch touch = m_Touches[i];
+				touch.phase = TouchPhase.Stationary;
+				touch.deltaPosition = Vector2.zero;
+				m_Touches[i] = touch;
+			}
+		}
+	}
+}
