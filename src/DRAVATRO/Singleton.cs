@@ -13,7 +13,7 @@ namespace DRAVATRO
 		private static T		m_Instance;
 		private static bool		m_IsDestroyed;
 
-		/// <summary>The registered instance, else the one in the scene, else a new GameObject carrying T.</summary>
+		/// <summary>The registered instance, else the one in the scene, else one made from its view "Managers/T" or a new GameObject carrying T.</summary>
 		public static T Instance
 		{
 			get
@@ -23,7 +23,8 @@ namespace DRAVATRO
 					m_Instance = FindObjectOfType<T>();
 					if (m_Instance == null)
 					{
-						m_Instance = new GameObject(typeof(T).Name).AddComponent<T>();
+						GameObject l_View = Resources.Load<GameObject>("Managers/" + typeof(T).Name);
+						m_Instance = l_View != null && l_View.GetComponent<T>() != null ? Instantiate(l_View).GetComponent<T>() : new GameObject(typeof(T).Name).AddComponent<T>();
 					}
 				}
 				return m_Instance;

@@ -16,7 +16,6 @@ namespace UnityEngine
 
 		public WWW(string i_Url, byte[] i_PostData)
 		{
-			url = i_Url;
 			m_Task = Web.Send(i_Url, i_PostData == null ? "GET" : "POST", i_PostData, "application/x-www-form-urlencoded", null);
 		}
 
@@ -26,7 +25,6 @@ namespace UnityEngine
 		/// <summary>Decodes %xx escapes and '+' as a space.</summary>
 		public static string UnEscapeURL(string i_Text) => WebUtility.UrlDecode(i_Text);
 
-		public string url { get; }
 		public bool isDone => m_Task.IsCompleted;
 		public override bool keepWaiting => !isDone;
 		Web.Reply Reply => isDone ? m_Task.Result : null;
