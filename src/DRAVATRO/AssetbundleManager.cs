@@ -202,6 +202,7 @@ namespace DRAVATRO
 
 						if (!string.IsNullOrEmpty(www.error))
                         {
+                            m_Bundles.Remove(dependency);
                             continue;
                         }
                         m_Bundles[dependency].m_AssetBundle = www.assetBundle;

@@ -74,6 +74,7 @@ namespace UnityEngine.StandIn
 			Broadcast("Update");
 			RunInvokes();
 			Resume(Phase.Update);
+			RunStarts();
 			Broadcast("LateUpdate");
 			Resume(Phase.EndOfFrame);
 			foreach (AsyncOperation l_Op in s_PendingOps.ToArray()) { s_PendingOps.Remove(l_Op); l_Op.m_OnActivate(); l_Op.Finish(); }

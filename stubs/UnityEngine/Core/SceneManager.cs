@@ -1,4 +1,4 @@
-// Stand-in for Unity's SceneManagement (UnityEngine.SceneManagement): scenes are empty; loading Single destroys what is not kept.
+// Stand-in for Unity's SceneManagement (UnityEngine.SceneManagement): a scene holds the views its Resources list names; loading Single destroys what is not kept.
 using UnityEngine.StandIn;
 
 namespace UnityEngine.SceneManagement
@@ -21,6 +21,11 @@ namespace UnityEngine.SceneManagement
 					if (!l_Go.m_DontDestroy) Engine.DestroyNow(l_Go);
 				s_Active = i_Name;
 				Time.m_LevelLoadTime = Time.m_Time;
+				// A scene's objects: the views listed one a line in Resources "Scenes/<name>" (text), if any.
+				TextAsset l_Scene = Resources.Load<TextAsset>("Scenes/" + i_Name);
+				if (l_Scene != null)
+					foreach (string l_View in l_Scene.text.Split('\n', System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries))
+						Object.Instantiate(Resources.Load<GameObject>(l_View));
 			};
 			Engine.s_PendingOps.Add(l_Op);
 			return l_Op;
