@@ -42,6 +42,7 @@ public static class Program
 				Console.WriteLine("! " + (e is TargetInvocationException ? e.InnerException : e));
 			}
 		}
+		Engine.Pause(true);
 		Engine.Quit();
 		Console.WriteLine(Engine.QuitRequested ? "the game quit" : "bye");
 		return 0;

@@ -1,0 +1,94 @@
+using System.Collections;
+using DRAVATRO;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>Asset bundles of a scene and the Android expansion download, as far as a run without a device goes.</summary>
+public class PlatformTests : GameTest
+{
+	/// <summary>Steps frames for i_Seconds, letting file and HTTP reads (real time) finish between frames.</summary>
+	static void Run(float i_Seconds)
+	{
+		for (float t = 0f; t < i_Seconds; t += 1f / 30f)
+		{
+			Web.WaitIdle(2000);
+			Engine.Step();
+		}
+	}
+
+	static void LoadScene(SceneID.ID i_Scene)
+	{
+		LoadingWindow.m_NextScene = i_Scene;
+		WindowManager.Instance.AddWindow(WindowID.ID.LoadingWindow);
+		Run(4f);
+		Assert.Equal(i_Scene.ToString(), Engine.SceneName);
+	}
+
+	[Fact]
+	public void ASceneLoadsTheBundlesItListsAndLeavingItUnloadsThem()
+	{
+		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+		Run(8f);	// splash, loading, main menu
+
+		LoadScene(SceneID.ID.CircuitPlay_00);
+		Assert.NotNull(AssetbundleManager.Instance.GetAssetBundle("theme_underthebed"));
+
+		LoadScene(SceneID.ID.CircuitEditor);
+		Assert.Null(AssetbundleManager.Instance.GetAssetBundle("theme_underthebed"));
+	}
+
+	[Fact]
+	public void ABundleThatFailsToLoadDoesNotHoldUpTheNextScene()
+	{
+		string l_File = Application.streamingAssetsPath + "/theme_underthebed";
+		System.IO.File.Move(l_File, l_File + ".away");
+		try
+		{
+			Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+			Run(8f);
+			LoadScene(SceneID.ID.CircuitPlay_00);
+			LoadScene(SceneID.ID.CircuitEditor);
+		}
+		finally
+		{
+			System.IO.File.Move(l_File + ".away", l_File);
+		}
+	}
+
+	/// <summary>The device's downloader reports through messages to the manager's object; here the test sends them.</summary>
+	[Fact]
+	public void TheExpansionDownloadShowsItsProgressAnErrorAndLoadsTheLauncherWhenDone()
+	{
+		DownloadScreen l_Screen = new GameObject("DownloadScreen").AddComponent<DownloadScreen>();
+		l_Screen.m_DownloadSlider = new GameObject("Slider").AddComponent<Image>();
+		l_Screen.m_DownloadLabel = new GameObject("Label").AddComponent<Text>();
+		l_Screen.m_DownloadStatusLabel = new GameObject("Status").AddComponent<Text>();
+		Engine.Step();
+		Assert.Equal("Touch screen to download...", l_Screen.m_DownloadStatusLabel.text);
+
+		InputHost.TouchDown(0, Vector2.zero);
+		Engine.Step();
+		InputHost.TouchUp(0);
+		GameObject l_Device = GooglePlayDownloaderManager.Instance.gameObject;
+		Assert.True(GooglePlayDownloaderManager.Instance.IsDownloading());
+
+		l_Device.SendMessage("NewState", "DOWNLOADING");
+		l_Device.SendMessage("DownloadProgress", "200;50;4000;1.5");
+		Assert.Equal(("25.00% (4.00 s)", 0.25f, "DOWNLOADING"), (l_Screen.m_DownloadLabel.text, l_Screen.m_DownloadSlider.fillAmount, l_Screen.m_DownloadStatusLabel.text));
+
+		l_Device.SendMessage("DownloadFinished", "");
+		Assert.Equal("ERROR: OBB data is not ready", l_Screen.m_DownloadStatusLabel.text);
+		Assert.False(GooglePlayDownloaderManager.Instance.LoadNextLevel());
+
+		l_Device.SendMessage("DownloadProgress", "200;200;0;3");
+		l_Device.SendMessage("CanLoadLevel", "");
+		Assert.NotNull(LoadingWindow.m_LoadingOperations);
+		l_Screen.StartCoroutine(LoadingWindow.m_LoadingOperations());
+		LoadingWindow.m_LoadingOperations = null;
+		Engine.Step();
+		Assert.Equal("ApplicationLauncher", Engine.SceneName);
+	}
+}

@@ -1,0 +1,127 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DRAVATRO;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The save slots across quitting and starting again, through the managers of the ApplicationManager view.</summary>
+public class SaveTests : GameTest
+{
+	/// <summary>What the player does at launch: the ApplicationManager view, then frames until the managers have registered their slots.</summary>
+	static void Launch()
+	{
+		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+		Engine.Advance(2f);
+	}
+
+	/// <summary>The device leaves the game (pause, then quit) and the process ends.</summary>
+	static void Quit()
+	{
+		Engine.Pause(true);
+		Engine.Quit();
+		Engine.Reset();
+	}
+
+	string SlotFile(string i_Id, string i_Extension) => Path.Combine(m_DataPath, "savegame", i_Id + i_Extension);
+
+	static int LaunchCount() => (int)typeof(LifeCycleMetricManager).GetField("m_NumberOfLaunch", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(LifeCycleMetricManager.Instance);
+
+	static GoogleAnalyticsV4 Tracker() => (GoogleAnalyticsV4)typeof(GAManager).GetField("m_GoogleAnalyticsObject", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GAManager.Instance);
+
+	[Fact]
+	public void QuittingAndStartingAgainKeepsThePlayersState()
+	{
+		Launch();
+		Engine.Advance(8f);	// splash, loading, main menu
+		ProgressionManager l_Progression = ProgressionManager.Instance;
+		l_Progression.Coins = 1234;
+		l_Progression.UnlockKart("Kart04a");
+		l_Progression.CurrentKart = "Kart04a";
+		l_Progression.CompleteLevel(0, 0, true, false, true);
+		((MainMenuWindow)WindowManager.Instance.GetWindow(WindowID.ID.MainMenuWindow)).OnClick_InvertedHUD();
+		CircuitLoader l_Loader = CircuitLoader.Instance;	// made on first use, as the custom circuits window does
+		Engine.Step();
+		CircuitSave l_Circuit = l_Loader.m_CustomList[2];
+		l_Circuit.m_Theme = ThemeType.Night;
+		l_Circuit.m_TimeCompletion = 42.5f;
+		l_Circuit.m_CircuitPieceList.Add(new PieceSave { m_PieceName = "Start_Classic", m_Rotation = 90 });
+		DailyRewardManager.Instance.CollectDaily();
+		TutorialManager.Instance.EnterEditor();
+		Quit();
+
+		Launch();
+		l_Progression = ProgressionManager.Instance;
+		Assert.Equal(1234, l_Progression.Coins);
+		Assert.True(l_Progression.IsKartUnlocked("Kart04a"));
+		Assert.Equal("Kart04a", l_Progression.CurrentKart);
+		ProgressionManager.LevelProgression l_Level = l_Progression.GetLevel(0, 0);
+		Assert.True(l_Level.m_Completed && l_Level.m_StarBeatCreatorTime && !l_Level.m_StarFirst && l_Level.m_StarFlawless);
+		Assert.True(OptionsManager.Instance.InvertedHud);
+		l_Loader = CircuitLoader.Instance;
+		Engine.Step();
+		l_Circuit = l_Loader.m_CustomList[2];
+		Assert.Equal((ThemeType.Night, 42.5f, "Start_Classic", 90), (l_Circuit.m_Theme, l_Circuit.m_TimeCompletion, l_Circuit.m_CircuitPieceList[0].m_PieceName, l_Circuit.m_CircuitPieceList[0].m_Rotation));
+		Assert.Equal(1, DailyRewardManager.Instance.GetDay());
+		Assert.False(DailyRewardManager.Instance.DailyReady());
+		TutorialManager.Instance.EnterEditor();
+		Assert.Null(WindowManager.Instance.GetWindow(WindowID.ID.TutorialPopup));
+	}
+
+	[Fact]
+	public void TheSoundButtonOfTheMainMenuIsRecordedAsAClick()
+	{
+		Launch();
+		Engine.Advance(8f);
+		((MainMenuWindow)WindowManager.Instance.GetWindow(WindowID.ID.MainMenuWindow)).OnClick_Sound();
+		Dictionary<string, string> l_Hit = Tracker().m_Hits.Last();
+		Assert.Equal(("event", "Home Navigation", "Volume", "Off"), (l_Hit["t"], l_Hit["ec"], l_Hit["ea"], l_Hit["el"]));
+	}
+
+	[Fact]
+	public void TheLaunchCountGrowsWithEachStartAndTheInstallIsSentOnce()
+	{
+		Launch();
+		Assert.Equal(1, LaunchCount());
+		Assert.Contains(Tracker().m_Hits, h => h.GetValueOrDefault("ea") == "Install/Open App");
+		Quit();
+
+		Launch();
+		Assert.Equal(2, LaunchCount());
+		Assert.DoesNotContain(Tracker().m_Hits, h => h.GetValueOrDefault("ea") == "Install/Open App" || h.GetValueOrDefault("ea") == "Upgrade/Open App");
+	}
+
+	[Fact]
+	public void AMainFileCutShortFallsBackToTheBackup()
+	{
+		Launch();
+		OptionsManager.Instance.InvertedHud = true;
+		Quit();
+		Launch();	// reading the main file makes it the backup
+		Quit();
+		string l_Main = SlotFile(typeof(OptionsManager).ToString(), ".svg");
+		File.WriteAllBytes(l_Main, File.ReadAllBytes(l_Main).Take(10).ToArray());
+
+		Launch();
+		Assert.True(OptionsManager.Instance.InvertedHud);
+	}
+
+	[Fact]
+	public void AFileChangedBehindItsChecksumIsRejectedAndTheSlotReset()
+	{
+		Launch();
+		OptionsManager.Instance.InvertedHud = true;
+		Quit();
+		string l_Main = SlotFile(typeof(OptionsManager).ToString(), ".svg");
+		byte[] l_Bytes = File.ReadAllBytes(l_Main);
+		l_Bytes[l_Bytes.Length - 2] = 0;	// the audio flag, the payload's first byte, turned off
+		File.WriteAllBytes(l_Main, l_Bytes);
+
+		Launch();
+		Assert.True(OptionsManager.Instance.AudioActive);
+		Assert.False(OptionsManager.Instance.InvertedHud);
+	}
+}
