@@ -7,11 +7,12 @@ using System.Net;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Threading;
 
 /// <summary>Answers one request at a time on http://127.0.0.1:PORT/ (PORT: first argument, default 5080).</summary>
 public static class Program
 {
-	static readonly GameStore s_Store = new GameStore();
+	static GameStore s_Store;
 	static readonly JsonSerializerOptions s_Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 	/// <summary>main.php: the last request of each action by device ("device/action"): its data and binary parts as sent.</summary>
 	static readonly Dictionary<string, (string m_Data, Dictionary<string, byte[]> m_Parts)> s_MainRequests = new Dictionary<string, (string, Dictionary<string, byte[]>)>();
@@ -20,21 +21,46 @@ public static class Program
 
 	public static void Main(string[] i_Args)
 	{
-		string prefix = "http://127.0.0.1:" + (i_Args.Length > 0 ? i_Args[0] : "5080") + "/";
+		Start(i_Args.Length > 0 ? int.Parse(i_Args[0]) : 5080);
+		Thread.Sleep(Timeout.Infinite);
+	}
+
+	/// <summary>Starts answering on a background thread, with nothing kept yet; the listener's Stop ends it.</summary>
+	public static HttpListener Start(int i_Port)
+	{
+		s_Store = new GameStore();
+		s_MainRequests.Clear();
+		s_SaveFiles.Clear();
+		string prefix = "http://127.0.0.1:" + i_Port + "/";
 		HttpListener listener = new HttpListener();
 		listener.Prefixes.Add(prefix);
 		listener.Start();
 		Console.WriteLine("Game server stand-in on " + prefix);
-		while (true)
+		new Thread(() => Serve(listener)) { IsBackground = true }.Start();
+		return listener;
+	}
+
+	static void Serve(HttpListener i_Listener)
+	{
+		while (i_Listener.IsListening)
 		{
-			HttpListenerContext context = listener.GetContext();
+			HttpListenerContext context;
+			try
+			{
+				context = i_Listener.GetContext();
+			}
+			catch (Exception) when (!i_Listener.IsListening)
+			{
+				return;
+			}
 			try
 			{
 				Answer(context);
 			}
 			catch (Exception e)
 			{
-				Send(context, 500, Encoding.UTF8.GetBytes(e.Message));
+				// A client that left before its reply is not answered.
+				try { Send(context, 500, Encoding.UTF8.GetBytes(e.Message)); } catch (Exception) { }
 			}
 		}
 	}
