@@ -20,7 +20,7 @@ public static class Program
 		Directory.CreateDirectory(Application.persistentDataPath);
 		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
 		Engine.Step();
-		Console.WriteLine("commands: wait S | tap WINDOW HANDLER [ARG] | touch | press NAME|X Y | release | drag NAME|X Y X2 Y2 | back | screen | quit");
+		Console.WriteLine("commands: wait S | tap WINDOW HANDLER [ARG...] | touch | press NAME|X Y | release | drag NAME|X Y X2 Y2 | back | screen | quit");
 		string l_Line;
 		while (!Engine.QuitRequested && (l_Line = Console.ReadLine()) != null)
 		{
@@ -56,7 +56,7 @@ public static class Program
 				Engine.Advance(float.Parse(i_Words[1], System.Globalization.CultureInfo.InvariantCulture));
 				break;
 			case "tap":
-				Tap(i_Words[1], i_Words[2], i_Words.Length > 3 ? string.Join(" ", i_Words.Skip(3)) : null);
+				Tap(i_Words[1], i_Words[2], i_Words.Skip(3).ToArray());
 				Engine.Step();
 				break;
 			case "touch":
@@ -99,7 +99,7 @@ public static class Program
 	}
 
 	/// <summary>Calls the handler a button of the open window calls.</summary>
-	static void Tap(string i_Window, string i_Handler, string i_Arg)
+	static void Tap(string i_Window, string i_Handler, string[] i_Args)
 	{
 		BaseWindow l_Window = WindowManager.Instance.GetAllWindows().Reverse().FirstOrDefault(w => w != null && w.GetType().Name == i_Window);
 		if (l_Window == null)
@@ -111,14 +111,14 @@ public static class Program
 		for (Type t = l_Window.GetType(); t != null && l_Method == null; t = t.BaseType)
 		{
 			l_Method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-				.FirstOrDefault(m => m.Name == i_Handler && m.GetParameters().Length == (i_Arg == null ? 0 : 1));
+				.FirstOrDefault(m => m.Name == i_Handler && m.GetParameters().Length == i_Args.Length);
 		}
 		if (l_Method == null)
 		{
 			Console.WriteLine("? no handler " + i_Handler + " on " + i_Window);
 			return;
 		}
-		object[] l_Args = i_Arg == null ? new object[0] : new[] { Convert(i_Arg, l_Method.GetParameters()[0].ParameterType, l_Window.gameObject) };
+		object[] l_Args = i_Args.Select((a, i) => Convert(a, l_Method.GetParameters()[i].ParameterType, l_Window.gameObject)).ToArray();
 		object l_Result = l_Method.Invoke(l_Window, l_Args);
 		if (l_Result is System.Collections.IEnumerator l_Routine)
 		{
