@@ -20,7 +20,7 @@ public static class Program
 		Directory.CreateDirectory(Application.persistentDataPath);
 		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
 		Engine.Step();
-		Console.WriteLine("commands: wait S | tap WINDOW HANDLER [ARG...] | touch | press NAME|X Y | release | drag NAME|X Y X2 Y2 | back | screen | quit");
+		Console.WriteLine("commands: wait S | tap WINDOW|NAME HANDLER [ARG...] | type NAME TEXT | touch | press NAME [X Y]|X Y | release | drag NAME|X Y X2 Y2 | back | screen | quit");
 		string l_Line;
 		while (!Engine.QuitRequested && (l_Line = Console.ReadLine()) != null)
 		{
@@ -53,7 +53,16 @@ public static class Program
 		switch (i_Words[0])
 		{
 			case "wait":
-				Engine.Advance(float.Parse(i_Words[1], System.Globalization.CultureInfo.InvariantCulture));
+				// Game time is simulated, the server answers in real time: each frame waits for the replies in flight.
+				for (float l_Time = 0f; l_Time < Number(i_Words[1]); l_Time += 1f / 30f)
+				{
+					Web.WaitIdle(5000);
+					Engine.Step();
+				}
+				break;
+			case "type":
+				Find(i_Words[1]).GetComponent<TMP_InputField>().text = string.Join(" ", i_Words.Skip(2));
+				Engine.Step();
 				break;
 			case "tap":
 				Tap(i_Words[1], i_Words[2], i_Words.Skip(3).ToArray());
@@ -66,7 +75,8 @@ public static class Program
 				Engine.Step();
 				break;
 			case "press":
-				if (i_Words.Length > 2) PointerHost.Press(new Vector2(Number(i_Words[1]), Number(i_Words[2])));
+				if (i_Words.Length == 3) PointerHost.Press(new Vector2(Number(i_Words[1]), Number(i_Words[2])));
+				else if (i_Words.Length == 4) PressAt(Find(i_Words[1]), Number(i_Words[2]), Number(i_Words[3]));
 				else PointerHost.Press(Find(i_Words[1]));
 				Engine.Step();
 				break;
@@ -93,37 +103,39 @@ public static class Program
 		}
 	}
 
+	/// <summary>Presses on an object at a point given in its local space (UI world space is screen space).</summary>
+	static void PressAt(GameObject i_Target, float i_X, float i_Y)
+	{
+		Vector3 l_Point = i_Target.transform.TransformPoint(new Vector3(i_X, i_Y, 0f));
+		PointerHost.Press(i_Target, new Vector2(l_Point.x, l_Point.y));
+	}
+
 	static float Number(string i_Word)
 	{
 		return float.Parse(i_Word, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
-	/// <summary>Calls the handler a button of the open window calls.</summary>
-	static void Tap(string i_Window, string i_Handler, string[] i_Args)
+	/// <summary>Calls the handler a button calls: on the open window of that type, else on a component of the object of that name.</summary>
+	static void Tap(string i_Target, string i_Handler, string[] i_Args)
 	{
-		BaseWindow l_Window = WindowManager.Instance.GetAllWindows().Reverse().FirstOrDefault(w => w != null && w.GetType().Name == i_Window);
-		if (l_Window == null)
+		BaseWindow l_Window = WindowManager.Instance.GetAllWindows().Reverse().FirstOrDefault(w => w != null && w.GetType().Name == i_Target);
+		Component[] l_Components = l_Window != null ? new Component[] { l_Window } : Find(i_Target).GetComponents<MonoBehaviour>();
+		foreach (Component l_Component in l_Components)
 		{
-			Console.WriteLine("? no open window " + i_Window);
-			return;
+			for (Type t = l_Component.GetType(); t != null; t = t.BaseType)
+			{
+				MethodInfo l_Method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.FirstOrDefault(m => m.Name == i_Handler && m.GetParameters().Length == i_Args.Length);
+				if (l_Method == null) continue;
+				object[] l_Args = i_Args.Select((a, i) => Convert(a, l_Method.GetParameters()[i].ParameterType, l_Component.gameObject)).ToArray();
+				if (l_Method.Invoke(l_Component, l_Args) is System.Collections.IEnumerator l_Routine)
+				{
+					((MonoBehaviour)l_Component).StartCoroutine(l_Routine);
+				}
+				return;
+			}
 		}
-		MethodInfo l_Method = null;
-		for (Type t = l_Window.GetType(); t != null && l_Method == null; t = t.BaseType)
-		{
-			l_Method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-				.FirstOrDefault(m => m.Name == i_Handler && m.GetParameters().Length == i_Args.Length);
-		}
-		if (l_Method == null)
-		{
-			Console.WriteLine("? no handler " + i_Handler + " on " + i_Window);
-			return;
-		}
-		object[] l_Args = i_Args.Select((a, i) => Convert(a, l_Method.GetParameters()[i].ParameterType, l_Window.gameObject)).ToArray();
-		object l_Result = l_Method.Invoke(l_Window, l_Args);
-		if (l_Result is System.Collections.IEnumerator l_Routine)
-		{
-			l_Window.StartCoroutine(l_Routine);
-		}
+		Console.WriteLine("? no handler " + i_Handler + " on " + i_Target);
 	}
 
 	static object Convert(string i_Arg, Type i_Type, GameObject i_Root)

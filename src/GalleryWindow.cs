@@ -206,7 +206,7 @@ public class GalleryWindow : BaseWindow
     {
 		// Unity overloads == so a destroyed window compares equal to null; a fetch that returns
 		// after the window closed is dropped here instead of touching destroyed panels.
-		if (this == null)
+		if (this == null || i_Page.m_Filter != m_CurrentFilter)
         {
 			return;
         }

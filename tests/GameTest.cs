@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using DRAVATRO;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -16,7 +18,24 @@ public abstract class GameTest : IDisposable
 		Engine.Reset();
 		Directory.CreateDirectory(m_DataPath);
 		Application.persistentDataPath = m_DataPath;
+		// A new process: the main menu's first-boot flag is static.
+		typeof(MainMenuWindow).GetField("m_FirstBoot", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, true);
 	}
+
+	/// <summary>Launches the game as the player does and waits past the splash and the loading window.</summary>
+	protected static MainMenuWindow Launch()
+	{
+		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+		Engine.Step();
+		Assert.True(WindowManager.Instance.WindowOpen(WindowID.ID.SplashWindow));
+		Engine.Advance(6f);
+		Assert.True(WindowManager.Instance.WindowOpen(WindowID.ID.LoadingWindow));
+		Engine.Advance(3f);
+		return (MainMenuWindow)WindowManager.Instance.GetWindow(WindowID.ID.MainMenuWindow);
+	}
+
+	/// <summary>The topmost open window of that type, or null.</summary>
+	protected static T Open<T>() where T : BaseWindow => WindowManager.Instance.GetAllWindows().OfType<T>().LastOrDefault();
 
 	public void Dispose()
 	{

@@ -6,18 +6,6 @@ using Xunit;
 /// <summary>The start as the player joins it: splash, loading, main menu, and the windows its buttons open.</summary>
 public class StartTests : GameTest
 {
-	/// <summary>Launches the game as the player does and waits past the splash and the loading window.</summary>
-	static MainMenuWindow Launch()
-	{
-		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
-		Engine.Step();
-		Assert.True(WindowManager.Instance.WindowOpen(WindowID.ID.SplashWindow));
-		Engine.Advance(6f);
-		Assert.True(WindowManager.Instance.WindowOpen(WindowID.ID.LoadingWindow));
-		Engine.Advance(3f);
-		return (MainMenuWindow)WindowManager.Instance.GetWindow(WindowID.ID.MainMenuWindow);
-	}
-
 	[Fact]
 	public void TheStartReachesTheMainMenu()
 	{

@@ -49,8 +49,9 @@ public static class Program
 			{
 				context = i_Listener.GetContext();
 			}
-			catch (Exception) when (!i_Listener.IsListening)
+			catch (Exception)
 			{
+				// Stopped.
 				return;
 			}
 			try
