@@ -146,16 +146,15 @@ public static class Program
 		return System.Convert.ChangeType(i_Arg, i_Type, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
-	/// <summary>An active object of that name: under i_Root, or anywhere on the screen, top window first.</summary>
+	/// <summary>An active object of that name under i_Root, or anywhere on the screen; "NAME#K" is the K-th of that name (from 1).</summary>
 	static GameObject Find(string i_Name, GameObject i_Root = null)
 	{
-		var l_Roots = i_Root != null ? new[] { i_Root } : Engine.Roots.ToArray();
-		foreach (GameObject l_Root in l_Roots)
-		{
-			Transform l_Found = l_Root.GetComponentsInChildren<Transform>().LastOrDefault(t => t.name == i_Name);
-			if (l_Found != null) return l_Found.gameObject;
-		}
-		throw new ArgumentException("no object named " + i_Name);
+		string[] l_Parts = i_Name.Split('#');
+		var l_Found = (i_Root != null ? new[] { i_Root } : Engine.Roots.ToArray())
+			.SelectMany(r => r.GetComponentsInChildren<Transform>()).Where(t => t.name == l_Parts[0]).ToArray();
+		int l_Index = l_Parts.Length > 1 ? int.Parse(l_Parts[1]) - 1 : l_Found.Length - 1;
+		if (l_Index < 0 || l_Index >= l_Found.Length) throw new ArgumentException("no object named " + i_Name);
+		return l_Found[l_Index].gameObject;
 	}
 
 	/// <summary>The open windows, top first, with the texts they show.</summary>
@@ -164,7 +163,7 @@ public static class Program
 		Console.WriteLine("== screen (" + Engine.SceneName + ")");
 		foreach (BaseWindow l_Window in WindowManager.Instance.GetAllWindows().Reverse())
 		{
-			if (l_Window == null) continue;
+			if (l_Window == null || !l_Window.gameObject.activeInHierarchy) continue;
 			Console.WriteLine("[" + l_Window.GetType().Name + "] " + l_Window.CurrentState);
 			foreach (TMP_Text l_Text in l_Window.GetComponentsInChildren<TMP_Text>())
 			{
@@ -174,6 +173,12 @@ public static class Program
 			{
 				if (!string.IsNullOrEmpty(l_Text.text)) Console.WriteLine("  " + l_Text.name + ": " + l_Text.text.Replace("\n", " / "));
 			}
+		}
+		if (Gameflow.Exists() && Gameflow.Instance.CurrentState == Gameflow.GameState.CircuitEditor && CircuitManager.Exists())
+		{
+			// The grid, which the editor shows in 3D: each placed piece with its cell and rotation.
+			foreach (CircuitPiece l_Piece in CircuitManager.Instance.CircuitPieces)
+				Console.WriteLine("  piece " + l_Piece.m_Data.m_PieceName + " at " + l_Piece.m_Data.m_Cell.x + "," + l_Piece.m_Data.m_Cell.y + "," + l_Piece.m_Data.m_Cell.z + " turned " + l_Piece.m_Data.m_Rotation);
 		}
 		if (Engine.OpenedURL != null) Console.WriteLine("(opened " + Engine.OpenedURL + ")");
 	}

@@ -128,7 +128,7 @@ public class DailyRewardElement : MonoBehaviour
                 {
                     // The decor lookup result is also cast to CircuitPieceItem here, so both piece
                     // kinds go through the same cast.
-                    ThemeType           theme = ((CircuitPieceItem)itemData).m_PieceTheme;
+                    ThemeType           theme = itemData is DecorPieceItem ? ((DecorPieceItem)itemData).m_Theme : ((CircuitPieceItem)itemData).m_PieceTheme;
 
                     // A piece valid for every theme has no single track material, so UnderTheBed
                     // is used for the preview.

@@ -62,6 +62,11 @@ public class DailyRewardWindow : BaseWindow
 					DRAVATRO.Singleton<ProgressionManager>.Instance.UnlockKart(i_UniqueID);
 					continue;
 				}
+				if (DRAVATRO.Singleton<DataManager>.Instance.m_DecorPieceData.GetDecorPiece(i_UniqueID) != null)
+				{
+					DRAVATRO.Singleton<ProgressionManager>.Instance.UnlockDecorPiece(i_UniqueID);
+					continue;
+				}
 				DRAVATRO.Singleton<ProgressionManager>.Instance.UnlockCircuitPiece(i_UniqueID);
 				DRAVATRO.Singleton<GAManager>.Instance.LogEvent("Milestone", "Daily Reward", "Locked Piece", 0L);
 			}

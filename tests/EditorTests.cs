@@ -2,6 +2,7 @@ using System.Linq;
 using DRAVATRO;
 using UnityEngine;
 using UnityEngine.StandIn;
+using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>A custom circuit built in the track builder: rejected while open, accepted once closed, saved and read back.</summary>
@@ -26,6 +27,108 @@ public class EditorTests : GameTest
 		l_Construct.FinishMoving();
 		for (int i = 0; i < i_Turns; i++) l_Construct.Rotate();
 		Engine.Step();
+	}
+
+	/// <summary>Opens the editor on a new circuit of the first slot, as the theme popup's accept does.</summary>
+	static void OpenEditor()
+	{
+		Launch();
+		Open<MainMenuWindow>().OnClick_TrackBuilder();
+		Engine.Advance(3f);
+		Object.FindObjectsOfType<LoadGamePanel>().First().OnAcceptTheme(ThemeType.UnderTheBed);
+		for (int i = 0; i < 600 && Open<CircuitEditorWindow>() == null; i++) Engine.Step();
+		Engine.Advance(3f);
+	}
+
+	/// <summary>The palette panel of that piece; its section shown.</summary>
+	static PiecePanel Panel(string i_Id)
+	{
+		PieceType l_Type = DataManager.Instance.m_CircuitPieceData.GetCircuitPiece(i_Id).m_PieceType;
+		typeof(CircuitPieceDisplay).GetMethod("OnClick_Section" + l_Type).Invoke(CircuitPieceDisplay.Instance, null);
+		return Object.FindObjectsOfType<PiecePanel>().First(p => p.Data.m_UniqueID == i_Id);
+	}
+
+	[Fact]
+	public void APieceDraggedFromThePaletteLandsOnTheCellUnderTheFinger()
+	{
+		OpenEditor();
+		// The camera looks straight down from above the grid's centre: 6.4 pixels a unit, a cell is 30 units.
+		PointerHost.Drag(Panel("Straight_Classic").gameObject, Vector2.zero, new Vector2(540 + 6.4f * 45, 960 + 6.4f * 15));
+		Engine.Step();
+		Assert.Contains(CircuitManager.Instance.CircuitPieces, p => p.m_Data.m_PieceName == "Straight_Classic" && p.m_Data.m_Cell == new Cell(11, 0, 10));
+	}
+
+	[Fact]
+	public void ALockedPieceOpensItsLockPopupInsteadOfDragging()
+	{
+		OpenEditor();
+		PiecePanel l_Panel = Panel("Peril_Magnet");
+		PointerHost.Drag(l_Panel.gameObject, Vector2.zero, new Vector2(636, 1056));
+		Assert.DoesNotContain(Object.FindObjectsOfType<PieceConstruct>(), c => c.name == "Peril_Magnet");
+		PointerHost.Click(l_Panel.gameObject);
+		Engine.Advance(1f);
+		Assert.NotNull(Open<ItemLockWithCoinPopup>());
+	}
+
+	/// <summary>The closed loop of the first test, with its start at (10,10).</summary>
+	static void PlaceLoop()
+	{
+		Place("Start_Classic", 10, 10, 0);
+		Place("Curve_Classic", 10, 11, 0);
+		Place("Curve_Classic", 11, 11, 1);
+		Place("Straight_Classic", 11, 10, 0);
+		Place("Curve_Classic", 11, 9, 2);
+		Place("Curve_Classic", 10, 9, 3);
+	}
+
+	[Fact]
+	public void TheEditorsTestRaceEndsInTheCustomResultWhoseEditReopensTheCircuit()
+	{
+		OpenEditor();
+		PlaceLoop();
+		typeof(CircuitEditorWindow).GetMethod("OnClick_TestCircuit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Open<CircuitEditorWindow>(), null);
+		Engine.Advance(5f);
+		InputHost.TouchDown(0, new Vector2(540, 960));
+		Engine.Step();
+		InputHost.TouchUp(0);
+		for (int i = 0; i < 600 && Open<CountdownPopup>() == null; i++) Engine.Step();
+		PointerHost.Press(GameObject.Find("TriggerRight"), new Vector2(900, 300));
+		for (int i = 0; i < 3600 && Open<ResultCustomPopup>() == null; i++) Engine.Step();
+		PointerHost.Release();
+		Assert.NotNull(Open<ResultCustomPopup>());
+		Assert.True(CircuitLoader.Instance.m_CurrentCircuitData.m_TimeCompletion > 0f);
+
+		Engine.Advance(4f);
+		Open<ResultCustomPopup>().OnClick_Edit();
+		for (int i = 0; i < 600 && Open<CircuitEditorWindow>() == null; i++) Engine.Step();
+		Engine.Advance(3f);
+		Assert.Equal(6, CircuitManager.Instance.CircuitPieces.Count);
+		Assert.True(CircuitManager.Instance.IsCircuitPlayable(false));
+	}
+
+	[Fact]
+	public void DeletingASlotAsksFirstAndEmptiesItOnlyWhenConfirmed()
+	{
+		OpenEditor();
+		PlaceLoop();
+		Open<CircuitEditorWindow>().OnClick_Save();
+		typeof(CircuitEditorWindow).GetMethod("OnClick_Back", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Open<CircuitEditorWindow>(), null);
+		for (int i = 0; i < 600 && Open<CircuitCustomWindow>()?.CurrentState.ToString() != "Idle"; i++) Engine.Step();
+		Engine.Advance(2f);
+		LoadGamePanel l_Slot = Object.FindObjectsOfType<LoadGamePanel>().First(p => p.m_LoadCircuitGroup.activeSelf);
+		PointerHost.Click(l_Slot.m_LoadCircuitGroup.transform.GetChild(0).gameObject);
+		Engine.Advance(1f);
+		Open<CustomCircuitPopup>().OnClick_Delete();
+		Engine.Advance(1f);
+		Open<DeletePopup>().OnClick_Cancel();
+		Engine.Advance(1f);
+		Assert.Equal(6, CircuitLoader.Instance.m_CustomList[0].m_CircuitPieceList.Count);
+		Open<CustomCircuitPopup>().OnClick_Delete();
+		Engine.Advance(1f);
+		Open<DeletePopup>().OnClick_Accept();
+		Engine.Advance(2f);
+		Assert.Empty(CircuitLoader.Instance.m_CustomList[0].m_CircuitPieceList);
+		Assert.All(Object.FindObjectsOfType<LoadGamePanel>(), p => Assert.True(p.m_NewCircuitGroup.activeSelf));
 	}
 
 	[Fact]

@@ -23,24 +23,37 @@ public class RaceTests : GameTest
 		Assert.NotNull(CircuitManager.Instance.PlayerKart);
 	}
 
+	/// <summary>Taps the tutorial's OK once it shows (its button is not there during its delay).</summary>
+	static void CloseTutorial()
+	{
+		TutorialPopup l_Tutorial = Open<TutorialPopup>();
+		if (l_Tutorial != null && l_Tutorial.GetComponent<CanvasGroup>().alpha == 1f) l_Tutorial.OnClick_Back();
+	}
+
+	/// <summary>Touches through the camera intro, closes tutorials, and waits for the race to start.</summary>
+	static void WaitRaceActive()
+	{
+		for (int i = 0; i < 900 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Active; i++)
+		{
+			if (i % 60 == 59) { InputHost.TouchDown(1, Vector2.zero); Engine.Step(); InputHost.TouchUp(1); }
+			if (i % 60 == 30) CloseTutorial();
+			Engine.Step();
+		}
+		Assert.Equal(CircuitManager.GameState.Active, CircuitManager.Instance.CircuitState);
+	}
+
 	[Fact]
 	public void ALevelIsRacedToTheResult()
 	{
 		StartLevel(0, 0);
-		for (int i = 0; i < 900 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Active; i++)
-		{
-			if (i % 60 == 59) { InputHost.TouchDown(0, Vector2.zero); Engine.Step(); InputHost.TouchUp(0); }
-			if (i % 60 == 30) Open<TutorialPopup>()?.OnClick_Back();
-			Engine.Step();
-		}
-		Assert.Equal(CircuitManager.GameState.Active, CircuitManager.Instance.CircuitState);
+		WaitRaceActive();
 		HUDWindow l_Hud = Open<HUDWindow>();
 		Vector3 l_Top = l_Hud.m_TriggerRight.transform.TransformPoint(new Vector3(0f, 100f, 0f));
 		l_Hud.m_TriggerRight.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(l_Top.x, l_Top.y) });
 		for (int i = 0; i < 30 * 120 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Finish; i++)
 		{
 			Engine.Step();
-			if (i % 30 == 0) Open<TutorialPopup>()?.OnClick_Back();
+			if (i % 30 == 0) CloseTutorial();
 		}
 		Assert.Equal(CircuitManager.GameState.Finish, CircuitManager.Instance.CircuitState);
 		for (int i = 0; i < 30 * 30 && Open<ResultLevelPopup>() == null; i++)
@@ -53,5 +66,66 @@ public class RaceTests : GameTest
 		// Three laps after first leaving the start piece, and level 1's reward piece unlocked.
 		Assert.Equal(4, CircuitManager.Instance.PlayerKart.Actor.m_CurrentLap);
 		Assert.True(ProgressionManager.Instance.IsCircuitPieceUnlocked("Stunt_Jump"));
+	}
+
+	/// <summary>Restart from pause, confirmed: the level starts again with its karts and the race runs.</summary>
+	[Fact]
+	public void APausedRaceRestarts()
+	{
+		StartLevel(0, 0);
+		WaitRaceActive();
+		HUDWindow l_Hud = Open<HUDWindow>();
+		PointerHost.Press(l_Hud.m_TriggerRight.gameObject, Vector2.zero);
+		Engine.Advance(2f);
+		PointerHost.Release();
+		InputHost.PressKey(KeyCode.Escape);
+		Engine.Step();
+		InputHost.ReleaseKey(KeyCode.Escape);
+		Engine.Advance(1f);
+		Open<PausePopup>().OnClick_Restart();
+		Engine.Advance(1f);
+		Open<ConfirmationPopup>().OnClick_Accept();
+		Engine.Advance(6f);
+		Open<LevelPreviewPopup>().OnClick_Accept();
+		for (int i = 0; i < 300 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Countdown; i++) Engine.Step();
+		Assert.NotNull(CircuitManager.Instance.PlayerKart);
+		WaitRaceActive();
+	}
+
+	/// <summary>A locked level panel refuses: no preview opens.</summary>
+	[Fact]
+	public void ALockedLevelIsRefused()
+	{
+		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+		Engine.Advance(15f);
+		Open<MainMenuWindow>().OnClick_Race();
+		Engine.Advance(3f);
+		LevelPanel[] l_Panels = Open<LevelSelectorWindow>().GetComponentsInChildren<LevelPanel>();
+		l_Panels[1].OnClick_Level();
+		Engine.Advance(1f);
+		Assert.Null(Open<LevelPreviewPopup>());
+		l_Panels[0].OnClick_Level();
+		Engine.Advance(1f);
+		Assert.NotNull(Open<LevelPreviewPopup>());
+	}
+
+	/// <summary>A booster costing more than the coins left is refused, and nothing is spent.</summary>
+	[Fact]
+	public void ABoosterIsRefusedWithoutCoins()
+	{
+		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+		Engine.Advance(15f);
+		ProgressionManager.Instance.Coins = 60;
+		Open<MainMenuWindow>().OnClick_Race();
+		Engine.Advance(3f);
+		Open<LevelSelectorWindow>().SelectLevel(0, 0);
+		Engine.Advance(2f);
+		Open<LevelPreviewPopup>().OnClick_Booster(0);
+		Assert.False(BoosterManager.Instance.HasBoosterActivate(BoosterType.Invincibility));
+		Open<LevelPreviewPopup>().OnClick_Booster(2);
+		Assert.True(BoosterManager.Instance.HasBoosterActivate(BoosterType.Energize));
+		Open<LevelPreviewPopup>().OnClick_Accept();
+		Engine.Advance(1f);
+		Assert.Equal(10, ProgressionManager.Instance.Coins);
 	}
 }

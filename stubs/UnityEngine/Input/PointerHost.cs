@@ -55,7 +55,7 @@ namespace UnityEngine.StandIn
 				return;
 			data.delta = i_Position - data.position;
 			data.position = i_Position;
-			if (!m_OnObject.Contains(i_PointerId))
+			if (!m_OnObject.Contains(i_PointerId) || !Inside(data.pointerPressRaycast.gameObject, i_Position))
 				data.pointerCurrentRaycast = Raycast(i_Position);
 			InputHost.TouchMove(i_PointerId, i_Position);
 			if (data.pointerDrag == null || data.delta == Vector2.zero)
@@ -133,6 +133,16 @@ namespace UnityEngine.StandIn
 				Engine.Step();
 			}
 			Release(i_PointerId);
+		}
+
+		/// <summary>Whether a screen point is over a UI object's rectangle (an object without one counts as under the pointer everywhere).</summary>
+		static bool Inside(GameObject i_Target, Vector2 i_Position)
+		{
+			if (i_Target == null || !(i_Target.transform is RectTransform rect))
+				return true;
+			RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, i_Position, null, out Vector2 local);
+			Rect area = rect.rect;
+			return local.x >= area.xMin && local.x <= area.xMin + area.width && local.y >= area.yMin && local.y <= area.yMin + area.height;
 		}
 
 		/// <summary>The nearest hit of the active physics raycasters, or an empty result.</summary>
