@@ -126,8 +126,6 @@ public class DailyRewardElement : MonoBehaviour
 
                 if(itemData != null)
                 {
-                    // The decor lookup result is also cast to CircuitPieceItem here, so both piece
-                    // kinds go through the same cast.
                     ThemeType           theme = itemData is DecorPieceItem ? ((DecorPieceItem)itemData).m_Theme : ((CircuitPieceItem)itemData).m_PieceTheme;
 
                     // A piece valid for every theme has no single track material, so UnderTheBed

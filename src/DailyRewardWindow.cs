@@ -55,8 +55,8 @@ public class DailyRewardWindow : BaseWindow
 			string[] itemUniqueIDs = m_Reward.m_ItemUniqueIDs;
 			foreach (string i_UniqueID in itemUniqueIDs)
 			{
-				// An item ID that matches a kart unlocks that kart; any other ID is treated as a
-				// circuit piece.
+				// An item ID that matches a kart unlocks that kart, a decor piece that piece; any other ID
+				// is treated as a circuit piece.
 				if (DRAVATRO.Singleton<KartManager>.Instance.m_KartData.GetKart(i_UniqueID) != null)
 				{
 					DRAVATRO.Singleton<ProgressionManager>.Instance.UnlockKart(i_UniqueID);
