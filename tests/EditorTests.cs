@@ -134,12 +134,7 @@ public class EditorTests : GameTest
 	[Fact]
 	public void ACustomCircuitIsBuiltCheckedSavedAndReloaded()
 	{
-		Launch();
-		Open<MainMenuWindow>().OnClick_TrackBuilder();
-		Engine.Advance(3f);
-		Object.FindObjectsOfType<LoadGamePanel>().First().OnAcceptTheme(ThemeType.UnderTheBed);
-		for (int i = 0; i < 600 && Open<CircuitEditorWindow>() == null; i++) Engine.Step();
-		Engine.Advance(3f);
+		OpenEditor();
 		Assert.NotNull(Open<CircuitEditorWindow>());
 		Assert.Single(CircuitManager.Instance.CircuitPieces);
 
