@@ -47,7 +47,7 @@ namespace UnityEngine.StandIn
 		internal static Task<Reply> Send(string i_Url, string i_Method, byte[] i_Body, string i_ContentType, IDictionary<string, string> i_Headers, Action<Reply> i_OnReply = null)
 		{
 			Interlocked.Increment(ref s_Pending);
-			Task<Reply> task = Task.Run(async () =>
+			Func<Task<Reply>> exchange = async () =>
 			{
 				Reply reply = new Reply();
 				try
@@ -84,7 +84,10 @@ namespace UnityEngine.StandIn
 				}
 				i_OnReply?.Invoke(reply);
 				return reply;
-			});
+			};
+			// A local file is read at once (it awaits nothing); the network runs in the background.
+			bool local = i_Url.StartsWith("file://", StringComparison.OrdinalIgnoreCase);
+			Task<Reply> task = local ? exchange() : Task.Run(exchange);
 			task.ContinueWith(_ => Interlocked.Decrement(ref s_Pending), TaskContinuationOptions.ExecuteSynchronously);
 			return task;
 		}
