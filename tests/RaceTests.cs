@@ -128,4 +128,90 @@ public class RaceTests : GameTest
 		Engine.Advance(1f);
 		Assert.Equal(10, ProgressionManager.Instance.Coins);
 	}
+
+	/// <summary>Holds the right trigger at local height i_Y (100 = full, 80 = 90 %).</summary>
+	static void Throttle(float i_Y)
+	{
+		HUDWindow l_Hud = Open<HUDWindow>();
+		Vector3 l_Point = l_Hud.m_TriggerRight.transform.TransformPoint(new Vector3(0f, i_Y, 0f));
+		l_Hud.m_TriggerRight.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(l_Point.x, l_Point.y) });
+	}
+
+	/// <summary>Steps the race, closing tutorials, until i_Done or i_Seconds have passed.</summary>
+	static void RaceUntil(System.Func<bool> i_Done, float i_Seconds = 120f)
+	{
+		for (int i = 0; i < 30 * i_Seconds && !i_Done(); i++)
+		{
+			Engine.Step();
+			if (i % 30 == 0) CloseTutorial();
+		}
+	}
+
+	/// <summary>Just under full throttle the drift stays in the curve-boost band and each curve ends in a boost: W1_L1 is won first (at full throttle the AI on the inner lane wins).</summary>
+	[Fact]
+	public void AWellDrivenLevelIsWonFirst()
+	{
+		StartLevel(0, 0);
+		WaitRaceActive();
+		Throttle(80f);
+		Kart l_Kart = CircuitManager.Instance.PlayerKart;
+		bool l_Boosted = false;
+		RaceUntil(() => (l_Boosted |= l_Kart.GetSpeed() > l_Kart.m_MaxSpeed * 1.2f) && CircuitManager.Instance.CircuitState == CircuitManager.GameState.Finish);
+		Assert.True(l_Boosted);
+		Assert.Equal(CircuitManager.GameState.Finish, CircuitManager.Instance.CircuitState);
+		for (int i = 0; i < 30 * 30 && Open<ResultLevelPopup>() == null; i++)
+		{
+			Engine.Step();
+			if (i % 60 == 59) Open<ItemUnlockedPopup>()?.OnClick_Ok();
+		}
+		ProgressionManager.LevelProgression l_Level = ProgressionManager.Instance.GetLevel(0, 0);
+		Assert.True(l_Level.m_StarFirst);
+		Assert.True(l_Level.m_StarFlawless);
+	}
+
+	/// <summary>W1_L3 at full throttle: the pendulum takes a hit point on each pass; the third ends the race lost.</summary>
+	[Fact]
+	public void ALevelIsLost()
+	{
+		StartLevel(0, 2);
+		WaitRaceActive();
+		Throttle(100f);
+		RaceUntil(() => CircuitManager.Instance.CircuitState == CircuitManager.GameState.Finish);
+		Assert.Equal(0, CircuitManager.Instance.PlayerKart.GetComponent<PlayerDriver>().HitPoint);
+		Engine.Advance(3f);
+		Assert.NotNull(Open<ResultLevelPopup>());
+		Assert.False(ProgressionManager.Instance.GetLevel(0, 2)?.m_Completed ?? false);
+	}
+
+	/// <summary>A hazard: W1_L3's pendulum stops the kart in a wipe-out and takes a hit point; the kart then drives on.</summary>
+	[Fact]
+	public void THePendulumWipesTheKartOut()
+	{
+		StartLevel(0, 2);
+		WaitRaceActive();
+		Throttle(100f);
+		Kart l_Kart = CircuitManager.Instance.PlayerKart;
+		RaceUntil(() => l_Kart.IsInWipeOut(), 20f);
+		Assert.StartsWith("Peril_Pendulum", l_Kart.Actor.m_CurrentPiece.name);
+		Assert.Equal(2, l_Kart.GetComponent<PlayerDriver>().HitPoint);
+		Engine.Step();
+		Assert.Equal(0f, l_Kart.GetSpeed());
+		RaceUntil(() => !l_Kart.IsInWipeOut(), 10f);
+		Engine.Advance(1f);
+		Assert.True(l_Kart.GetSpeed() > 0f);
+	}
+
+	/// <summary>The boost power-up on W1_L2's first straight raises the kart above its max speed for its duration.</summary>
+	[Fact]
+	public void TheBoostPowerUpSpeedsTheKartUp()
+	{
+		StartLevel(0, 1);
+		WaitRaceActive();
+		Throttle(80f);
+		Kart l_Kart = CircuitManager.Instance.PlayerKart;
+		RaceUntil(() => l_Kart.PowerUp.HasPowerUp(PowerUpType.SpeedModifier), 20f);
+		Engine.Advance(0.5f);
+		Assert.True(l_Kart.PowerUp.HasPowerUp(PowerUpType.SpeedModifier));
+		Assert.True(l_Kart.GetSpeed() > l_Kart.m_MaxSpeed * 1.4f);
+	}
 }
