@@ -180,6 +180,13 @@ public static class Program
 			foreach (CircuitPiece l_Piece in CircuitManager.Instance.CircuitPieces)
 				Console.WriteLine("  piece " + l_Piece.m_Data.m_PieceName + " at " + l_Piece.m_Data.m_Cell.x + "," + l_Piece.m_Data.m_Cell.y + "," + l_Piece.m_Data.m_Cell.z + " turned " + l_Piece.m_Data.m_Rotation);
 		}
+		if (Gameflow.Exists() && Gameflow.Instance.CurrentState != Gameflow.GameState.CircuitEditor && CircuitManager.Exists())
+		{
+			// The karts on the track, which the race shows in 3D.
+			foreach (Kart l_Kart in new[] { CircuitManager.Instance.PlayerKart, CircuitManager.Instance.AIKart })
+				if (l_Kart != null && l_Kart.Actor != null && l_Kart.Actor.m_CurrentPiece != null)
+					Console.WriteLine("  kart " + (l_Kart.IsPlayer ? "player" : "AI") + ": speed " + l_Kart.GetSpeed().ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + ", lap " + l_Kart.Actor.m_CurrentLap + ", on " + l_Kart.Actor.m_CurrentPiece.name);
+		}
 		if (Engine.OpenedURL != null) Console.WriteLine("(opened " + Engine.OpenedURL + ")");
 	}
 }
