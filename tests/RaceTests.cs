@@ -42,32 +42,6 @@ public class RaceTests : GameTest
 		Assert.Equal(CircuitManager.GameState.Active, CircuitManager.Instance.CircuitState);
 	}
 
-	[Fact]
-	public void ALevelIsRacedToTheResult()
-	{
-		StartLevel(0, 0);
-		WaitRaceActive();
-		HUDWindow l_Hud = Open<HUDWindow>();
-		Vector3 l_Top = l_Hud.m_TriggerRight.transform.TransformPoint(new Vector3(0f, 100f, 0f));
-		l_Hud.m_TriggerRight.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(l_Top.x, l_Top.y) });
-		for (int i = 0; i < 30 * 120 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Finish; i++)
-		{
-			Engine.Step();
-			if (i % 30 == 0) CloseTutorial();
-		}
-		Assert.Equal(CircuitManager.GameState.Finish, CircuitManager.Instance.CircuitState);
-		for (int i = 0; i < 30 * 30 && Open<ResultLevelPopup>() == null; i++)
-		{
-			Engine.Step();
-			if (i % 60 == 59) Open<ItemUnlockedPopup>()?.OnClick_Ok();
-		}
-		Assert.NotNull(Open<ResultLevelPopup>());
-		Assert.True(ProgressionManager.Instance.GetLevel(0, 0).m_Completed);
-		// Three laps after first leaving the start piece, and level 1's reward piece unlocked.
-		Assert.Equal(4, CircuitManager.Instance.PlayerKart.Actor.m_CurrentLap);
-		Assert.True(ProgressionManager.Instance.IsCircuitPieceUnlocked("Stunt_Jump"));
-	}
-
 	/// <summary>Restart from pause, confirmed: the level starts again with its karts and the race runs.</summary>
 	[Fact]
 	public void APausedRaceRestarts()
@@ -164,9 +138,12 @@ public class RaceTests : GameTest
 			Engine.Step();
 			if (i % 60 == 59) Open<ItemUnlockedPopup>()?.OnClick_Ok();
 		}
+		Assert.NotNull(Open<ResultLevelPopup>());
 		ProgressionManager.LevelProgression l_Level = ProgressionManager.Instance.GetLevel(0, 0);
-		Assert.True(l_Level.m_StarFirst);
-		Assert.True(l_Level.m_StarFlawless);
+		Assert.True(l_Level.m_Completed && l_Level.m_StarFirst && l_Level.m_StarFlawless);
+		// Three laps after first leaving the start piece, and level 1's reward piece unlocked.
+		Assert.Equal(4, l_Kart.Actor.m_CurrentLap);
+		Assert.True(ProgressionManager.Instance.IsCircuitPieceUnlocked("Stunt_Jump"));
 	}
 
 	/// <summary>W1_L3 at full throttle: the pendulum takes a hit point on each pass; the third ends the race lost.</summary>
@@ -185,7 +162,7 @@ public class RaceTests : GameTest
 
 	/// <summary>A hazard: W1_L3's pendulum stops the kart in a wipe-out and takes a hit point; the kart then drives on.</summary>
 	[Fact]
-	public void THePendulumWipesTheKartOut()
+	public void ThePendulumWipesTheKartOut()
 	{
 		StartLevel(0, 2);
 		WaitRaceActive();
