@@ -164,7 +164,10 @@ public static class Program
 		foreach (BaseWindow l_Window in WindowManager.Instance.GetAllWindows().Reverse())
 		{
 			if (l_Window == null || !l_Window.gameObject.activeInHierarchy) continue;
-			Console.WriteLine("[" + l_Window.GetType().Name + "] " + l_Window.CurrentState);
+			string l_State;
+			try { l_State = l_Window.CurrentState.ToString(); }
+			catch (NullReferenceException) { l_State = "setting up"; }	// a window whose Awake waits for its setup
+			Console.WriteLine("[" + l_Window.GetType().Name + "] " + l_State);
 			foreach (TMP_Text l_Text in l_Window.GetComponentsInChildren<TMP_Text>())
 			{
 				if (!string.IsNullOrEmpty(l_Text.text)) Console.WriteLine("  " + l_Text.name + ": " + l_Text.text.Replace("\n", " / "));

@@ -73,6 +73,7 @@ public class PowerUp : MonoBehaviour
         // The float Range includes both bounds, so the default respawn delay falls between 20 and
         // 30 seconds.
         m_TimeToDo = UnityEngine.Random.Range(m_RespawnTimeMin, m_RespawnTimeMax);
+        m_TimeDone = 0.0f;
     }
 
     void SetActive(bool i_Active)
@@ -92,7 +93,7 @@ public class PowerUp : MonoBehaviour
     void OnTriggerEnter(Collider i_Col)
     {
         Kart kart = i_Col.GetComponent<Kart>();
-        if(kart != null)
+        if(kart != null && m_IsActive)
         {
             // The player kart can always collect. Other karts can collect only when m_AICanCollect
             // is set.
@@ -100,6 +101,9 @@ public class PowerUp : MonoBehaviour
             {
                 Activate(kart);
                 AnimateFX();
+                // A collected pickup hides until Update respawns it.
+                SetActive(false);
+                SetTimerActivation();
             }
         }
     }

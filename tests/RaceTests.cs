@@ -191,4 +191,20 @@ public class RaceTests : GameTest
 		Assert.True(l_Kart.PowerUp.HasPowerUp(PowerUpType.SpeedModifier));
 		Assert.True(l_Kart.GetSpeed() > l_Kart.m_MaxSpeed * 1.4f);
 	}
+
+	/// <summary>A collected pickup hides at once and comes back 20 to 30 s later (W1_L2's boost, which only the player collects).</summary>
+	[Fact]
+	public void ACollectedPowerUpHidesUntilItRespawns()
+	{
+		StartLevel(0, 1);
+		WaitRaceActive();
+		Throttle(80f);
+		Kart l_Kart = CircuitManager.Instance.PlayerKart;
+		RaceUntil(() => l_Kart.PowerUp.HasPowerUp(PowerUpType.SpeedModifier), 20f);
+		PowerUp l_Boost = Object.FindObjectsOfType<PowerUpBoost>().Single();
+		Assert.False(l_Boost.m_Visual.activeSelf);
+		float l_Collected = Time.time;
+		RaceUntil(() => l_Boost.m_Visual.activeSelf, 31f);
+		Assert.InRange(Time.time - l_Collected, 20f, 30.1f);
+	}
 }
