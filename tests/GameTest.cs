@@ -18,6 +18,8 @@ public abstract class GameTest : IDisposable
 		Engine.Reset();
 		Directory.CreateDirectory(m_DataPath);
 		Application.persistentDataPath = m_DataPath;
+		// The same random draws whatever ran before, so a race runs the same each time.
+		UnityEngine.Random.InitState(1);
 		// A new process: the main menu's first-boot flag is static.
 		typeof(MainMenuWindow).GetField("m_FirstBoot", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, true);
 	}
