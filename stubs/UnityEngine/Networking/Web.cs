@@ -1,4 +1,4 @@
-// Stand-in for Unity's HTTP transport under UnityWebRequest and WWW: real HTTP on a shared HttpClient, file:// from disk, and the GAME_SERVER_HOST redirect.
+// Stand-in for Unity's HTTP transport under UnityWebRequest and WWW: real HTTP on a shared HttpClient to this machine (other hosts fail as unreachable), file:// from disk, and the GAME_SERVER_HOST redirect.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,7 +60,11 @@ namespace UnityEngine.StandIn
 					}
 					else
 					{
-						using HttpRequestMessage request = new HttpRequestMessage(new HttpMethod(i_Method), Route(i_Url));
+						// This machine reaches no network but its own: any other host fails as unreachable, unasked.
+						Uri target = new Uri(Route(i_Url));
+						if (!target.IsLoopback)
+							throw new HttpRequestException("unreachable host " + target.Host);
+						using HttpRequestMessage request = new HttpRequestMessage(new HttpMethod(i_Method), target);
 						if (i_Body != null)
 						{
 							request.Content = new ByteArrayContent(i_Body);
