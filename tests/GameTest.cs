@@ -22,6 +22,8 @@ public abstract class GameTest : IDisposable
 		UnityEngine.Random.InitState(1);
 		// A new process: the main menu's first-boot flag is static.
 		typeof(MainMenuWindow).GetField("m_FirstBoot", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, true);
+		// ... and no save upload left pending by a test that ended while it was on its way.
+		typeof(DRAVATRO.SaveGameManager).GetField("ms_SaveRequestDataStream", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 	}
 
 	/// <summary>Launches the game as the player does and waits past the splash and the loading window.</summary>

@@ -8,7 +8,7 @@ using UnityEngine.StandIn;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Community circuits through the game's windows, against the server stand-in (stubs/GameServer) on a free loopback port.</summary>
+/// <summary>Community circuits through the game's windows, and the save upload, against the server stand-in (stubs/GameServer) on a free loopback port.</summary>
 public class OnlineTests : GameTest, IDisposable
 {
 	readonly HttpListener m_Server;
@@ -322,6 +322,23 @@ public class OnlineTests : GameTest, IDisposable
 		Run(1f);
 		AssertMessage("Search", "No track found with this number.");
 		Assert.Null(Open<GalleryPreviewPopup>());
+		AssertNothingThrown();
+	}
+
+	[Fact]
+	public void ASlotUnreadableAtLaunchUploadsTheSaveFiles()
+	{
+		Launch(0f);
+		Engine.Reset();
+		string l_Folder = System.IO.Path.Combine(m_DataPath, "savegame") + "/";
+		byte[] l_Junk = { 1, 2, 3, 4, 5 };
+		System.IO.File.WriteAllBytes(l_Folder + typeof(OptionsManager) + ".svg", l_Junk);
+		System.IO.File.WriteAllBytes(l_Folder + typeof(OptionsManager) + ".bkg", l_Junk);
+		Launch(0f);
+		var l_Files = Program.SaveFiles(ServerRequestManager.GetSafeDeviceID());
+		Assert.Equal(l_Junk, l_Files[typeof(OptionsManager) + ".svg"]);
+		Assert.Equal(l_Junk, l_Files[typeof(OptionsManager) + ".bkg"]);
+		Assert.Equal(System.IO.File.ReadAllBytes(l_Folder + typeof(ProgressionManager) + ".svg"), l_Files[typeof(ProgressionManager) + ".svg"]);
 		AssertNothingThrown();
 	}
 }

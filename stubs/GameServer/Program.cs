@@ -19,6 +19,9 @@ public static class Program
 	/// <summary>save.php: the uploaded save files by device id, then file name.</summary>
 	static readonly Dictionary<string, Dictionary<string, byte[]>> s_SaveFiles = new Dictionary<string, Dictionary<string, byte[]>>();
 
+	/// <summary>The save files last uploaded from that device (file name to bytes), or null; for a host that runs the stand-in in-process.</summary>
+	public static Dictionary<string, byte[]> SaveFiles(string i_DeviceId) => s_SaveFiles.GetValueOrDefault(i_DeviceId);
+
 	public static void Main(string[] i_Args)
 	{
 		Start(i_Args.Length > 0 ? int.Parse(i_Args[0]) : 5080);
