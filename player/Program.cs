@@ -191,5 +191,6 @@ public static class Program
 					Console.WriteLine("  kart " + (l_Kart.IsPlayer ? "player" : "AI") + ": speed " + l_Kart.GetSpeed().ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + ", lap " + l_Kart.Actor.m_CurrentLap + ", on " + l_Kart.Actor.m_CurrentPiece.name);
 		}
 		if (Engine.OpenedURL != null) Console.WriteLine("(opened " + Engine.OpenedURL + ")");
+		Engine.OpenedURL = null;
 	}
 }
