@@ -4,7 +4,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	/// <summary>Base of textures: size in pixels.</summary>
 	public class Texture : Object

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	/// <summary>Base of inspector drawing attributes.</summary>
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public abstract class PropertyAttribute : Attribute { public int order { get; set; } }
+	public abstract class PropertyAttribute : Attribute { }
 
 	/// <summary>Serializes a non-public field.</summary>
 	[AttributeUsage(AttributeTargets.Field)]
@@ -30,10 +30,9 @@ namespace UnityEngine
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type i_Type) { m_Type0 = i_Type; }
 		public RequireComponent(Type i_Type, Type i_Type2) { m_Type0 = i_Type; m_Type1 = i_Type2; }
-		public RequireComponent(Type i_Type, Type i_Type2, Type i_Type3) { m_Type0 = i_Type; m_Type1 = i_Type2; m_Type2 = i_Type3; }
 	}
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+	public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } }
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)]

@@ -91,8 +91,6 @@ namespace UnityEngine.StandIn
 
 		/// <summary>Sends OnApplicationPause(paused) to live components.</summary>
 		public static void Pause(bool i_Paused) => SendAll("OnApplicationPause", i_Paused);
-		/// <summary>Sends OnApplicationFocus(focused) to live components.</summary>
-		public static void Focus(bool i_Focused) => SendAll("OnApplicationFocus", i_Focused);
 		/// <summary>Sends OnApplicationQuit to live components.</summary>
 		public static void Quit() => SendAll("OnApplicationQuit", null);
 

@@ -20,13 +20,7 @@ namespace UnityEngine
 		internal bool m_DontDestroy;
 		Transform m_Transform;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string i_Name) : this(i_Name, false) { }
-		public GameObject(string i_Name, params Type[] i_Components) : this(i_Name, i_Components.Any(t => typeof(RectTransform).IsAssignableFrom(t)))
-		{
-			foreach (Type l_Type in i_Components)
-				if (!typeof(Transform).IsAssignableFrom(l_Type)) AddComponent(l_Type);
-		}
 		internal GameObject(string i_Name, bool i_Rect, bool i_Asset = false)
 		{
 			name = i_Name;
@@ -44,7 +38,6 @@ namespace UnityEngine
 		public bool isStatic { get; set; }
 		public bool activeSelf => m_ActiveSelf;
 		public bool activeInHierarchy => m_ActiveSelf && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy);
-		public bool CompareTag(string i_Tag) => tag == i_Tag;
 
 		/// <summary>Sets activeSelf (the parameter keeps Unity's name: the game passes it by name).</summary>
 		public void SetActive(bool value)
@@ -126,13 +119,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + i_Method + " has no receiver on " + name);
 		}
 		public void SendMessage(string i_Method, SendMessageOptions i_Options) => SendMessage(i_Method, null, i_Options);
-		public void BroadcastMessage(string i_Method, object i_Arg = null, SendMessageOptions i_Options = SendMessageOptions.RequireReceiver)
-		{
-			bool l_Any = false;
-			foreach (GameObject l_Go in Descendants(true).ToArray()) l_Any |= Engine.Send(l_Go, i_Method, i_Arg);
-			if (!l_Any && i_Options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + i_Method + " has no receiver on " + name);
-		}
-		public void BroadcastMessage(string i_Method, SendMessageOptions i_Options) => BroadcastMessage(i_Method, null, i_Options);
 
 		/// <summary>This object and all below it, parents first.</summary>
 		internal IEnumerable<GameObject> Descendants(bool i_IncludeSelf)

@@ -6,9 +6,6 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
 	/// <summary>Base of every engine object; a destroyed object compares equal to null.</summary>
 	public class Object
 	{
@@ -18,7 +15,6 @@ namespace UnityEngine
 		readonly int m_Id = ++s_NextId;
 
 		public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() => m_Id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override bool Equals(object i_Other) => i_Other is Object l_O ? this == l_O : (i_Other == null && m_CoreDestroyed);
@@ -36,14 +32,10 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object i_Original) => Cloner.Instantiate(i_Original, null, false, null, null);
 		public static Object Instantiate(Object i_Original, Transform i_Parent) => Cloner.Instantiate(i_Original, i_Parent, false, null, null);
-		public static Object Instantiate(Object i_Original, Transform i_Parent, bool i_WorldPositionStays) => Cloner.Instantiate(i_Original, i_Parent, i_WorldPositionStays, null, null);
 		public static Object Instantiate(Object i_Original, Vector3 i_Position, Quaternion i_Rotation) => Cloner.Instantiate(i_Original, null, true, i_Position, i_Rotation);
-		public static Object Instantiate(Object i_Original, Vector3 i_Position, Quaternion i_Rotation, Transform i_Parent) => Cloner.Instantiate(i_Original, i_Parent, true, i_Position, i_Rotation);
 		public static T Instantiate<T>(T i_Original) where T : Object => (T)Instantiate((Object)i_Original);
 		public static T Instantiate<T>(T i_Original, Transform i_Parent) where T : Object => (T)Instantiate((Object)i_Original, i_Parent);
-		public static T Instantiate<T>(T i_Original, Transform i_Parent, bool i_WorldPositionStays) where T : Object => (T)Instantiate((Object)i_Original, i_Parent, i_WorldPositionStays);
 		public static T Instantiate<T>(T i_Original, Vector3 i_Position, Quaternion i_Rotation) where T : Object => (T)Instantiate((Object)i_Original, i_Position, i_Rotation);
-		public static T Instantiate<T>(T i_Original, Vector3 i_Position, Quaternion i_Rotation, Transform i_Parent) where T : Object => (T)Instantiate((Object)i_Original, i_Position, i_Rotation, i_Parent);
 
 		/// <summary>Destroys the object at the end of the frame, or after i_Delay seconds.</summary>
 		public static void Destroy(Object i_Obj, float i_Delay = 0f) { if (IsAlive(i_Obj)) Engine.ScheduleDestroy(i_Obj, i_Delay); }

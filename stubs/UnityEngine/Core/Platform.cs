@@ -22,7 +22,7 @@ namespace UnityEngine
 		public static float timeSinceLevelLoad => m_Time - m_LevelLoadTime;
 	}
 
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
 	/// <summary>Application facts and requests; the host sets paths and reads Quit/OpenURL.</summary>
 	public static class Application
@@ -34,7 +34,6 @@ namespace UnityEngine
 			set { s_PersistentDataPath = value; PlayerPrefs.s_Values = null; }
 		}
 		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-		public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
 		/// <summary>Set by the host (default: reachable by local network).</summary>
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static void OpenURL(string i_Url) => Engine.OpenedURL = i_Url;
@@ -54,16 +53,10 @@ namespace UnityEngine
 		public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20);
 	}
 
-	/// <summary>Logs: quiet unless STANDIN_LOG=1; errors always go to stderr.</summary>
+	/// <summary>Logs: errors and exceptions go to stderr.</summary>
 	public static class Debug
 	{
-		static readonly bool s_Verbose = Environment.GetEnvironmentVariable("STANDIN_LOG") == "1";
-		public static void Log(object i_Message) { if (s_Verbose) Console.Error.WriteLine(i_Message); }
-		public static void Log(object i_Message, Object i_Context) => Log(i_Message);
-		public static void LogWarning(object i_Message) { if (s_Verbose) Console.Error.WriteLine("Warning: " + i_Message); }
-		public static void LogWarning(object i_Message, Object i_Context) => LogWarning(i_Message);
 		public static void LogError(object i_Message) => Console.Error.WriteLine("Error: " + i_Message);
-		public static void LogError(object i_Message, Object i_Context) => LogError(i_Message);
 		public static void LogException(Exception i_Exception) => Console.Error.WriteLine("Exception: " + i_Exception);
 	}
 

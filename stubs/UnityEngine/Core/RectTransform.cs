@@ -27,9 +27,6 @@ namespace UnityEngine
 			set { Vector2 l_R = AnchorReference; m_LocalPosition = new Vector3(l_R.x + value.x, l_R.y + value.y, m_LocalPosition.z); }
 		}
 		public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-		public Vector2 anchorMin { get => m_AnchorMin; set { Vector2 l_Pos = anchoredPosition; m_AnchorMin = value; anchoredPosition = l_Pos; } }
-		public Vector2 anchorMax { get => m_AnchorMax; set { Vector2 l_Pos = anchoredPosition; m_AnchorMax = value; anchoredPosition = l_Pos; } }
-		public Vector2 pivot { get => m_Pivot; set { Vector2 l_Pos = anchoredPosition; m_Pivot = value; anchoredPosition = l_Pos; } }
 
 		/// <summary>The rectangle in local space, around the pivot.</summary>
 		public Rect rect

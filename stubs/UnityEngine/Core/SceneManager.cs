@@ -3,7 +3,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single = 0, Additive = 1 }
+	public enum LoadSceneMode { Single = 0 }
 
 	/// <summary>Loads (empty) scenes at the end of the frame.</summary>
 	public static class SceneManager

@@ -4,8 +4,6 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-	public enum Space { World = 0, Self = 1 }
-
 	/// <summary>Position, rotation and scale of a GameObject in its parent's space.</summary>
 	public class Transform : Component
 	{
@@ -74,11 +72,6 @@ namespace UnityEngine
 		static float Div(float i_A, float i_B) => i_B == 0f ? 0f : i_A / i_B;
 		public Vector3 TransformDirection(Vector3 i_Dir) => rotation * i_Dir;
 
-		public void Rotate(Vector3 i_Euler, Space i_Space = Space.Self)
-		{
-			if (i_Space == Space.Self) m_LocalRotation = m_LocalRotation * Quaternion.Euler(i_Euler);
-			else rotation = Quaternion.Euler(i_Euler) * rotation;
-		}
 		public void RotateAround(Vector3 i_Point, Vector3 i_Axis, float i_Angle)
 		{
 			Quaternion l_Q = Quaternion.AngleAxis(i_Angle, i_Axis);

@@ -26,17 +26,11 @@ namespace UnityEngine
 		internal static Vector3 m_MousePosition;
 
 		public static int touchCount { get { return m_Touches.Count; } }
-		public static Touch[] touches { get { return m_Touches.ToArray(); } }
 		public static Touch GetTouch(int i_Index) { return m_Touches[i_Index]; }
 
-		public static Vector3 mousePosition { get { return m_MousePosition; } }
 		public static bool GetMouseButton(int i_Button) { return m_MouseHeld[i_Button]; }
-		public static bool GetMouseButtonDown(int i_Button) { return m_MouseDown[i_Button]; }
-		public static bool GetMouseButtonUp(int i_Button) { return m_MouseUp[i_Button]; }
 
-		public static bool GetKey(KeyCode i_Key) { return m_KeysHeld.Contains(i_Key); }
 		public static bool GetKeyDown(KeyCode i_Key) { return m_KeysDown.Contains(i_Key); }
-		public static bool GetKeyUp(KeyCode i_Key) { return m_KeysUp.Contains(i_Key); }
 
 		/// <summary>Called by the engine at each frame end: clears down/up flags, drops ended touches, the rest become Stationary.</summary>
 		internal static void EndFrame()

@@ -51,19 +51,6 @@ namespace UnityEngine.StandIn
 				Input.m_KeysUp.Add(i_Key);
 		}
 
-		/// <summary>Moves the mouse and sets a button's state (down/up flags on a change).</summary>
-		public static void SetMouse(Vector2 i_Position, bool i_Down, int i_Button = 0)
-		{
-			Input.m_MousePosition = i_Position;
-			if (Input.m_MouseHeld[i_Button] == i_Down)
-				return;
-			Input.m_MouseHeld[i_Button] = i_Down;
-			if (i_Down)
-				Input.m_MouseDown[i_Button] = true;
-			else
-				Input.m_MouseUp[i_Button] = true;
-		}
-
 		/// <summary>Forgets all input and pointers (for a fresh engine).</summary>
 		public static void Reset()
 		{

@@ -104,12 +104,6 @@ namespace UnityEngine.StandIn
 			Release(i_PointerId);
 		}
 
-		public static void Click(Vector2 i_Position, int i_PointerId = 0)
-		{
-			Press(i_Position, i_PointerId);
-			Release(i_PointerId);
-		}
-
 		/// <summary>Press on an object at i_From, move to i_To over i_Frames engine frames, release.</summary>
 		public static void Drag(GameObject i_Target, Vector2 i_From, Vector2 i_To, int i_Frames = 5, int i_PointerId = 0)
 		{

@@ -18,9 +18,6 @@ namespace UnityEngine
 		}
 
 		public float time { get { return m_Time; } set { m_Time = value; } }
-		public float value { get { return m_Value; } set { m_Value = value; } }
-		public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
-		public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
 	}
 
 	/// <summary>In JSON: {"m_Keys":[{"m_Time":0,"m_Value":0,"m_InTangent":0,"m_OutTangent":0}, ...]}, keys sorted by time.</summary>

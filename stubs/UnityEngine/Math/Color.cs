@@ -27,10 +27,6 @@ namespace UnityEngine
 			return new Color(i_A.r + (i_B.r - i_A.r) * i_T, i_A.g + (i_B.g - i_A.g) * i_T, i_A.b + (i_B.b - i_A.b) * i_T, i_A.a + (i_B.a - i_A.a) * i_T);
 		}
 
-		public static Color operator *(Color i_A, Color i_B) => new Color(i_A.r * i_B.r, i_A.g * i_B.g, i_A.b * i_B.b, i_A.a * i_B.a);
-		public static Color operator *(Color i_A, float i_F) => new Color(i_A.r * i_F, i_A.g * i_F, i_A.b * i_F, i_A.a * i_F);
-		public static bool operator ==(Color i_A, Color i_B) => i_A.Equals(i_B);
-		public static bool operator !=(Color i_A, Color i_B) => !i_A.Equals(i_B);
 
 		public bool Equals(Color i_Other) => r.Equals(i_Other.r) && g.Equals(i_Other.g) && b.Equals(i_Other.b) && a.Equals(i_Other.a);
 		public override bool Equals(object i_Other) => i_Other is Color l_C && Equals(l_C);

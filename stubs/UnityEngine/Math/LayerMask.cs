@@ -15,7 +15,6 @@ namespace UnityEngine
 			"Kart", "GamePlay", "Peril", "", "CircuitSelected", "Circuit", "PowerUp"
 		};
 
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
 
 		public static implicit operator int(LayerMask i_Mask) => i_Mask.m_Mask;
 		public static implicit operator LayerMask(int i_Mask) => new LayerMask { m_Mask = i_Mask };

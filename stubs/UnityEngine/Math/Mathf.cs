@@ -27,7 +27,6 @@ namespace UnityEngine
 			return l_Min;
 		}
 		public static float Max(float i_A, float i_B) => i_A > i_B ? i_A : i_B;
-		public static int Max(int i_A, int i_B) => i_A > i_B ? i_A : i_B;
 		public static float Sqrt(float i_F) => (float)Math.Sqrt(i_F);
 		public static float Pow(float i_F, float i_P) => (float)Math.Pow(i_F, i_P);
 		/// <summary>1 for zero and positive values, -1 for negative ones.</summary>

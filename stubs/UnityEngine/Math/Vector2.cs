@@ -23,11 +23,6 @@ namespace UnityEngine
 
 		public float magnitude => (float)Math.Sqrt(x * x + y * y);
 		public float sqrMagnitude => x * x + y * y;
-		/// <summary>Unit vector, or zero when the length is under 1e-5.</summary>
-		public Vector2 normalized
-		{
-			get { float l_Mag = magnitude; return l_Mag > 1e-5f ? this / l_Mag : zero; }
-		}
 
 		public static float SqrMagnitude(Vector2 i_V) => i_V.sqrMagnitude;
 		public static float Distance(Vector2 i_A, Vector2 i_B) => (i_A - i_B).magnitude;
@@ -48,9 +43,7 @@ namespace UnityEngine
 
 		public static Vector2 operator +(Vector2 i_A, Vector2 i_B) => new Vector2(i_A.x + i_B.x, i_A.y + i_B.y);
 		public static Vector2 operator -(Vector2 i_A, Vector2 i_B) => new Vector2(i_A.x - i_B.x, i_A.y - i_B.y);
-		public static Vector2 operator -(Vector2 i_A) => new Vector2(-i_A.x, -i_A.y);
 		public static Vector2 operator *(Vector2 i_A, float i_D) => new Vector2(i_A.x * i_D, i_A.y * i_D);
-		public static Vector2 operator *(float i_D, Vector2 i_A) => new Vector2(i_A.x * i_D, i_A.y * i_D);
 		public static Vector2 operator *(Vector2 i_A, Vector2 i_B) => new Vector2(i_A.x * i_B.x, i_A.y * i_B.y);
 		public static Vector2 operator /(Vector2 i_A, float i_D) => new Vector2(i_A.x / i_D, i_A.y / i_D);
 		/// <summary>Equal when closer than 1e-5.</summary>

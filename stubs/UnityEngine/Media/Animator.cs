@@ -7,7 +7,7 @@ namespace UnityEngine
 	public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 
 	/// <summary>Which clock the animator follows (data: views that animate while the game is paused use UnscaledTime).</summary>
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
 	/// <summary>The state an animator layer is in.</summary>
 	public struct AnimatorStateInfo
@@ -73,7 +73,6 @@ namespace UnityEngine
 		public bool GetBool(int i_Hash) { return GetFloat(i_Hash) != 0f; }
 		public void SetFloat(string i_Name, float i_Value) { SetFloat(StringToHash(i_Name), i_Value); }
 		public void SetFloat(int i_Hash, float i_Value) { m_Values[i_Hash] = i_Value; }
-		public float GetFloat(string i_Name) { return GetFloat(StringToHash(i_Name)); }
 		public float GetFloat(int i_Hash) { return m_Values.TryGetValue(i_Hash, out float l_Value) ? l_Value : 0f; }
 		public void SetInteger(string i_Name, int i_Value) { SetFloat(StringToHash(i_Name), i_Value); }
 

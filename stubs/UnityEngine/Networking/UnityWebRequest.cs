@@ -43,7 +43,6 @@ namespace UnityEngine.Networking
 			return operation;
 		}
 
-		public bool isDone => m_Reply != null;
 
 		/// <summary>HTTP status; 0 before the reply or on a network failure.</summary>
 		public long responseCode => m_Reply?.m_Code ?? 0;

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 		[SerializeField] bool m_Interactable = true;
 		bool m_IsPointerDown;
 
-		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
 		/// <summary>Own flag, then the CanvasGroups up to the first that ignores its parents.</summary>
 		public virtual bool IsInteractable()
@@ -31,7 +30,6 @@ namespace UnityEngine.UI
 			return true;
 		}
 
-		protected bool IsPressed() { return isActiveAndEnabled && m_IsPointerDown; }
 
 		public virtual void OnPointerDown(PointerEventData i_EventData) { m_IsPointerDown = true; }
 		public virtual void OnPointerUp(PointerEventData i_EventData) { m_IsPointerDown = false; }
@@ -44,7 +42,6 @@ namespace UnityEngine.UI
 
 		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
 
 		public virtual void OnPointerClick(PointerEventData i_EventData)
 		{
@@ -61,7 +58,6 @@ namespace UnityEngine.UI
 		[SerializeField] bool m_IsOn;
 		[SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
 
-		public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		public bool isOn
 		{
@@ -93,20 +89,11 @@ namespace UnityEngine.UI
 		[SerializeField] float m_Value;
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
 
 		public float value
 		{
 			get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
 			set { Set(value); }
-		}
-
-		public float normalizedValue
-		{
-			get { return m_MinValue == m_MaxValue ? 0f : Mathf.Clamp01((value - m_MinValue) / (m_MaxValue - m_MinValue)); }
-			set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
 		}
 
 		void Set(float i_Value)
@@ -121,29 +108,6 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>A 0..1 position with a handle size; a change raises onValueChanged.</summary>
-	public class Scrollbar : Selectable
-	{
-		[Serializable] public class ScrollEvent : UnityEvent<float> { }
-
-		[SerializeField] float m_Value;
-		[SerializeField] float m_Size = 0.2f;
-		[SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-		public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-
-		public float value
-		{
-			get { return m_Value; }
-			set
-			{
-				float v = Mathf.Clamp01(value);
-				if (m_Value == v)
-					return;
-				m_Value = v;
-				m_OnValueChanged.Invoke(v);
-			}
-		}
-	}
+	/// <summary>A scroll bar (the game only holds references to it).</summary>
+	public class Scrollbar : Selectable { }
 }

@@ -16,17 +16,13 @@ namespace UnityEngine.Events
 		List<Delegate> Calls { get { return m_Calls ?? (m_Calls = new List<Delegate>()); } }
 
 		protected void Add(Delegate i_Call) { Calls.Add(i_Call); }
-		protected void Remove(Delegate i_Call) { Calls.Remove(i_Call); }
 		protected Delegate[] Snapshot() { return Calls.ToArray(); }
 
-		public void RemoveAllListeners() { Calls.Clear(); }
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
-		public void AddListener(UnityAction i_Call) { Add(i_Call); }
-		public void RemoveListener(UnityAction i_Call) { Remove(i_Call); }
 
 		public void Invoke()
 		{
@@ -39,7 +35,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> i_Call) { Add(i_Call); }
-		public void RemoveListener(UnityAction<T0> i_Call) { Remove(i_Call); }
 
 		public void Invoke(T0 i_Arg0)
 		{
