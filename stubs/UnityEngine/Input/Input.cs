@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input, Touch and TouchPhase (UnityEngine): touches, keys and mouse as the host sets them; down/up flags last one frame.
+// Stand-in for Unity's Input, Touch and TouchPhase (UnityEngine): touches and keys as the host sets them (the mouse is never pressed); key-down flags last one frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,11 +19,7 @@ namespace UnityEngine
 		internal static readonly List<Touch> m_Touches = new List<Touch>();
 		internal static readonly HashSet<KeyCode> m_KeysHeld = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> m_KeysDown = new HashSet<KeyCode>();
-		internal static readonly HashSet<KeyCode> m_KeysUp = new HashSet<KeyCode>();
 		internal static readonly bool[] m_MouseHeld = new bool[3];
-		internal static readonly bool[] m_MouseDown = new bool[3];
-		internal static readonly bool[] m_MouseUp = new bool[3];
-		internal static Vector3 m_MousePosition;
 
 		public static int touchCount { get { return m_Touches.Count; } }
 		public static Touch GetTouch(int i_Index) { return m_Touches[i_Index]; }
@@ -32,13 +28,10 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode i_Key) { return m_KeysDown.Contains(i_Key); }
 
-		/// <summary>Called by the engine at each frame end: clears down/up flags, drops ended touches, the rest become Stationary.</summary>
+		/// <summary>Called by the engine at each frame end: clears key-down flags, drops ended touches, the rest become Stationary.</summary>
 		internal static void EndFrame()
 		{
 			m_KeysDown.Clear();
-			m_KeysUp.Clear();
-			System.Array.Clear(m_MouseDown);
-			System.Array.Clear(m_MouseUp);
 			m_Touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
 			for (int i = 0; i < m_Touches.Count; i++)
 			{

@@ -47,8 +47,7 @@ namespace UnityEngine.StandIn
 
 		public static void ReleaseKey(KeyCode i_Key)
 		{
-			if (Input.m_KeysHeld.Remove(i_Key))
-				Input.m_KeysUp.Add(i_Key);
+			Input.m_KeysHeld.Remove(i_Key);
 		}
 
 		/// <summary>Forgets all input and pointers (for a fresh engine).</summary>
@@ -57,11 +56,6 @@ namespace UnityEngine.StandIn
 			Input.m_Touches.Clear();
 			Input.m_KeysHeld.Clear();
 			Input.m_KeysDown.Clear();
-			Input.m_KeysUp.Clear();
-			System.Array.Clear(Input.m_MouseHeld);
-			System.Array.Clear(Input.m_MouseDown);
-			System.Array.Clear(Input.m_MouseUp);
-			Input.m_MousePosition = Vector3.zero;
 			PointerHost.Clear();
 		}
 

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
 	{
 		[SerializeField] bool m_Interactable = true;
-		bool m_IsPointerDown;
 
 
 		/// <summary>Own flag, then the CanvasGroups up to the first that ignores its parents.</summary>
@@ -31,8 +30,9 @@ namespace UnityEngine.UI
 		}
 
 
-		public virtual void OnPointerDown(PointerEventData i_EventData) { m_IsPointerDown = true; }
-		public virtual void OnPointerUp(PointerEventData i_EventData) { m_IsPointerDown = false; }
+		/// <summary>A press on a control stops here, as in Unity, whatever the control does with it.</summary>
+		public virtual void OnPointerDown(PointerEventData i_EventData) { }
+		public virtual void OnPointerUp(PointerEventData i_EventData) { }
 	}
 
 	/// <summary>Raises onClick on a click while active and interactable.</summary>
