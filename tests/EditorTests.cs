@@ -8,14 +8,6 @@ using Xunit;
 /// <summary>A custom circuit built in the track builder: rejected while open, accepted once closed, saved and read back.</summary>
 public class EditorTests : GameTest
 {
-	static T Open<T>() where T : BaseWindow => WindowManager.Instance.GetAllWindows().OfType<T>().LastOrDefault();
-
-	static void Launch()
-	{
-		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
-		Engine.Advance(15f);
-	}
-
 	/// <summary>Drops a palette piece on a cell and turns it, as the editor's drag and rotate button do.</summary>
 	static void Place(string i_Id, int i_X, int i_Z, int i_Turns)
 	{

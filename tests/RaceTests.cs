@@ -7,8 +7,6 @@ using Xunit;
 /// <summary>A level raced from the level selector to the result, through the game's windows and managers.</summary>
 public class RaceTests : GameTest
 {
-	static T Open<T>() where T : BaseWindow => WindowManager.Instance.GetAllWindows().OfType<T>().LastOrDefault();
-
 	/// <summary>Launches the game and starts world i_World level i_Level; returns once the karts are on the grid.</summary>
 	protected void StartLevel(int i_World, int i_Level)
 	{

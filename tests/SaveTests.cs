@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 public class SaveTests : GameTest
 {
 	/// <summary>What the player does at launch: the ApplicationManager view, then frames until the managers have registered their slots.</summary>
-	static void Launch()
+	static void StartGame()
 	{
 		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
 		Engine.Advance(2f);
@@ -35,7 +35,7 @@ public class SaveTests : GameTest
 	[Fact]
 	public void QuittingAndStartingAgainKeepsThePlayersState()
 	{
-		Launch();
+		StartGame();
 		Engine.Advance(8f);	// splash, loading, main menu
 		ProgressionManager l_Progression = ProgressionManager.Instance;
 		l_Progression.Coins = 1234;
@@ -53,7 +53,7 @@ public class SaveTests : GameTest
 		TutorialManager.Instance.EnterEditor();
 		Quit();
 
-		Launch();
+		StartGame();
 		l_Progression = ProgressionManager.Instance;
 		Assert.Equal(1234, l_Progression.Coins);
 		Assert.True(l_Progression.IsKartUnlocked("Kart04a"));
@@ -74,7 +74,7 @@ public class SaveTests : GameTest
 	[Fact]
 	public void TheSoundButtonOfTheMainMenuIsRecordedAsAClick()
 	{
-		Launch();
+		StartGame();
 		Engine.Advance(8f);
 		((MainMenuWindow)WindowManager.Instance.GetWindow(WindowID.ID.MainMenuWindow)).OnClick_Sound();
 		Dictionary<string, string> l_Hit = Tracker().m_Hits.Last();
@@ -84,12 +84,12 @@ public class SaveTests : GameTest
 	[Fact]
 	public void TheLaunchCountGrowsWithEachStartAndTheInstallIsSentOnce()
 	{
-		Launch();
+		StartGame();
 		Assert.Equal(1, LaunchCount());
 		Assert.Contains(Tracker().m_Hits, h => h.GetValueOrDefault("ea") == "Install/Open App");
 		Quit();
 
-		Launch();
+		StartGame();
 		Assert.Equal(2, LaunchCount());
 		Assert.DoesNotContain(Tracker().m_Hits, h => h.GetValueOrDefault("ea") == "Install/Open App" || h.GetValueOrDefault("ea") == "Upgrade/Open App");
 	}
@@ -97,22 +97,22 @@ public class SaveTests : GameTest
 	[Fact]
 	public void AMainFileCutShortFallsBackToTheBackup()
 	{
-		Launch();
+		StartGame();
 		OptionsManager.Instance.InvertedHud = true;
 		Quit();
-		Launch();	// reading the main file makes it the backup
+		StartGame();	// reading the main file makes it the backup
 		Quit();
 		string l_Main = SlotFile(typeof(OptionsManager).ToString(), ".svg");
 		File.WriteAllBytes(l_Main, File.ReadAllBytes(l_Main).Take(10).ToArray());
 
-		Launch();
+		StartGame();
 		Assert.True(OptionsManager.Instance.InvertedHud);
 	}
 
 	[Fact]
 	public void AFileChangedBehindItsChecksumIsRejectedAndTheSlotReset()
 	{
-		Launch();
+		StartGame();
 		OptionsManager.Instance.InvertedHud = true;
 		Quit();
 		string l_Main = SlotFile(typeof(OptionsManager).ToString(), ".svg");
@@ -120,7 +120,7 @@ public class SaveTests : GameTest
 		l_Bytes[l_Bytes.Length - 2] = 0;	// the audio flag, the payload's first byte, turned off
 		File.WriteAllBytes(l_Main, l_Bytes);
 
-		Launch();
+		StartGame();
 		Assert.True(OptionsManager.Instance.AudioActive);
 		Assert.False(OptionsManager.Instance.InvertedHud);
 	}
