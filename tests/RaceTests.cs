@@ -176,23 +176,9 @@ public class RaceTests : GameTest
 		Assert.True(l_Kart.GetSpeed() > 0f);
 	}
 
-	/// <summary>The boost power-up on W1_L2's first straight raises the kart above its max speed for its duration.</summary>
+	/// <summary>W1_L2's boost (only the player collects it) raises the kart above its max speed; the pickup hides at once and comes back 20 to 30 s later.</summary>
 	[Fact]
-	public void TheBoostPowerUpSpeedsTheKartUp()
-	{
-		StartLevel(0, 1);
-		WaitRaceActive();
-		Throttle(80f);
-		Kart l_Kart = CircuitManager.Instance.PlayerKart;
-		RaceUntil(() => l_Kart.PowerUp.HasPowerUp(PowerUpType.SpeedModifier), 20f);
-		Engine.Advance(0.5f);
-		Assert.True(l_Kart.PowerUp.HasPowerUp(PowerUpType.SpeedModifier));
-		Assert.True(l_Kart.GetSpeed() > l_Kart.m_MaxSpeed * 1.4f);
-	}
-
-	/// <summary>A collected pickup hides at once and comes back 20 to 30 s later (W1_L2's boost, which only the player collects).</summary>
-	[Fact]
-	public void ACollectedPowerUpHidesUntilItRespawns()
+	public void ABoostPowerUpSpeedsTheKartUpThenHidesUntilItRespawns()
 	{
 		StartLevel(0, 1);
 		WaitRaceActive();
@@ -202,6 +188,9 @@ public class RaceTests : GameTest
 		PowerUp l_Boost = Object.FindObjectsOfType<PowerUpBoost>().Single();
 		Assert.False(l_Boost.m_Visual.activeSelf);
 		float l_Collected = Time.time;
+		Engine.Advance(0.5f);
+		Assert.True(l_Kart.PowerUp.HasPowerUp(PowerUpType.SpeedModifier));
+		Assert.True(l_Kart.GetSpeed() > l_Kart.m_MaxSpeed * 1.4f);
 		RaceUntil(() => l_Boost.m_Visual.activeSelf, 31f);
 		Assert.InRange(Time.time - l_Collected, 20f, 30.1f);
 	}
