@@ -35,7 +35,7 @@ public class EditorTests : GameTest
 	/// <summary>The palette panel of that piece; its section shown.</summary>
 	static PiecePanel Panel(string i_Id)
 	{
-		PieceType l_Type = DataManager.Instance.m_CircuitPieceData.GetCircuitPiece(i_Id).m_PieceType;
+		PieceType l_Type = DataManager.Instance.m_CircuitPieceData.GetCircuitPiece(i_Id)?.m_PieceType ?? PieceType.Decor;
 		typeof(CircuitPieceDisplay).GetMethod("OnClick_Section" + l_Type).Invoke(CircuitPieceDisplay.Instance, null);
 		return Object.FindObjectsOfType<PiecePanel>().First(p => p.Data.m_UniqueID == i_Id);
 	}
@@ -71,6 +71,79 @@ public class EditorTests : GameTest
 		Place("Straight_Classic", 11, 10, 0);
 		Place("Curve_Classic", 11, 9, 2);
 		Place("Curve_Classic", 10, 9, 3);
+	}
+
+	/// <summary>The editor's race button: the circuit must be refused; returns the problems the error popup lists, the popup closed.</summary>
+	static string RaceRefused()
+	{
+		typeof(CircuitEditorWindow).GetMethod("OnClick_TestCircuit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Open<CircuitEditorWindow>(), null);
+		Engine.Advance(1f);
+		CircuitErrorPopup l_Popup = Open<CircuitErrorPopup>();
+		Assert.NotNull(l_Popup);
+		Assert.NotNull(Open<CircuitEditorWindow>());
+		string l_Errors = l_Popup.m_ErrorMessageLabel.text;
+		l_Popup.OnClick_Close();
+		Engine.Advance(1f);
+		return l_Errors;
+	}
+
+	/// <summary>A piece with no free layer on its cell or a decor on a track piece is in conflict: the race is refused with the conflict named until the hud removes it.</summary>
+	[Fact]
+	public void AConflictingPieceOrDecorIsRefusedUntilRemoved()
+	{
+		OpenEditor();
+		PlaceLoop();
+		// Two straights rise onto the free layers above the loop's straight; the third finds none.
+		Place("Straight_Classic", 11, 10, 0);
+		Place("Straight_Classic", 11, 10, 0);
+		Place("Straight_Classic", 11, 10, 0);
+		Assert.Single(CircuitManager.Instance.InvalidCircuitPieces);
+		Assert.Equal("Some pieces are in conflict.\n", RaceRefused());
+		// The hud stays on the piece last dropped.
+		CircuitPieceHud.Instance.OnClick_Remove();
+		Assert.Empty(CircuitManager.Instance.InvalidCircuitPieces);
+		Assert.True(CircuitManager.Instance.IsCircuitPlayable(false));
+
+		PointerHost.Drag(Panel("Decor_Block").gameObject, Vector2.zero, new Vector2(540 + 6.4f * 45, 960 + 6.4f * 15));
+		Engine.Step();
+		Assert.Single(CircuitManager.Instance.InvalidDecorPieces);
+		Assert.Equal("Some pieces are in conflict.\n", RaceRefused());
+		CircuitPieceHud.Instance.OnClick_Remove();
+		Assert.Empty(CircuitManager.Instance.InvalidDecorPieces);
+		Assert.True(CircuitManager.Instance.IsCircuitPlayable(false));
+	}
+
+	/// <summary>A start joined to a single piece is no loop (a loop needs four pieces); without a start the error lists both.</summary>
+	[Fact]
+	public void TheErrorListsAMissingStartAndALoopOfTooFewPieces()
+	{
+		OpenEditor();
+		Place("Straight_Classic", 10, 11, 0);
+		Assert.True(CircuitManager.Instance.IsPieceConnected(CircuitManager.Instance.CircuitPieces.Last()));
+		Assert.Equal("The track is not a closed loop.\n", RaceRefused());
+		// A tap on the start piece puts the hud on it.
+		PointerHost.Press(new Vector2(636, 1056));
+		PointerHost.Release();
+		CircuitPieceHud.Instance.OnClick_Remove();
+		Assert.DoesNotContain(CircuitManager.Instance.CircuitPieces, p => p.m_IsStart);
+		Assert.Equal("The track needs a start piece.\nThe track is not a closed loop.\n", RaceRefused());
+	}
+
+	/// <summary>A raced circuit loses its best time when a track piece is moved (it must be raced again to upload); a decor keeps it.</summary>
+	[Fact]
+	public void MovingATrackPieceClearsTheBestTimeButADecorDoesNot()
+	{
+		OpenEditor();
+		PlaceLoop();
+		CircuitLoader.Instance.m_CurrentCircuitData.m_TimeCompletion = 42.5f;
+		PointerHost.Drag(Panel("Decor_Block").gameObject, Vector2.zero, new Vector2(540 + 6.4f * 105, 960 + 6.4f * 15));
+		Engine.Step();
+		Assert.Single(CircuitManager.Instance.DecorsPieces);
+		CircuitPieceHud.Instance.OnClick_Rotate();
+		Assert.Equal("0:42", Open<CircuitEditorWindow>().m_BestTimeLabels.text);
+		Place("Straight_Classic", 15, 15, 0);
+		Assert.Equal(0f, CircuitLoader.Instance.m_CurrentCircuitData.m_TimeCompletion);
+		Assert.Equal("__:__", Open<CircuitEditorWindow>().m_BestTimeLabels.text);
 	}
 
 	[Fact]
