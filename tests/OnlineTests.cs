@@ -116,6 +116,8 @@ public class OnlineTests : GameTest, IDisposable
 	{
 		CircuitSave l_Slot = Launch(42.5f);
 		int l_Pieces = l_Slot.m_CircuitPieceList.Count;
+		l_Slot.m_Theme = ThemeType.Night;
+		l_Slot.m_DecorPieceList.Add(new PieceSave { m_PieceName = "Decor_Tent", m_Cell = new Cell(2, 0, 2), m_Rotation = 90 });
 		UploadFromTrackBuilder();
 		string l_ID = Assert.Single(ProgressionManager.Instance.GetCreatedCircuits());
 		Assert.Matches("^[0-9]{5}$", l_ID);
@@ -153,7 +155,9 @@ public class OnlineTests : GameTest, IDisposable
 		l_Preview.OnClick_Race();
 		Run(1f);
 		Assert.Equal(l_ID, CircuitManager.m_CurrentGalleryCircuit.m_CircuitID);
-		Assert.Equal(l_Pieces, CircuitLoader.Instance.m_CurrentCircuitData.m_CircuitPieceList.Count);
+		// The share code brings back the pieces, the decors and the theme.
+		CircuitSave l_Loaded = CircuitLoader.Instance.m_CurrentCircuitData;
+		Assert.Equal((l_Pieces, ThemeType.Night, "Decor_Tent", 90), (l_Loaded.m_CircuitPieceList.Count, l_Loaded.m_Theme, l_Loaded.m_DecorPieceList.Single().m_PieceName, l_Loaded.m_DecorPieceList.Single().m_Rotation));
 		Assert.Null(Open<GalleryWindow>());
 		AssertNothingThrown();
 	}
