@@ -124,4 +124,47 @@ public class SaveTests : GameTest
 		Assert.True(OptionsManager.Instance.AudioActive);
 		Assert.False(OptionsManager.Instance.InvertedHud);
 	}
+
+	/// <summary>The challenges' progress (a dictionary of classes) and the best times of played circuits (a dictionary of floats) are kept across quitting and starting again.</summary>
+	[Fact]
+	public void ChallengeProgressAndCircuitBestTimesAreKept()
+	{
+		StartGame();
+		CircuitLoader.Instance.m_IsCustomCircuit = false;	// as the level selector sets it when a level starts
+		ChallengesManager.Instance.ProgressChallenge(ChallengesManager.ChallengesType.CompleteRaces, 1f);
+		ChallengesManager.Instance.CollectedCompleteChallenge();
+		ChallengesManager.Instance.ProgressChallenge(ChallengesManager.ChallengesType.CompleteRaceFirst, 1f);
+		ProgressionManager.Instance.AddPlayedCircuit("12345", 42.5f);
+		ProgressionManager.Instance.AddPlayedCircuit("54321", 61f);
+		Quit();
+
+		StartGame();
+		ChallengesManager.Challenges l_Active = ChallengesManager.Instance.ActiveChallenge();
+		Assert.Equal(ChallengesManager.ChallengesType.CompleteRaceFirst, l_Active.m_Type);
+		Assert.Equal(0.5f, l_Active.ProgressPercent);
+		Assert.True(ChallengesManager.Instance.m_ChallengesList[0].IsCollected && ChallengesManager.Instance.m_ChallengesList[0].OnceCompleted);
+		Assert.Equal((42.5f, 61f), (ProgressionManager.Instance.GetPlayerCircuitTime("12345"), ProgressionManager.Instance.GetPlayerCircuitTime("54321")));
+	}
+
+	/// <summary>A file of the older layout (no marker nor checksum) at file version 2 is read, its version 2 payload taken as such: the launch count goes on and no install is reported.</summary>
+	[Fact]
+	public void AFileOfAnOlderVersionIsReadInItsOwnLayout()
+	{
+		string l_Id = typeof(LifeCycleMetricManager).ToString();
+		Directory.CreateDirectory(Path.Combine(m_DataPath, "savegame"));
+		using (BinaryWriter l_Writer = new BinaryWriter(File.Create(SlotFile(l_Id, ".svg"))))
+		{
+			DRAVATRO.Serialization.DravatroSerializer<string>.Write(l_Writer, l_Id);
+			DRAVATRO.Serialization.DravatroSerializer<int>.Write(l_Writer, 2);
+			DRAVATRO.Serialization.DravatroSerializer<string>.Write(l_Writer, "device");
+			DRAVATRO.Serialization.DravatroSerializer<int>.Write(l_Writer, 0);	// version 2 kept an int where the build version now is
+			DRAVATRO.Serialization.DravatroSerializer<bool>.Write(l_Writer, false);
+			for (int i = 0; i < 3; i++) DRAVATRO.Serialization.DravatroSerializer<long>.Write(l_Writer, System.DateTime.Today.AddDays(-10).Ticks);
+			DRAVATRO.Serialization.DravatroSerializer<int>.Write(l_Writer, 7);
+		}
+
+		StartGame();
+		Assert.Equal(8, LaunchCount());
+		Assert.DoesNotContain(Tracker().m_Hits, h => h.GetValueOrDefault("ea") == "Install/Open App");
+	}
 }

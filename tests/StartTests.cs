@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using DRAVATRO;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -64,5 +66,90 @@ public class StartTests : GameTest
 		l_Daily.OnClick_Collect();
 		Engine.Advance(3f);
 		Assert.Equal(l_Coins + 50, ProgressionManager.Instance.Coins);
+	}
+
+	/// <summary>The device's back key (Escape), held for one frame.</summary>
+	static void PressBack()
+	{
+		InputHost.PressKey(KeyCode.Escape);
+		Engine.Step();
+		InputHost.ReleaseKey(KeyCode.Escape);
+		Engine.Advance(1f);
+	}
+
+	/// <summary>Windows sort by layer before opening time (the menu the loading window opens stays under it); the back key goes to the topmost popup first, then to the window beneath.</summary>
+	[Fact]
+	public void WindowsStackByLayerAndTheBackKeyClosesTheTopmostPopupFirst()
+	{
+		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+		for (int i = 0; i < 600 && Open<MainMenuWindow>() == null; i++) Engine.Step();
+		Assert.Equal(new[] { WindowID.ID.MainMenuWindow, WindowID.ID.LoadingWindow }, WindowManager.Instance.GetAllWindowIDs());
+		Engine.Advance(1f);
+		Open<MainMenuWindow>().OnClick_Race();
+		Engine.Advance(1f);
+		Open<LevelSelectorWindow>().SelectLevel(0, 0);
+		Engine.Advance(1f);
+		PressBack();
+		Assert.Null(Open<LevelPreviewPopup>());
+		Assert.Equal(BaseWindow.WindowState.Idle, Open<LevelSelectorWindow>().CurrentState);
+		PressBack();
+		Assert.Null(Open<LevelSelectorWindow>());
+		// The menu, back, opens the daily reward over itself: back collects it and does not ask to quit.
+		int l_Coins = ProgressionManager.Instance.Coins;
+		PressBack();
+		Engine.Advance(2f);
+		Assert.Equal(l_Coins + 50, ProgressionManager.Instance.Coins);
+		Assert.Null(Open<ConfirmationPopup>());
+		Assert.Equal(new[] { WindowID.ID.MainMenuWindow }, WindowManager.Instance.GetAllWindowIDs());
+	}
+
+	/// <summary>The loading window fires the Exit of the state left before the Enter of the state reached, CurrentState reading the target while it loads; the menus' own moves fire nothing and keep the state left.</summary>
+	[Fact]
+	public void TheLoadingWindowMovesTheGameflowFromTheStateLeftToTheStateReached()
+	{
+		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+		Engine.Step();
+		Gameflow l_Flow = Gameflow.Instance;
+		List<string> l_Calls = new List<string>();
+		l_Flow.RegisterCallback(Gameflow.GameState.GameStart, Gameflow.CallbackType.Exit, () => l_Calls.Add("exit " + l_Flow.CurrentState));
+		l_Flow.RegisterCallback(Gameflow.GameState.MainMenu, Gameflow.CallbackType.Enter, () => l_Calls.Add("enter " + l_Flow.CurrentState));
+		l_Flow.RegisterCallbackAnyState((s, t) => l_Calls.Add(t + " " + s));
+		Engine.Advance(6f);
+		Assert.True(WindowManager.Instance.WindowOpen(WindowID.ID.LoadingWindow));
+		Assert.Equal((Gameflow.GameState.MainMenu, true), (l_Flow.CurrentState, l_Flow.IsLoading));
+		Assert.Equal(new[] { "exit GameStart", "Exit GameStart" }, l_Calls);
+		Engine.Advance(3f);
+		Assert.Equal(new[] { "exit GameStart", "Exit GameStart", "enter MainMenu", "Enter MainMenu" }, l_Calls);
+		Assert.Equal((Gameflow.GameState.GameStart, false), (l_Flow.PreviousState, l_Flow.IsLoading));
+		Open<MainMenuWindow>().OnClick_Race();
+		Engine.Advance(1f);
+		Open<LevelSelectorWindow>().OnClick_Home();
+		Engine.Advance(1f);
+		Assert.Equal((Gameflow.GameState.LevelSelector, Gameflow.GameState.MainMenu), (l_Flow.PreviousState, l_Flow.CurrentState));
+		Assert.Equal(4, l_Calls.Count);
+	}
+
+	/// <summary>A window's state changes at its next update, leaving the old state before entering the new: a popup is in Intro, then Idle and taking input a frame later; a second close re-enters Outro after the first Outro's exit has removed it.</summary>
+	[Fact]
+	public void APopupChangesStateAtItsNextUpdateAndASecondCloseReentersItsOutro()
+	{
+		MainMenuWindow l_Menu = Launch();
+		l_Menu.OnClick_Help();
+		HelpPopup l_Help = Open<HelpPopup>();
+		List<bool> l_Outros = new List<bool>();
+		l_Help.OnOutroEnter += () => l_Outros.Add(WindowManager.Instance.WindowOpen(WindowID.ID.HelpPopup));
+		Engine.Step();
+		Assert.Equal(BaseWindow.WindowState.Intro, l_Help.CurrentState);
+		Assert.False(l_Help.GetComponent<CanvasGroup>().interactable);
+		Engine.Step();
+		Assert.Equal(BaseWindow.WindowState.Idle, l_Help.CurrentState);
+		Assert.True(l_Help.GetComponent<CanvasGroup>().interactable);
+		// The help's back and the menu's Race in the same frame: the menu closes the help again.
+		l_Help.OnClick_Back();
+		Assert.Equal(BaseWindow.WindowState.Outro, l_Help.CurrentState);
+		l_Menu.OnClick_Race();
+		Assert.Equal(new[] { true, false }, l_Outros);
+		Engine.Advance(1f);
+		Assert.Equal(new[] { WindowID.ID.LevelSelectorWindow }, WindowManager.Instance.GetAllWindowIDs());
 	}
 }
