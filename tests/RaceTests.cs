@@ -7,11 +7,12 @@ using Xunit;
 /// <summary>A level raced from the level selector to the result, through the game's windows and managers.</summary>
 public class RaceTests : GameTest
 {
-	/// <summary>Launches the game and starts world i_World level i_Level; returns once the karts are on the grid.</summary>
-	protected void StartLevel(int i_World, int i_Level)
+	/// <summary>Launches the game, runs i_Setup at the main menu, and starts world i_World level i_Level; returns once the karts are on the grid.</summary>
+	protected void StartLevel(int i_World, int i_Level, System.Action i_Setup = null)
 	{
 		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
 		Engine.Advance(15f);
+		i_Setup?.Invoke();
 		Open<MainMenuWindow>().OnClick_Race();
 		Engine.Advance(3f);
 		Open<LevelSelectorWindow>().SelectLevel(i_World, i_Level);
@@ -193,5 +194,86 @@ public class RaceTests : GameTest
 		Assert.True(l_Kart.GetSpeed() > l_Kart.m_MaxSpeed * 1.4f);
 		RaceUntil(() => l_Boost.m_Visual.activeSelf, 31f);
 		Assert.InRange(Time.time - l_Collected, 20f, 30.1f);
+	}
+
+	/// <summary>W1_L1 at full throttle: the AI on the inner lane ends its laps first, yet the race goes on to the player's own; placed 2nd, the first-place star is not won but one from an earlier run stays, each star won this run pays its coins (owned or not), and Next opens level 2.</summary>
+	[Fact]
+	public void AtFullThrottleTheAIFinishesFirstAndEarlierStarsStay()
+	{
+		StartLevel(0, 0, () =>
+		{
+			// An earlier run: first and flawless, and the level's reward piece.
+			ProgressionManager.Instance.CompleteLevel(0, 0, false, true, true);
+			ProgressionManager.Instance.UnlockCircuitPiece("Stunt_Jump");
+		});
+		WaitRaceActive();
+		Throttle(100f);
+		Kart l_Player = CircuitManager.Instance.PlayerKart, l_AI = CircuitManager.Instance.AIKart;
+		RaceUntil(() => l_AI.Actor.m_CurrentLap > 3);
+		Assert.Equal(3, l_Player.Actor.m_CurrentLap);
+		Assert.Equal(CircuitManager.GameState.Active, CircuitManager.Instance.CircuitState);
+		RaceUntil(() => CircuitManager.Instance.CircuitState == CircuitManager.GameState.Finish);
+		Assert.Equal(4, l_Player.Actor.m_CurrentLap);
+		Assert.True(((EndRacePopup)WindowManager.Instance.GetWindow(WindowID.ID.EndRace_2ndPopup)).m_Container.activeSelf);
+		Assert.False(((EndRacePopup)WindowManager.Instance.GetWindow(WindowID.ID.EndRace_1stPopup)).m_Container.activeSelf);
+		// The reward piece is owned already: no unlock popup before the result.
+		for (int i = 0; i < 30 * 30 && Open<ResultLevelPopup>() == null; i++)
+		{
+			Assert.Null(Open<ItemUnlockedPopup>());
+			Engine.Step();
+		}
+		ResultLevelPopup l_Result = Open<ResultLevelPopup>();
+		int l_Coins = ProgressionManager.Instance.Coins;
+		// Stars in the view's order: creator time (1:00, beaten), first, flawless.
+		Assert.Equal("1:00", l_Result.m_StarList[0].m_StarLabel.text);
+		Assert.Equal(new[] { true, false, true }, l_Result.m_StarList.Select(s => s.m_Won));
+		Assert.Equal(new[] { l_Result.m_EmptyStar, l_Result.m_FullStar, l_Result.m_FullStar }, l_Result.m_StarList.Select(s => s.m_Star.sprite));
+		ProgressionManager.LevelProgression l_Level = ProgressionManager.Instance.GetLevel(0, 0);
+		Assert.True(l_Level.m_StarBeatCreatorTime && l_Level.m_StarFirst && l_Level.m_StarFlawless);
+		// The star animation pays one coin a won star; Next pays nothing more.
+		Engine.Advance(2.4f);
+		Assert.Equal(l_Coins + 2, ProgressionManager.Instance.Coins);
+		Assert.Equal("+2", l_Result.m_TotalCoinsEarned.text);
+		l_Result.OnClick_Next();
+		Assert.Equal(l_Coins + 2, ProgressionManager.Instance.Coins);
+		for (int i = 0; i < 600 && Open<LevelPreviewPopup>() == null; i++) Engine.Step();
+		Engine.Advance(1f);
+		Assert.Equal("Under the Bed 2", Open<LevelPreviewPopup>().m_LabelTitle.text);
+	}
+
+	/// <summary>The selector opens the level after the last completed one, in the next world once a world is done, and has no panel for a world not released; the last level of a world unlocks its reward piece and its Next leads to "coming soon".</summary>
+	[Fact]
+	public void TheNextLevelOpensAndTheLastLevelOfAWorldLeadsToComingSoon()
+	{
+		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+		Engine.Advance(15f);
+		for (int l = 0; l < 12; l++) ProgressionManager.Instance.CompleteLevel(0, l, l == 0, false, true);
+		ProgressionManager.Instance.CompleteLevel(1, 0, false, false, false);
+		Open<MainMenuWindow>().OnClick_Race();
+		Engine.Advance(3f);
+		WorldPanel[] l_Worlds = Open<LevelSelectorWindow>().GetComponentsInChildren<WorldPanel>();
+		Assert.Equal(new[] { 0, 1 }, l_Worlds.Select(w => w.World));
+		LevelPanel l_Done = l_Worlds[0].GetComponentsInChildren<LevelPanel>()[0];
+		Assert.Equal(new[] { l_Done.m_StarON, l_Done.m_StarOFF, l_Done.m_StarON }, l_Done.m_Stars.Select(s => s.sprite));
+		LevelPanel[] l_Levels = l_Worlds[1].GetComponentsInChildren<LevelPanel>();
+		Assert.Equal(new[] { false, false, true }, l_Levels.Take(3).Select(p => p.m_BgLock.activeSelf));
+		Assert.False(ProgressionManager.Instance.IsCircuitPieceUnlocked("Peril_Shocker"));
+		l_Levels[1].OnClick_Level();
+		Engine.Advance(2f);
+		Open<LevelPreviewPopup>().OnClick_Accept();
+		for (int i = 0; i < 600 && !(CircuitManager.Exists() && CircuitManager.Instance.PlayerKart != null); i++) Engine.Step();
+		WaitRaceActive();
+		Throttle(100f);
+		RaceUntil(() => Open<ItemUnlockedPopup>() != null);
+		Assert.Equal("New piece!", Open<ItemUnlockedPopup>().m_LabelItemName.text);
+		Assert.True(ProgressionManager.Instance.IsCircuitPieceUnlocked("Peril_Shocker"));
+		Assert.True(ProgressionManager.Instance.GetLevel(1, 1).m_Completed);
+		Open<ItemUnlockedPopup>().OnClick_Ok();
+		RaceUntil(() => Open<ResultLevelPopup>() != null, 10f);
+		Open<ResultLevelPopup>().OnClick_Next();
+		for (int i = 0; i < 600 && Open<MessagePopup>() == null; i++) Engine.Step();
+		Assert.Equal("Coming soon", Open<MessagePopup>().m_TitleLabel.text);
+		Assert.Equal(1, ProgressionManager.m_SelectedWorld);
+		Assert.NotNull(Open<LevelSelectorWindow>());
 	}
 }
