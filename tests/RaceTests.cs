@@ -248,7 +248,7 @@ public class RaceTests : GameTest
 		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
 		Engine.Advance(15f);
 		for (int l = 0; l < 12; l++) ProgressionManager.Instance.CompleteLevel(0, l, l == 0, false, true);
-		ProgressionManager.Instance.CompleteLevel(1, 0, false, false, false);
+		for (int l = 0; l < 10; l++) ProgressionManager.Instance.CompleteLevel(1, l, false, false, false);
 		Open<MainMenuWindow>().OnClick_Race();
 		Engine.Advance(3f);
 		WorldPanel[] l_Worlds = Open<LevelSelectorWindow>().GetComponentsInChildren<WorldPanel>();
@@ -256,9 +256,16 @@ public class RaceTests : GameTest
 		LevelPanel l_Done = l_Worlds[0].GetComponentsInChildren<LevelPanel>()[0];
 		Assert.Equal(new[] { l_Done.m_StarON, l_Done.m_StarOFF, l_Done.m_StarON }, l_Done.m_Stars.Select(s => s.sprite));
 		LevelPanel[] l_Levels = l_Worlds[1].GetComponentsInChildren<LevelPanel>();
-		Assert.Equal(new[] { false, false, true }, l_Levels.Take(3).Select(p => p.m_BgLock.activeSelf));
+		// Panels 8 to 11 show levels 8 to 11.
+		Assert.Equal(new[] { false, false, false, true }, l_Levels.Skip(8).Select(p => p.m_BgLock.activeSelf));
+		ProgressionManager.Instance.CompleteLevel(1, 10, false, false, false);
+		Open<LevelSelectorWindow>().OnClick_Home();
+		Engine.Advance(1f);
+		Open<MainMenuWindow>().OnClick_Race();
+		Engine.Advance(3f);
+		l_Levels = Open<LevelSelectorWindow>().GetComponentsInChildren<WorldPanel>()[1].GetComponentsInChildren<LevelPanel>();
 		Assert.False(ProgressionManager.Instance.IsCircuitPieceUnlocked("Peril_Shocker"));
-		l_Levels[1].OnClick_Level();
+		l_Levels[11].OnClick_Level();
 		Engine.Advance(2f);
 		Open<LevelPreviewPopup>().OnClick_Accept();
 		for (int i = 0; i < 600 && !(CircuitManager.Exists() && CircuitManager.Instance.PlayerKart != null); i++) Engine.Step();
@@ -267,7 +274,7 @@ public class RaceTests : GameTest
 		RaceUntil(() => Open<ItemUnlockedPopup>() != null);
 		Assert.Equal("New piece!", Open<ItemUnlockedPopup>().m_LabelItemName.text);
 		Assert.True(ProgressionManager.Instance.IsCircuitPieceUnlocked("Peril_Shocker"));
-		Assert.True(ProgressionManager.Instance.GetLevel(1, 1).m_Completed);
+		Assert.True(ProgressionManager.Instance.GetLevel(1, 11).m_Completed);
 		Open<ItemUnlockedPopup>().OnClick_Ok();
 		RaceUntil(() => Open<ResultLevelPopup>() != null, 10f);
 		Open<ResultLevelPopup>().OnClick_Next();
