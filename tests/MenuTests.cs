@@ -49,14 +49,20 @@ public class MenuTests : GameTest
 		return Open<TutorialPopup>();
 	}
 
+	/// <summary>Presses the top of the right trigger: full throttle.</summary>
+	static void HoldThrottle()
+	{
+		HUDWindow l_Hud = Open<HUDWindow>();
+		Vector3 l_Top = l_Hud.m_TriggerRight.transform.TransformPoint(new Vector3(0f, 100f, 0f));
+		l_Hud.m_TriggerRight.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(l_Top.x, l_Top.y) });
+	}
+
 	/// <summary>Closes the level start's tutorial, waits out the countdown and holds the throttle to the finish line.</summary>
 	static void RaceToTheFinish()
 	{
 		WaitForTutorial(10f).OnClick_Back();
 		for (int i = 0; i < 900 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Active; i++) Engine.Step();
-		HUDWindow l_Hud = Open<HUDWindow>();
-		Vector3 l_Top = l_Hud.m_TriggerRight.transform.TransformPoint(new Vector3(0f, 100f, 0f));
-		l_Hud.m_TriggerRight.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(l_Top.x, l_Top.y) });
+		HoldThrottle();
 		for (int i = 0; i < 30 * 120 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Finish; i++)
 		{
 			Engine.Step();
@@ -70,6 +76,18 @@ public class MenuTests : GameTest
 		}
 		Assert.NotNull(Open<ResultLevelPopup>());
 	}
+
+	/// <summary>Opens the track builder on a new circuit of that theme in the first slot, as the theme popup's accept does.</summary>
+	static void OpenEditor(ThemeType i_Theme)
+	{
+		Launch().OnClick_TrackBuilder();
+		Engine.Advance(3f);
+		UnityEngine.Object.FindObjectsOfType<LoadGamePanel>().First().OnAcceptTheme(i_Theme);
+		for (int i = 0; i < 600 && Open<CircuitEditorWindow>() == null; i++) Engine.Step();
+	}
+
+	/// <summary>The editor palette's panel of that piece or decor.</summary>
+	static PiecePanel Palette(string i_Id) => CircuitPieceDisplay.Instance.m_PieceScroller.SelectMany(s => s.PanelList).First(p => p.Data.m_UniqueID == i_Id);
 
 	static UnlockCodePopup EnterCode(string i_Code)
 	{
@@ -151,6 +169,72 @@ public class MenuTests : GameTest
 		Assert.Equal(700, ProgressionManager.Instance.Coins);
 		Assert.False(ProgressionManager.Instance.IsKartUnlocked("Kart02"));
 		Assert.True(l_Shop.m_BtnBuy.activeSelf);
+	}
+
+	/// <summary>The shop lists karts by unlock state and shows each its way: the free one owned and equipped, a code kart sold for coins too (the coin display following), a level kart with no way to get it here.</summary>
+	[Fact]
+	public void TheShopShowsEachUnlockStateItsWay()
+	{
+		Launch().OnClick_KartShop();
+		Engine.Advance(1f);
+		KartShopWindow l_Shop = Open<KartShopWindow>();
+		KartPanel[] l_Panels = l_Shop.GetComponentsInChildren<KartPanel>();
+		Assert.Equal(new[] { UnlockState.FromStart, UnlockState.ByCoins, UnlockState.ByCode, UnlockState.ByDaily, UnlockState.ByLevel }, l_Panels.Select(p => p.Data.m_UnlockState));
+		Assert.True(l_Panels[0].m_Equip.activeSelf && l_Panels[0].m_Available.activeSelf);
+		Assert.False(l_Shop.m_BtnSelect.activeSelf || l_Shop.m_BtnBuy.activeSelf || l_Shop.m_BtnDaily.activeSelf);
+		TMPro.TextMeshProUGUI l_Coins = l_Shop.GetComponentInChildren<CoinsDisplay>().m_CoinsLabel;
+		Assert.Equal("2000", l_Coins.text);
+		l_Panels[2].OnClick_Panel();
+		Assert.Same(l_Panels[2], l_Shop.SelectedPanel);
+		Assert.True(l_Shop.m_BtnBuy.activeSelf);
+		Assert.Equal("1250", l_Shop.m_PriceLabel.text);
+		l_Shop.OnClick_Buy();
+		Assert.Equal("750", l_Coins.text);
+		Assert.True(l_Panels[2].m_Available.activeSelf && l_Shop.m_BtnSelect.activeSelf);
+		l_Panels[4].OnClick_Panel();
+		Assert.True(l_Panels[4].m_Lock.activeSelf);
+		Assert.False(l_Shop.m_BtnSelect.activeSelf || l_Shop.m_BtnBuy.activeSelf || l_Shop.m_BtnDaily.activeSelf || l_Shop.m_BtnEnterCode.activeSelf || l_Shop.m_BtnNext.activeSelf);
+	}
+
+	/// <summary>In the track builder a locked piece opens the popup of its unlock state (level, daily, coins for a code piece too); the coin popup spends nothing when short, else sells a piece or a decor into its own list.</summary>
+	[Fact]
+	public void TheEditorsLockedPiecesOpenTheirStatesPopupAndTheCoinPopupSellsThem()
+	{
+		OpenEditor(ThemeType.Carnival);
+		Engine.Advance(3f);
+		Palette("Peril_Pendulum").OnClick_Panel();
+		Engine.Advance(1f);
+		ItemLockWithLevelPopup l_Level = Open<ItemLockWithLevelPopup>();
+		Assert.Equal(("Under the Bed", "3"), (l_Level.m_LevelName.text, l_Level.m_LevelNumber.text));
+		l_Level.OnClick_Close();
+		Engine.Advance(1f);
+		Palette("Peril_AirBlower").OnClick_Panel();
+		Engine.Advance(1f);
+		Open<ItemLockWithDailyPopup>().OnClick_Close();
+		Engine.Advance(1f);
+		Palette("Peril_PoliceCar").OnClick_Panel();
+		Engine.Advance(1f);
+		ItemLockWithCoinPopup l_Popup = Open<ItemLockWithCoinPopup>();
+		Assert.Equal("100", l_Popup.m_ItemCostText.text);
+		ProgressionManager.Instance.Coins = 80;
+		l_Popup.OnClick_Buy();
+		Engine.Advance(2f);
+		Assert.Equal(80, ProgressionManager.Instance.Coins);
+		Assert.False(ProgressionManager.Instance.IsCircuitPieceUnlocked("Peril_PoliceCar"));
+		ProgressionManager.Instance.Coins = 1000;
+		l_Popup.OnClick_Buy();
+		Assert.Equal(900, ProgressionManager.Instance.Coins);
+		Assert.True(ProgressionManager.Instance.IsCircuitPieceUnlocked("Peril_PoliceCar"));
+		Assert.False(Palette("Peril_PoliceCar").m_LockIcon.activeSelf);
+		Engine.Advance(2f);
+		Assert.Null(Open<ItemLockWithCoinPopup>());
+		Palette("Decor_Tent").OnClick_Panel();
+		Engine.Advance(1f);
+		Open<ItemLockWithCoinPopup>().OnClick_Buy();
+		Assert.Equal(700, ProgressionManager.Instance.Coins);
+		Assert.True(ProgressionManager.Instance.IsDecorPieceUnlocked("Decor_Tent"));
+		Assert.False(ProgressionManager.Instance.IsCircuitPieceUnlocked("Decor_Tent"));
+		Assert.False(Palette("Decor_Tent").m_LockIcon.activeSelf);
 	}
 
 	[Fact]
@@ -241,6 +325,93 @@ public class MenuTests : GameTest
 		DailyCollectedHoursAgo(24.5);
 		Revisit();
 		Assert.NotNull(Open<DailyRewardWindow>());
+	}
+
+	/// <summary>Missed days keep the daily streak; after the fifth day the cycle wraps to the first day of the next week, the default week while the next release is off (its days not counted).</summary>
+	[Fact]
+	public void MissedDaysKeepTheDailyStreakAndTheFifthDayWrapsToTheNextWeek()
+	{
+		Launch();
+		Revisit();
+		Open<DailyRewardWindow>().OnClick_Collect();
+		Engine.Advance(3f);
+		DailyCollectedHoursAgo(72);
+		Revisit();
+		Assert.Equal("+100", Open<DailyRewardWindow>().m_DailyRewardElements[1].m_CurrentLabelCoins.text);
+		int l_Coins = ProgressionManager.Instance.Coins;
+		Open<DailyRewardWindow>().OnClick_Collect();
+		Engine.Advance(3f);
+		Assert.Equal(l_Coins + 100, ProgressionManager.Instance.Coins);
+		// Days three to five, as the window collects them.
+		for (int i = 0; i < 3; i++) DailyRewardManager.Instance.CollectDaily();
+		DailyCollectedHoursAgo(25);
+		Revisit();
+		Assert.Equal("+25", Open<DailyRewardWindow>().m_DailyRewardElements[0].m_CurrentLabelCoins.text);
+		Open<DailyRewardWindow>().OnClick_Collect();
+		Engine.Advance(3f);
+		Assert.Equal(l_Coins + 100 + 25, ProgressionManager.Instance.Coins);
+		Assert.Equal((5, 1), (DailyRewardManager.Instance.DailyCollected, DailyRewardManager.Instance.GetDay()));
+	}
+
+	/// <summary>A completed challenge pays its coins once, when the race is left, and stays completed and collected across a restart.</summary>
+	[Fact]
+	public void AChallengesCoinsAreCollectedOnceAndItsCompletionIsKept()
+	{
+		StartLevel();
+		WaitForTutorial(10f).OnClick_Back();
+		for (int i = 0; i < 900 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Active; i++) Engine.Step();
+		ChallengesManager.Challenges l_First = ChallengesManager.Instance.ActiveChallenge();
+		int l_Coins = ProgressionManager.Instance.Coins + l_First.m_CoinReward;
+		// As EndRacePopup reports the end of a race.
+		ChallengesManager.Instance.ProgressChallenge(l_First.m_Type, 1f);
+		typeof(HUDWindow).GetMethod("OnClickPause", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Open<HUDWindow>(), null);
+		Engine.Advance(1f);
+		Open<PausePopup>().OnClick_Quit();
+		Engine.Advance(1f);
+		Open<ConfirmationPopup>().OnClick_Accept();
+		for (int i = 0; i < 600 && Open<LevelSelectorWindow>() == null; i++) Engine.Step();
+		Engine.Advance(1f);
+		Assert.Equal(l_Coins, ProgressionManager.Instance.Coins);
+		ChallengesManager.Instance.ProgressChallenge(l_First.m_Type, 1f);
+		Open<LevelSelectorWindow>().OnClick_Home();
+		Engine.Advance(1f);
+		Assert.Equal(l_Coins, ProgressionManager.Instance.Coins);
+		Engine.Pause(true);
+		Engine.Reset();
+		Launch();
+		l_First = ChallengesManager.Instance.m_ChallengesList[0];
+		Assert.True(l_First.OnceCompleted && l_First.IsCollected);
+		Assert.Same(ChallengesManager.Instance.m_ChallengesList[1], ChallengesManager.Instance.ActiveChallenge());
+		Assert.Equal(l_Coins, ProgressionManager.Instance.Coins);
+	}
+
+	/// <summary>Driving counts its distance in metres towards a distance challenge once it is the active one, and nothing before the race runs.</summary>
+	[Fact]
+	public void DrivingProgressesTheDistanceChallenge()
+	{
+		StartLevel();
+		ChallengesManager l_Challenges = ChallengesManager.Instance;
+		// As EndRacePopup reports a race, then two first places, each collected as the menu does.
+		l_Challenges.ProgressChallenge(ChallengesManager.ChallengesType.CompleteRaces, 1f);
+		l_Challenges.CollectedCompleteChallenge();
+		l_Challenges.ProgressChallenge(ChallengesManager.ChallengesType.CompleteRaceFirst, 2f);
+		l_Challenges.CollectedCompleteChallenge();
+		ChallengesManager.Challenges l_Distance = l_Challenges.ActiveChallenge();
+		Assert.Equal(ChallengesManager.ChallengesType.TravelDistance, l_Distance.m_Type);
+		WaitForTutorial(10f).OnClick_Back();
+		for (int i = 0; i < 900 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Active; i++) Engine.Step();
+		Assert.Equal(0f, l_Distance.ProgressCount);
+		HoldThrottle();
+		Transform l_Kart = CircuitManager.Instance.PlayerKart.transform;
+		float l_Path = 0f;
+		for (int i = 0; i < 90; i++)
+		{
+			Vector3 l_From = l_Kart.position;
+			Engine.Step();
+			l_Path += Vector3.Distance(l_From, l_Kart.position);
+		}
+		// A hundred units to the metre, measured along the track while the kart's lane runs beside it.
+		Assert.InRange(l_Distance.ProgressCount, l_Path / 100f * 0.8f, l_Path / 100f * 1.2f);
 	}
 
 	[Fact]
@@ -352,10 +523,7 @@ public class MenuTests : GameTest
 	[Fact]
 	public void TheEditorShowsItsTutorial()
 	{
-		Launch().OnClick_TrackBuilder();
-		Engine.Advance(3f);
-		UnityEngine.Object.FindObjectsOfType<LoadGamePanel>().First().OnAcceptTheme(ThemeType.UnderTheBed);
-		for (int i = 0; i < 600 && Open<CircuitEditorWindow>() == null; i++) Engine.Step();
+		OpenEditor(ThemeType.UnderTheBed);
 		Assert.Equal("Track builder", WaitForTutorial(5f).m_LabelTitle.text);
 	}
 
