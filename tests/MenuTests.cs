@@ -353,9 +353,9 @@ public class MenuTests : GameTest
 		Assert.Equal((5, 1), (DailyRewardManager.Instance.DailyCollected, DailyRewardManager.Instance.GetDay()));
 	}
 
-	/// <summary>A completed challenge pays its coins once, when the race is left, and stays completed and collected across a restart.</summary>
+	/// <summary>A completed challenge pays its coins once, when the race is left (its completion kept across a restart is in SaveTests).</summary>
 	[Fact]
-	public void AChallengesCoinsAreCollectedOnceAndItsCompletionIsKept()
+	public void AChallengesCoinsAreCollectedOnce()
 	{
 		StartLevel();
 		WaitForTutorial(10f).OnClick_Back();
@@ -375,13 +375,6 @@ public class MenuTests : GameTest
 		ChallengesManager.Instance.ProgressChallenge(l_First.m_Type, 1f);
 		Open<LevelSelectorWindow>().OnClick_Home();
 		Engine.Advance(1f);
-		Assert.Equal(l_Coins, ProgressionManager.Instance.Coins);
-		Engine.Pause(true);
-		Engine.Reset();
-		Launch();
-		l_First = ChallengesManager.Instance.m_ChallengesList[0];
-		Assert.True(l_First.OnceCompleted && l_First.IsCollected);
-		Assert.Same(ChallengesManager.Instance.m_ChallengesList[1], ChallengesManager.Instance.ActiveChallenge());
 		Assert.Equal(l_Coins, ProgressionManager.Instance.Coins);
 	}
 
