@@ -21,17 +21,6 @@ public class EditorTests : GameTest
 		Engine.Step();
 	}
 
-	/// <summary>Opens the editor on a new circuit of the first slot, as the theme popup's accept does.</summary>
-	static void OpenEditor()
-	{
-		Launch();
-		Open<MainMenuWindow>().OnClick_TrackBuilder();
-		Engine.Advance(3f);
-		Object.FindObjectsOfType<LoadGamePanel>().First().OnAcceptTheme(ThemeType.UnderTheBed);
-		for (int i = 0; i < 600 && Open<CircuitEditorWindow>() == null; i++) Engine.Step();
-		Engine.Advance(3f);
-	}
-
 	/// <summary>The palette panel of that piece; its section shown.</summary>
 	static PiecePanel Panel(string i_Id)
 	{
@@ -43,7 +32,7 @@ public class EditorTests : GameTest
 	[Fact]
 	public void APieceDraggedFromThePaletteLandsOnTheCellUnderTheFinger()
 	{
-		OpenEditor();
+		OpenEditor(ThemeType.UnderTheBed);
 		// The camera looks straight down from above the grid's centre: 6.4 pixels a unit, a cell is 30 units.
 		PointerHost.Drag(Panel("Straight_Classic").gameObject, Vector2.zero, new Vector2(540 + 6.4f * 45, 960 + 6.4f * 15));
 		Engine.Step();
@@ -53,7 +42,7 @@ public class EditorTests : GameTest
 	[Fact]
 	public void ALockedPieceOpensItsLockPopupInsteadOfDragging()
 	{
-		OpenEditor();
+		OpenEditor(ThemeType.UnderTheBed);
 		PiecePanel l_Panel = Panel("Peril_Magnet");
 		PointerHost.Drag(l_Panel.gameObject, Vector2.zero, new Vector2(636, 1056));
 		Assert.DoesNotContain(Object.FindObjectsOfType<PieceConstruct>(), c => c.name == "Peril_Magnet");
@@ -91,7 +80,7 @@ public class EditorTests : GameTest
 	[Fact]
 	public void AConflictingPieceOrDecorIsRefusedUntilRemoved()
 	{
-		OpenEditor();
+		OpenEditor(ThemeType.UnderTheBed);
 		PlaceLoop();
 		// Two straights rise onto the free layers above the loop's straight; the third finds none.
 		Place("Straight_Classic", 11, 10, 0);
@@ -117,7 +106,7 @@ public class EditorTests : GameTest
 	[Fact]
 	public void TheErrorListsAMissingStartAndALoopOfTooFewPieces()
 	{
-		OpenEditor();
+		OpenEditor(ThemeType.UnderTheBed);
 		Place("Straight_Classic", 10, 11, 0);
 		Assert.True(CircuitManager.Instance.IsPieceConnected(CircuitManager.Instance.CircuitPieces.Last()));
 		Assert.Equal("The track is not a closed loop.\n", RaceRefused());
@@ -133,7 +122,7 @@ public class EditorTests : GameTest
 	[Fact]
 	public void MovingATrackPieceClearsTheBestTimeButADecorDoesNot()
 	{
-		OpenEditor();
+		OpenEditor(ThemeType.UnderTheBed);
 		PlaceLoop();
 		CircuitLoader.Instance.m_CurrentCircuitData.m_TimeCompletion = 42.5f;
 		PointerHost.Drag(Panel("Decor_Block").gameObject, Vector2.zero, new Vector2(540 + 6.4f * 105, 960 + 6.4f * 15));
@@ -149,7 +138,7 @@ public class EditorTests : GameTest
 	[Fact]
 	public void TheEditorsTestRaceEndsInTheCustomResultWhoseEditReopensTheCircuit()
 	{
-		OpenEditor();
+		OpenEditor(ThemeType.UnderTheBed);
 		PlaceLoop();
 		typeof(CircuitEditorWindow).GetMethod("OnClick_TestCircuit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Open<CircuitEditorWindow>(), null);
 		Engine.Advance(5f);
@@ -174,7 +163,7 @@ public class EditorTests : GameTest
 	[Fact]
 	public void DeletingASlotAsksFirstAndEmptiesItOnlyWhenConfirmed()
 	{
-		OpenEditor();
+		OpenEditor(ThemeType.UnderTheBed);
 		PlaceLoop();
 		Open<CircuitEditorWindow>().OnClick_Save();
 		typeof(CircuitEditorWindow).GetMethod("OnClick_Back", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Open<CircuitEditorWindow>(), null);
@@ -199,7 +188,7 @@ public class EditorTests : GameTest
 	[Fact]
 	public void ACustomCircuitIsBuiltCheckedSavedAndReloaded()
 	{
-		OpenEditor();
+		OpenEditor(ThemeType.UnderTheBed);
 		Assert.NotNull(Open<CircuitEditorWindow>());
 		Assert.Single(CircuitManager.Instance.CircuitPieces);
 

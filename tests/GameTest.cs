@@ -41,6 +41,33 @@ public abstract class GameTest : IDisposable
 	/// <summary>The topmost open window of that type, or null.</summary>
 	protected static T Open<T>() where T : BaseWindow => WindowManager.Instance.GetAllWindows().OfType<T>().LastOrDefault();
 
+	/// <summary>The device's back key (Escape), held for one frame.</summary>
+	protected static void PressBack()
+	{
+		InputHost.PressKey(KeyCode.Escape);
+		Engine.Step();
+		InputHost.ReleaseKey(KeyCode.Escape);
+		Engine.Advance(1f);
+	}
+
+	/// <summary>Holds the race HUD's right trigger at local height i_Y (100 = full, 80 = 90 %).</summary>
+	protected static void Throttle(float i_Y)
+	{
+		HUDWindow l_Hud = Open<HUDWindow>();
+		Vector3 l_Point = l_Hud.m_TriggerRight.transform.TransformPoint(new Vector3(0f, i_Y, 0f));
+		l_Hud.m_TriggerRight.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(l_Point.x, l_Point.y) });
+	}
+
+	/// <summary>Launches the game and opens the track builder on a new circuit of that theme in the first slot, as the theme popup's accept does.</summary>
+	protected static void OpenEditor(ThemeType i_Theme)
+	{
+		Launch().OnClick_TrackBuilder();
+		Engine.Advance(3f);
+		UnityEngine.Object.FindObjectsOfType<LoadGamePanel>().First().OnAcceptTheme(i_Theme);
+		for (int i = 0; i < 600 && Open<CircuitEditorWindow>() == null; i++) Engine.Step();
+		Engine.Advance(3f);
+	}
+
 	public void Dispose()
 	{
 		Engine.Reset();

@@ -49,20 +49,12 @@ public class MenuTests : GameTest
 		return Open<TutorialPopup>();
 	}
 
-	/// <summary>Presses the top of the right trigger: full throttle.</summary>
-	static void HoldThrottle()
-	{
-		HUDWindow l_Hud = Open<HUDWindow>();
-		Vector3 l_Top = l_Hud.m_TriggerRight.transform.TransformPoint(new Vector3(0f, 100f, 0f));
-		l_Hud.m_TriggerRight.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(l_Top.x, l_Top.y) });
-	}
-
 	/// <summary>Closes the level start's tutorial, waits out the countdown and holds the throttle to the finish line.</summary>
 	static void RaceToTheFinish()
 	{
 		WaitForTutorial(10f).OnClick_Back();
 		for (int i = 0; i < 900 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Active; i++) Engine.Step();
-		HoldThrottle();
+		Throttle(100f);
 		for (int i = 0; i < 30 * 120 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Finish; i++)
 		{
 			Engine.Step();
@@ -75,15 +67,6 @@ public class MenuTests : GameTest
 			if (i % 60 == 59) Open<ItemUnlockedPopup>()?.OnClick_Ok();
 		}
 		Assert.NotNull(Open<ResultLevelPopup>());
-	}
-
-	/// <summary>Opens the track builder on a new circuit of that theme in the first slot, as the theme popup's accept does.</summary>
-	static void OpenEditor(ThemeType i_Theme)
-	{
-		Launch().OnClick_TrackBuilder();
-		Engine.Advance(3f);
-		UnityEngine.Object.FindObjectsOfType<LoadGamePanel>().First().OnAcceptTheme(i_Theme);
-		for (int i = 0; i < 600 && Open<CircuitEditorWindow>() == null; i++) Engine.Step();
 	}
 
 	/// <summary>The editor palette's panel of that piece or decor.</summary>
@@ -123,10 +106,7 @@ public class MenuTests : GameTest
 	{
 		Launch().OnClick_PrivacyPolicy();
 		Assert.StartsWith("https://", Engine.OpenedURL);
-		InputHost.PressKey(KeyCode.Escape);
-		Engine.Step();
-		InputHost.ReleaseKey(KeyCode.Escape);
-		Engine.Advance(1f);
+		PressBack();
 		ConfirmationPopup l_Confirm = Open<ConfirmationPopup>();
 		Assert.Equal("Quit game", l_Confirm.m_TitleLabel.text);
 		Assert.False(Engine.QuitRequested);
@@ -201,7 +181,6 @@ public class MenuTests : GameTest
 	public void TheEditorsLockedPiecesOpenTheirStatesPopupAndTheCoinPopupSellsThem()
 	{
 		OpenEditor(ThemeType.Carnival);
-		Engine.Advance(3f);
 		Palette("Peril_Pendulum").OnClick_Panel();
 		Engine.Advance(1f);
 		ItemLockWithLevelPopup l_Level = Open<ItemLockWithLevelPopup>();
@@ -394,7 +373,7 @@ public class MenuTests : GameTest
 		WaitForTutorial(10f).OnClick_Back();
 		for (int i = 0; i < 900 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Active; i++) Engine.Step();
 		Assert.Equal(0f, l_Distance.ProgressCount);
-		HoldThrottle();
+		Throttle(100f);
 		Transform l_Kart = CircuitManager.Instance.PlayerKart.transform;
 		float l_Path = 0f;
 		for (int i = 0; i < 90; i++)

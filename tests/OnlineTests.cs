@@ -100,9 +100,7 @@ public class OnlineTests : GameTest, IDisposable
 			if (i % 60 == 30) Open<TutorialPopup>()?.OnClick_Back();
 			Run(1f / 30f);
 		}
-		HUDWindow l_Hud = Open<HUDWindow>();
-		Vector3 l_Top = l_Hud.m_TriggerRight.transform.TransformPoint(new Vector3(0f, 100f, 0f));
-		l_Hud.m_TriggerRight.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(l_Top.x, l_Top.y) });
+		Throttle(100f);
 		for (int i = 0; i < 30 * 150 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Finish; i++)
 		{
 			Run(1f / 30f);

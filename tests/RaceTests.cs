@@ -51,10 +51,7 @@ public class RaceTests : GameTest
 		PointerHost.Press(l_Hud.m_TriggerRight.gameObject, Vector2.zero);
 		Engine.Advance(2f);
 		PointerHost.Release();
-		InputHost.PressKey(KeyCode.Escape);
-		Engine.Step();
-		InputHost.ReleaseKey(KeyCode.Escape);
-		Engine.Advance(1f);
+		PressBack();
 		Open<PausePopup>().OnClick_Restart();
 		Engine.Advance(1f);
 		Open<ConfirmationPopup>().OnClick_Accept();
@@ -100,14 +97,6 @@ public class RaceTests : GameTest
 		Open<LevelPreviewPopup>().OnClick_Accept();
 		Engine.Advance(1f);
 		Assert.Equal(10, ProgressionManager.Instance.Coins);
-	}
-
-	/// <summary>Holds the right trigger at local height i_Y (100 = full, 80 = 90 %).</summary>
-	static void Throttle(float i_Y)
-	{
-		HUDWindow l_Hud = Open<HUDWindow>();
-		Vector3 l_Point = l_Hud.m_TriggerRight.transform.TransformPoint(new Vector3(0f, i_Y, 0f));
-		l_Hud.m_TriggerRight.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(l_Point.x, l_Point.y) });
 	}
 
 	/// <summary>Steps the race, closing tutorials, until i_Done or i_Seconds have passed.</summary>

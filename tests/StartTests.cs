@@ -68,15 +68,6 @@ public class StartTests : GameTest
 		Assert.Equal(l_Coins + 50, ProgressionManager.Instance.Coins);
 	}
 
-	/// <summary>The device's back key (Escape), held for one frame.</summary>
-	static void PressBack()
-	{
-		InputHost.PressKey(KeyCode.Escape);
-		Engine.Step();
-		InputHost.ReleaseKey(KeyCode.Escape);
-		Engine.Advance(1f);
-	}
-
 	/// <summary>Windows sort by layer before opening time (the menu the loading window opens stays under it); the back key goes to the topmost popup first, then to the window beneath.</summary>
 	[Fact]
 	public void WindowsStackByLayerAndTheBackKeyClosesTheTopmostPopupFirst()
