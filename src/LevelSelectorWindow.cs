@@ -74,6 +74,7 @@ public class LevelSelectorWindow : BaseWindow
     Singleton<GAManager>.Instance.LogScreen("Level Select - " + ProgressionManager.GetCurrentThemeForMetrics());
     this.m_ScrollHelper.SetPanel(ProgressionManager.m_SelectedWorld, true);
     this.m_CurrentPanelIndex = this.m_ScrollHelper.CurrentPanel;
+    this.m_ScrollHelper.ScrollRect.onValueChanged.AddListener(i_Position => this.OnScrollUpdate());
     Singleton<AudioManager>.Instance.m_MenuAudioHandler.PlayMusic(AudioID_Global.mus_title_menu_loop);
     // On restart, the previous world and level reopen straight away in the preview popup, and the
     // state returns to LevelSelector. The garage ambiance plays only when this is not a restart.

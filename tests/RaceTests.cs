@@ -41,7 +41,7 @@ public class RaceTests : GameTest
 		Assert.Equal(CircuitManager.GameState.Active, CircuitManager.Instance.CircuitState);
 	}
 
-	/// <summary>Restart from pause, confirmed: the level starts again with its karts and the race runs.</summary>
+	/// <summary>Restart from pause, confirmed: the level starts again with its karts and the race runs at its AI strength.</summary>
 	[Fact]
 	public void APausedRaceRestarts()
 	{
@@ -60,6 +60,7 @@ public class RaceTests : GameTest
 		for (int i = 0; i < 300 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Countdown; i++) Engine.Step();
 		Assert.NotNull(CircuitManager.Instance.PlayerKart);
 		WaitRaceActive();
+		Assert.Equal(ProgressionManager.Instance.m_ProgressionData.GetAISetting(0, 0), ProgressionManager.Instance.GetCurrentAISetting());
 	}
 
 	/// <summary>A locked level panel refuses: no preview opens.</summary>
@@ -185,7 +186,7 @@ public class RaceTests : GameTest
 		Assert.InRange(Time.time - l_Collected, 20f, 30.1f);
 	}
 
-	/// <summary>W1_L1 at full throttle: the AI on the inner lane ends its laps first, yet the race goes on to the player's own; placed 2nd, the first-place star is not won but one from an earlier run stays, each star won this run pays its coins (owned or not), and Next opens level 2.</summary>
+	/// <summary>W1_L1 at full throttle: the AI on the inner lane ends its laps first, yet the race goes on to the player's own; placed 2nd, the first-place star is not won but one from an earlier run stays, each star won this run pays its coins (owned or not), and Next opens level 2 at its AI strength.</summary>
 	[Fact]
 	public void AtFullThrottleTheAIFinishesFirstAndEarlierStarsStay()
 	{
@@ -228,6 +229,10 @@ public class RaceTests : GameTest
 		for (int i = 0; i < 600 && Open<LevelPreviewPopup>() == null; i++) Engine.Step();
 		Engine.Advance(1f);
 		Assert.Equal("Under the Bed 2", Open<LevelPreviewPopup>().m_LabelTitle.text);
+		// Level 2 races at its own AI strength.
+		Open<LevelPreviewPopup>().OnClick_Accept();
+		WaitRaceActive();
+		Assert.Equal(ProgressionManager.Instance.m_ProgressionData.GetAISetting(0, 1), ProgressionManager.Instance.GetCurrentAISetting());
 	}
 
 	/// <summary>The selector opens the level after the last completed one, in the next world once a world is done, and has no panel for a world not released; the last level of a world unlocks its reward piece and its Next leads to "coming soon".</summary>

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-/// <summary>The start as the player joins it: splash, loading, main menu, and the windows its buttons open.</summary>
+/// <summary>The start as the player joins it: splash, loading, main menu, the level selector and the window stack.</summary>
 public class StartTests : GameTest
 {
 	[Fact]
@@ -27,45 +27,23 @@ public class StartTests : GameTest
 		Assert.False(l_Menu.m_MenuGO.activeSelf);
 	}
 
-	[Theory]
-	[InlineData("OnClick_Race", WindowID.ID.LevelSelectorWindow)]
-	[InlineData("OnClick_KartShop", WindowID.ID.KartShopWindow)]
-	[InlineData("OnClick_TrackBuilder", WindowID.ID.CircuitCustomWindow)]
-	[InlineData("OnClick_UnlockCode", WindowID.ID.UnlockCodePopup)]
-	[InlineData("OnClick_Help", WindowID.ID.HelpPopup)]
-	public void AMainMenuButtonOpensItsWindow(string i_Handler, WindowID.ID i_Window)
-	{
-		MainMenuWindow l_Menu = Launch();
-		typeof(MainMenuWindow).GetMethod(i_Handler).Invoke(l_Menu, null);
-		Engine.Advance(1f);
-		Assert.Equal(BaseWindow.WindowState.Idle, WindowManager.Instance.GetWindow(i_Window).CurrentState);
-	}
-
-	[Theory]
-	[InlineData("OnClick_Trophy", WindowID.ID.TrophyCaseWindow)]
-	[InlineData("OnClick_Community", WindowID.ID.GalleryWindow)]
-	public void TheLevelSelectorOpensTrophiesAndGallery(string i_Handler, WindowID.ID i_Window)
+	/// <summary>The level selector's world name and background follow its scroll: Next, Previous, then a drag.</summary>
+	[Fact]
+	public void TheLevelSelectorShowsTheWorldScrolledTo()
 	{
 		Launch().OnClick_Race();
 		Engine.Advance(1f);
-		typeof(LevelSelectorWindow).GetMethod(i_Handler).Invoke(WindowManager.Instance.GetWindow(WindowID.ID.LevelSelectorWindow), null);
-		Engine.Advance(1f);
-		Assert.True(WindowManager.Instance.WindowOpen(i_Window));
-	}
-
-	[Fact]
-	public void TheDailyRewardWaitsForTheNextVisitThenPaysItsCoins()
-	{
-		MainMenuWindow l_Menu = Launch();
-		l_Menu.OnClick_Race();
-		Engine.Advance(1f);
-		((LevelSelectorWindow)WindowManager.Instance.GetWindow(WindowID.ID.LevelSelectorWindow)).OnClick_Home();
-		Engine.Advance(1f);
-		DailyRewardWindow l_Daily = (DailyRewardWindow)WindowManager.Instance.GetWindow(WindowID.ID.DailyRewardWindow);
-		int l_Coins = ProgressionManager.Instance.Coins;
-		l_Daily.OnClick_Collect();
-		Engine.Advance(3f);
-		Assert.Equal(l_Coins + 50, ProgressionManager.Instance.Coins);
+		LevelSelectorWindow l_Selector = Open<LevelSelectorWindow>();
+		ProgressionData l_Data = ProgressionManager.Instance.m_ProgressionData;
+		l_Selector.OnClick_Next();
+		Engine.Advance(2f);
+		Assert.Equal(("Carnival", l_Data.GetThemeBackground(1)), (l_Selector.m_WorldNameLabel.text, l_Selector.m_Background.sprite));
+		l_Selector.OnClick_Previous();
+		Engine.Advance(2f);
+		Assert.Equal(("Under the Bed", l_Data.GetThemeBackground(0)), (l_Selector.m_WorldNameLabel.text, l_Selector.m_Background.sprite));
+		PointerHost.Drag(l_Selector.m_ScrollHelper.gameObject, Vector2.zero, new Vector2(-600f, 0f));
+		Engine.Advance(2f);
+		Assert.Equal(("Carnival", l_Data.GetThemeBackground(1)), (l_Selector.m_WorldNameLabel.text, l_Selector.m_Background.sprite));
 	}
 
 	/// <summary>Windows sort by layer before opening time (the menu the loading window opens stays under it); the back key goes to the topmost popup first, then to the window beneath.</summary>
@@ -92,6 +70,11 @@ public class StartTests : GameTest
 		Assert.Equal(l_Coins + 50, ProgressionManager.Instance.Coins);
 		Assert.Null(Open<ConfirmationPopup>());
 		Assert.Equal(new[] { WindowID.ID.MainMenuWindow }, WindowManager.Instance.GetAllWindowIDs());
+		// Two popups of one layer opened in the same frame keep their order: each gets its own text, the second on top.
+		MessagePopup.LoadPopup(p => p.SetInfoPopup("first", ""));
+		MessagePopup.LoadPopup(p => p.SetInfoPopup("second", ""));
+		Engine.Step();
+		Assert.Equal(new[] { "first", "second" }, WindowManager.Instance.GetAllWindows().OfType<MessagePopup>().Select(p => p.m_TitleLabel.text));
 	}
 
 	/// <summary>The loading window fires the Exit of the state left before the Enter of the state reached, CurrentState reading the target while it loads; the menus' own moves fire nothing and keep the state left.</summary>

@@ -387,7 +387,7 @@ namespace DRAVATRO
             }
 
             // Equal layers order by creation time, older first; equal times return 0.
-            return (int)Mathf.Sign(i_A.m_TimeCreated - i_B.m_TimeCreated);
+            return Math.Sign(i_A.m_TimeCreated - i_B.m_TimeCreated);
         }
     }
 }

@@ -574,9 +574,10 @@ namespace DRAVATRO
 								return m_Cheat_AIStrength;
 						}
 
-						// The per-level AI value applies only to races started from the level
-						// selector; other entry points use the default.
-						if (Singleton<Gameflow>.Instance.PreviousState == Gameflow.GameState.LevelSelector) {
+						// The per-level AI value applies to races started from the level
+						// selector or restarted from a campaign race; other entry points use the default.
+						if (Singleton<Gameflow>.Instance.PreviousState == Gameflow.GameState.LevelSelector
+						    || Singleton<Gameflow>.Instance.PreviousState == Gameflow.GameState.Restart) {
 								return m_ProgressionData.GetAISetting (m_SelectedWorld, m_SelectedLevel);
 						} else {
 								return m_ProgressionData.m_DefaultAISetting;
