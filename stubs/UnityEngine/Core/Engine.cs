@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine.StandIn
 {
-	/// <summary>The host's handle on the engine: step frames, reach the scene, pause and quit.</summary>
+	/// <summary>The host's handle on the engine: step frames, reach the scene, focus, pause and quit.</summary>
 	public static class Engine
 	{
 		internal sealed class InvokeEntry { internal MonoBehaviour m_Owner; internal string m_Method; internal float m_Time, m_Rate; }
@@ -91,8 +91,14 @@ namespace UnityEngine.StandIn
 
 		/// <summary>Sends OnApplicationPause(paused) to live components.</summary>
 		public static void Pause(bool i_Paused) => SendAll("OnApplicationPause", i_Paused);
-		/// <summary>Sends OnApplicationQuit to live components.</summary>
-		public static void Quit() => SendAll("OnApplicationQuit", null);
+		/// <summary>Sends OnApplicationFocus(focused) to live components.</summary>
+		public static void Focus(bool i_Focused) => SendAll("OnApplicationFocus", i_Focused);
+		/// <summary>Sends OnApplicationQuit to live components, then destroys every object (OnDisable, OnDestroy) as Unity does at quit.</summary>
+		public static void Quit()
+		{
+			SendAll("OnApplicationQuit", null);
+			foreach (GameObject l_Go in Roots) DestroyNow(l_Go);
+		}
 
 		static void SendAll(string i_Method, object i_Arg)
 		{
