@@ -20,7 +20,7 @@ public static class Program
 		Directory.CreateDirectory(Application.persistentDataPath);
 		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
 		Engine.Step();
-		Console.WriteLine("commands: wait S | tap WINDOW|NAME HANDLER [ARG...] | type NAME TEXT | touch | press NAME [X Y]|X Y | release | drag NAME|X Y X2 Y2 | back | screen | quit");
+		Console.WriteLine("commands: wait S | tap WINDOW|NAME HANDLER [ARG...] | type NAME TEXT | touch | press NAME [X Y]|X Y | release | drag NAME|X Y X2 Y2 | back | away | return | screen | quit");
 		string l_Line;
 		while (!Engine.QuitRequested && (l_Line = Console.ReadLine()) != null)
 		{
@@ -92,6 +92,16 @@ public static class Program
 				InputHost.PressKey(KeyCode.Escape);
 				Engine.Step();
 				InputHost.ReleaseKey(KeyCode.Escape);
+				Engine.Step();
+				break;
+			case "away":
+				// The device's home key: the game loses focus, then is paused.
+				Engine.Focus(false);
+				Engine.Pause(true);
+				break;
+			case "return":
+				Engine.Pause(false);
+				Engine.Focus(true);
 				Engine.Step();
 				break;
 			case "screen":

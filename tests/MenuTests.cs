@@ -505,7 +505,7 @@ public class MenuTests : GameTest
 		StartLevel();
 		WaitForTutorial(10f).OnClick_Back();
 		for (int i = 0; i < 900 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Active; i++) Engine.Step();
-		typeof(HUDWindow).GetMethod("OnClickPause", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Open<HUDWindow>(), null);
+		Engine.Focus(false);	// the home key during a race opens the pause
 		Engine.Advance(1f);
 		Open<PausePopup>().OnClick_Help();
 		Engine.Advance(1f);

@@ -94,6 +94,24 @@ public class SaveTests : GameTest
 		Assert.DoesNotContain(Tracker().m_Hits, h => h.GetValueOrDefault("ea") == "Install/Open App" || h.GetValueOrDefault("ea") == "Upgrade/Open App");
 	}
 
+	/// <summary>The home key out and back in the kart shop, then quitting: the analytics file holds the session's start, the shop's screen, the launch counted on the return and the session's end.</summary>
+	[Fact]
+	public void TheHomeKeyAndQuittingAreWrittenToTheAnalyticsFile()
+	{
+		Launch().OnClick_KartShop();
+		Engine.Advance(2f);
+		Engine.Focus(false);
+		Engine.Pause(true);
+		Engine.Pause(false);
+		Engine.Focus(true);
+		Engine.Quit();
+		string[] l_Lines = File.ReadAllLines(Path.Combine(m_DataPath, "analytics.txt"));
+		int l_Shop = System.Array.FindIndex(l_Lines, l => l.StartsWith("cd=Kart Shop - "));
+		Assert.Equal("t=event\tsc=start", l_Lines[0]);
+		Assert.Equal(new[] { "ec=Lifecycle\tcd1", "ec=Lifecycle\tcd2", "ec=Lifecycle\tcd5", "ec=Lifecycle\tcd6", "ec=Lifecycle\tcd3", "ec=Lifecycle\tcd4", "t=event\tsc" }, l_Lines.Skip(l_Shop + 1).Select(l => l.Remove(l.IndexOf('=', l.IndexOf('\t')))));
+		Assert.Equal("t=event\tsc=end", l_Lines.Last());
+	}
+
 	[Fact]
 	public void AMainFileCutShortFallsBackToTheBackup()
 	{
