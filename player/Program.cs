@@ -5,12 +5,14 @@ using System.Reflection;
 using DRAVATRO;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The start: does the Unity player's part. Creates the launch scene's ApplicationManager from its view,
-/// steps frames, takes the player's hands as typed commands and prints the screen.
+/// The start: does the Unity player's part. Creates the launch scene's ApplicationManager from its view (or loads
+/// the scene a second argument names, e.g. GooglePlayDownloader, the Android build's first scene), steps frames,
+/// takes the player's hands as typed commands and prints the screen.
 /// </summary>
 public static class Program
 {
@@ -18,7 +20,8 @@ public static class Program
 	{
 		Application.persistentDataPath = Path.GetFullPath(i_Args.Length > 0 ? i_Args[0] : "savedata");
 		Directory.CreateDirectory(Application.persistentDataPath);
-		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+		if (i_Args.Length > 1) SceneManager.LoadSceneAsync(i_Args[1]);
+		else Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
 		Engine.Step();
 		Console.WriteLine("commands: wait S | tap WINDOW|NAME HANDLER [ARG...] | type NAME TEXT | touch | press NAME [X Y]|X Y | release | drag NAME|X Y X2 Y2 | back | screen | quit");
 		string l_Line;
@@ -161,7 +164,7 @@ public static class Program
 	static void PrintScreen()
 	{
 		Console.WriteLine("== screen (" + Engine.SceneName + ")");
-		foreach (BaseWindow l_Window in WindowManager.Instance.GetAllWindows().Reverse())
+		foreach (BaseWindow l_Window in (WindowManager.Exists() ? WindowManager.Instance.GetAllWindows() : new BaseWindow[0]).Reverse())
 		{
 			if (l_Window == null || !l_Window.gameObject.activeInHierarchy) continue;
 			string l_State;
@@ -176,6 +179,13 @@ public static class Program
 			{
 				if (!string.IsNullOrEmpty(l_Text.text)) Console.WriteLine("  " + l_Text.name + ": " + l_Text.text.Replace("\n", " / "));
 			}
+		}
+		foreach (DownloadScreen l_Download in Object.FindObjectsOfType<DownloadScreen>())
+		{
+			// The expansion download's screen, which is no window.
+			Console.WriteLine("[DownloadScreen]");
+			foreach (UnityEngine.UI.Text l_Text in l_Download.GetComponentsInChildren<UnityEngine.UI.Text>())
+				if (!string.IsNullOrEmpty(l_Text.text)) Console.WriteLine("  " + l_Text.name + ": " + l_Text.text);
 		}
 		if (Gameflow.Exists() && Gameflow.Instance.CurrentState == Gameflow.GameState.CircuitEditor && CircuitManager.Exists())
 		{

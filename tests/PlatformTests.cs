@@ -1,6 +1,7 @@
 using System.Collections;
 using DRAVATRO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -56,6 +57,23 @@ public class PlatformTests : GameTest
 		{
 			System.IO.File.Move(l_File + ".away", l_File);
 		}
+	}
+
+	/// <summary>The Android build's first scene, started as the player starts it: the device's downloader is refused the licence.</summary>
+	[Fact]
+	public void TheDownloadSceneAsksForATouchAndStopsAtTheRefusedLicence()
+	{
+		SceneManager.LoadSceneAsync(SceneID.ID.GooglePlayDownloader.ToString());
+		Engine.Advance(1f);
+		DownloadScreen l_Screen = Object.FindObjectOfType<DownloadScreen>();
+		Assert.Equal("Touch screen to download...", l_Screen.m_DownloadStatusLabel.text);
+
+		InputHost.TouchDown(0, Vector2.zero);
+		Engine.Step();
+		InputHost.TouchUp(0);
+		Engine.Advance(3f);
+		Assert.Equal("ERROR: the licence check was refused", l_Screen.m_DownloadStatusLabel.text);
+		Assert.Null(LoadingWindow.m_LoadingOperations);
 	}
 
 	/// <summary>The device's downloader reports through messages to the manager's object; here the test sends them.</summary>
