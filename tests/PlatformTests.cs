@@ -44,8 +44,10 @@ public class PlatformTests : GameTest
 	[Fact]
 	public void ABundleThatFailsToLoadDoesNotHoldUpTheNextScene()
 	{
-		string l_File = Application.streamingAssetsPath + "/theme_underthebed";
-		System.IO.File.Move(l_File, l_File + ".away");
+		// A copy of the shipped bundles without that one.
+		string l_Shipped = Application.streamingAssetsPath;
+		Application.streamingAssetsPath = System.IO.Directory.CreateDirectory(m_DataPath + "/StreamingAssets").FullName;
+		System.IO.File.Copy(l_Shipped + "/android_manifest", Application.streamingAssetsPath + "/android_manifest");
 		try
 		{
 			Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
@@ -55,7 +57,7 @@ public class PlatformTests : GameTest
 		}
 		finally
 		{
-			System.IO.File.Move(l_File + ".away", l_File);
+			Application.streamingAssetsPath = l_Shipped;
 		}
 	}
 

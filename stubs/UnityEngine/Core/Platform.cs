@@ -33,7 +33,8 @@ namespace UnityEngine
 			get => s_PersistentDataPath ??= Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "standin-persistent-" + Environment.ProcessId)).FullName;
 			set { s_PersistentDataPath = value; PlayerPrefs.s_Values = null; }
 		}
-		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+		/// <summary>Set by the host (default: StreamingAssets beside the program).</summary>
+		public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		/// <summary>Set by the host (default: reachable by local network).</summary>
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static void OpenURL(string i_Url) => Engine.OpenedURL = i_Url;
