@@ -1,6 +1,7 @@
 using System.Collections;
 using DRAVATRO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -43,8 +44,10 @@ public class PlatformTests : GameTest
 	[Fact]
 	public void ABundleThatFailsToLoadDoesNotHoldUpTheNextScene()
 	{
-		string l_File = Application.streamingAssetsPath + "/theme_underthebed";
-		System.IO.File.Move(l_File, l_File + ".away");
+		// A copy of the shipped bundles without that one.
+		string l_Shipped = Application.streamingAssetsPath;
+		Application.streamingAssetsPath = System.IO.Directory.CreateDirectory(m_DataPath + "/StreamingAssets").FullName;
+		System.IO.File.Copy(l_Shipped + "/android_manifest", Application.streamingAssetsPath + "/android_manifest");
 		try
 		{
 			Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
@@ -54,8 +57,25 @@ public class PlatformTests : GameTest
 		}
 		finally
 		{
-			System.IO.File.Move(l_File + ".away", l_File);
+			Application.streamingAssetsPath = l_Shipped;
 		}
+	}
+
+	/// <summary>The Android build's first scene, started as the player starts it: the device's downloader is refused the licence.</summary>
+	[Fact]
+	public void TheDownloadSceneAsksForATouchAndStopsAtTheRefusedLicence()
+	{
+		SceneManager.LoadSceneAsync(SceneID.ID.GooglePlayDownloader.ToString());
+		Engine.Advance(1f);
+		DownloadScreen l_Screen = Object.FindObjectOfType<DownloadScreen>();
+		Assert.Equal("Touch screen to download...", l_Screen.m_DownloadStatusLabel.text);
+
+		InputHost.TouchDown(0, Vector2.zero);
+		Engine.Step();
+		InputHost.TouchUp(0);
+		Engine.Advance(3f);
+		Assert.Equal("ERROR: the licence check was refused", l_Screen.m_DownloadStatusLabel.text);
+		Assert.Null(LoadingWindow.m_LoadingOperations);
 	}
 
 	/// <summary>The device's downloader reports through messages to the manager's object; here the test sends them.</summary>
