@@ -15,7 +15,6 @@ public static class Program
 	static GameStore s_Store;
 	static readonly JsonSerializerOptions s_Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 	/// <summary>main.php: the last request of each action by device ("device/action"): its data and binary parts as sent.</summary>
-	static readonly Dictionary<string, (string m_Data, Dictionary<string, byte[]> m_Parts)> s_MainRequests = new Dictionary<string, (string, Dictionary<string, byte[]>)>();
 	/// <summary>save.php: the uploaded save files by device id, then file name.</summary>
 	static readonly Dictionary<string, Dictionary<string, byte[]>> s_SaveFiles = new Dictionary<string, Dictionary<string, byte[]>>();
 
@@ -32,7 +31,6 @@ public static class Program
 	public static HttpListener Start(int i_Port)
 	{
 		s_Store = new GameStore();
-		s_MainRequests.Clear();
 		s_SaveFiles.Clear();
 		string prefix = "http://127.0.0.1:" + i_Port + "/";
 		HttpListener listener = new HttpListener();
@@ -99,17 +97,12 @@ public static class Program
 	}
 
 	/// <summary>
-	/// main.php: the body is the binary parts (i_Binary bytes, transformed by the game's DataTransform, kept as sent) then
+	/// main.php: the body is the binary parts (i_Binary bytes, transformed by the game's DataTransform) then
 	/// {"action", "device_id", "data", "objs": [{"name", "slen"}]}, or "request=" and the JSON without parts.
 	/// The reply is binary framed: the JSON's length (4 bytes, big-endian), then {"result": 1, "data": {}}.
 	/// </summary>
 	static byte[] MainRequest(byte[] i_Body, int i_Binary)
 	{
-		string text = Encoding.UTF8.GetString(i_Body, i_Binary, i_Body.Length - i_Binary);
-		using JsonDocument json = JsonDocument.Parse(i_Binary == 0 && text.StartsWith("request=") ? text.Substring(8) : text);
-		JsonElement root = json.RootElement;
-		s_MainRequests[root.GetProperty("device_id").GetString() + "/" + root.GetProperty("action").GetString()] = (root.GetProperty("data").GetRawText(), Parts(root, i_Body));
-
 		byte[] reply = Encoding.UTF8.GetBytes("{\"result\":1,\"data\":{}}");
 		byte[] size = BitConverter.GetBytes(reply.Length);
 		if (BitConverter.IsLittleEndian)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's selectable controls (UnityEngine.UI: Selectable, Button, Toggle, Slider, Scrollbar): state and change events.
+// Stand-in for Unity's selectable controls (UnityEngine.UI: Selectable, Button, Slider, Scrollbar): state and change events.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -47,34 +47,6 @@ namespace UnityEngine.UI
 		{
 			if (isActiveAndEnabled && IsInteractable())
 				m_OnClick.Invoke();
-		}
-	}
-
-	/// <summary>On/off switch; a click flips it, a change raises onValueChanged.</summary>
-	public class Toggle : Selectable, IPointerClickHandler
-	{
-		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
-
-		[SerializeField] bool m_IsOn;
-		[SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
-
-
-		public bool isOn
-		{
-			get { return m_IsOn; }
-			set
-			{
-				if (m_IsOn == value)
-					return;
-				m_IsOn = value;
-				m_OnValueChanged.Invoke(value);
-			}
-		}
-
-		public virtual void OnPointerClick(PointerEventData i_EventData)
-		{
-			if (isActiveAndEnabled && IsInteractable())
-				isOn = !isOn;
 		}
 	}
 
