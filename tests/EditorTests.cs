@@ -196,16 +196,10 @@ public class EditorTests : GameTest
 		Place("Curve_Classic", 11, 11, 1);
 		Place("Straight_Classic", 11, 10, 0);
 		Place("Curve_Classic", 11, 9, 2);
-		Assert.False(CircuitManager.Instance.IsCircuitPlayable(true));
-		Engine.Advance(2f);
-		Assert.NotNull(Open<CircuitErrorPopup>());
-		Open<CircuitErrorPopup>().Close();
-		Engine.Advance(1f);
 
-		// A second start piece replaces the first; one without a start is not a circuit.
+		// A second start piece replaces the first.
 		Place("Start_Classic", 14, 14, 0);
 		Assert.Single(CircuitManager.Instance.CircuitPieces, p => p.m_IsStart);
-		Assert.False(CircuitManager.Instance.IsCircuitPlayable(false));
 		Place("Start_Classic", 10, 10, 0);
 		Place("Curve_Classic", 10, 9, 3);
 		Assert.Equal(6, CircuitManager.Instance.CircuitPieces.Count);

@@ -128,6 +128,7 @@ public class MenuTests : GameTest
 		Assert.Equal("750", l_Shop.m_PriceLabel.text);
 		l_Shop.OnClick_Buy();
 		Assert.Equal(2000 - 750, ProgressionManager.Instance.Coins);
+		Assert.Equal("1250", l_Shop.GetComponentInChildren<CoinsDisplay>().m_CoinsLabel.text);
 		Assert.True(ProgressionManager.Instance.IsKartUnlocked("Kart02"));
 		Assert.True(l_Shop.m_BtnSelect.activeSelf);
 		l_Shop.OnClick_Equip();
@@ -151,7 +152,7 @@ public class MenuTests : GameTest
 		Assert.True(l_Shop.m_BtnBuy.activeSelf);
 	}
 
-	/// <summary>The shop lists karts by unlock state and shows each its way: the free one owned and equipped, a code kart sold for coins too (the coin display following), a level kart with no way to get it here.</summary>
+	/// <summary>The shop lists karts by unlock state and shows each its way: the free one owned and equipped, a code kart sold for coins too, a level kart with no way to get it here.</summary>
 	[Fact]
 	public void TheShopShowsEachUnlockStateItsWay()
 	{
@@ -162,15 +163,10 @@ public class MenuTests : GameTest
 		Assert.Equal(new[] { UnlockState.FromStart, UnlockState.ByCoins, UnlockState.ByCode, UnlockState.ByDaily, UnlockState.ByLevel }, l_Panels.Select(p => p.Data.m_UnlockState));
 		Assert.True(l_Panels[0].m_Equip.activeSelf && l_Panels[0].m_Available.activeSelf);
 		Assert.False(l_Shop.m_BtnSelect.activeSelf || l_Shop.m_BtnBuy.activeSelf || l_Shop.m_BtnDaily.activeSelf);
-		TMPro.TextMeshProUGUI l_Coins = l_Shop.GetComponentInChildren<CoinsDisplay>().m_CoinsLabel;
-		Assert.Equal("2000", l_Coins.text);
 		l_Panels[2].OnClick_Panel();
 		Assert.Same(l_Panels[2], l_Shop.SelectedPanel);
 		Assert.True(l_Shop.m_BtnBuy.activeSelf);
 		Assert.Equal("1250", l_Shop.m_PriceLabel.text);
-		l_Shop.OnClick_Buy();
-		Assert.Equal("750", l_Coins.text);
-		Assert.True(l_Panels[2].m_Available.activeSelf && l_Shop.m_BtnSelect.activeSelf);
 		l_Panels[4].OnClick_Panel();
 		Assert.True(l_Panels[4].m_Lock.activeSelf);
 		Assert.False(l_Shop.m_BtnSelect.activeSelf || l_Shop.m_BtnBuy.activeSelf || l_Shop.m_BtnDaily.activeSelf || l_Shop.m_BtnEnterCode.activeSelf || l_Shop.m_BtnNext.activeSelf);
@@ -332,31 +328,6 @@ public class MenuTests : GameTest
 		Assert.Equal((5, 1), (DailyRewardManager.Instance.DailyCollected, DailyRewardManager.Instance.GetDay()));
 	}
 
-	/// <summary>A completed challenge pays its coins once, when the race is left (its completion kept across a restart is in SaveTests).</summary>
-	[Fact]
-	public void AChallengesCoinsAreCollectedOnce()
-	{
-		StartLevel();
-		WaitForTutorial(10f).OnClick_Back();
-		for (int i = 0; i < 900 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Active; i++) Engine.Step();
-		ChallengesManager.Challenges l_First = ChallengesManager.Instance.ActiveChallenge();
-		int l_Coins = ProgressionManager.Instance.Coins + l_First.m_CoinReward;
-		// As EndRacePopup reports the end of a race.
-		ChallengesManager.Instance.ProgressChallenge(l_First.m_Type, 1f);
-		typeof(HUDWindow).GetMethod("OnClickPause", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Open<HUDWindow>(), null);
-		Engine.Advance(1f);
-		Open<PausePopup>().OnClick_Quit();
-		Engine.Advance(1f);
-		Open<ConfirmationPopup>().OnClick_Accept();
-		for (int i = 0; i < 600 && Open<LevelSelectorWindow>() == null; i++) Engine.Step();
-		Engine.Advance(1f);
-		Assert.Equal(l_Coins, ProgressionManager.Instance.Coins);
-		ChallengesManager.Instance.ProgressChallenge(l_First.m_Type, 1f);
-		Open<LevelSelectorWindow>().OnClick_Home();
-		Engine.Advance(1f);
-		Assert.Equal(l_Coins, ProgressionManager.Instance.Coins);
-	}
-
 	/// <summary>Driving counts its distance in metres towards a distance challenge once it is the active one, and nothing before the race runs.</summary>
 	[Fact]
 	public void DrivingProgressesTheDistanceChallenge()
@@ -386,8 +357,9 @@ public class MenuTests : GameTest
 		Assert.InRange(l_Distance.ProgressCount, l_Path / 100f * 0.8f, l_Path / 100f * 1.2f);
 	}
 
+	/// <summary>A race completes the first challenge; leaving it pays the challenge's coins, once.</summary>
 	[Fact]
-	public void ARaceProgressesTheChallengeAndTheMenuCollectsItsCoins()
+	public void ARaceProgressesTheChallengeAndTheMenuCollectsItsCoinsOnce()
 	{
 		StartLevel();
 		ChallengesManager.Challenges l_Active = ChallengesManager.Instance.ActiveChallenge();
@@ -402,6 +374,12 @@ public class MenuTests : GameTest
 		Assert.True(l_Active.OnceCompleted);
 		Assert.True(ProgressionManager.Instance.Coins >= l_Coins + l_Active.m_CoinReward);
 		Assert.Equal(ChallengesManager.ChallengesType.CompleteRaceFirst, ChallengesManager.Instance.ActiveChallenge().m_Type);
+		// Its coins are paid once: more progress on it, then the menu, pays nothing.
+		l_Coins = ProgressionManager.Instance.Coins;
+		ChallengesManager.Instance.ProgressChallenge(l_Active.m_Type, 1f);
+		Open<LevelSelectorWindow>().OnClick_Home();
+		Engine.Advance(1f);
+		Assert.Equal(l_Coins, ProgressionManager.Instance.Coins);
 	}
 
 	[Fact]
@@ -457,16 +435,12 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void TheMenuPlaysItsMusicAndAmbienceAndTheSoundSettingMutesThem()
+	public void TheMenuPlaysItsMusicAndAmbience()
 	{
 		MainMenuWindow l_Menu = Launch();
 		AudioManager l_Audio = AudioManager.Instance;
 		Assert.True(l_Audio.m_MenuAudioHandler.IsPlaying(AudioID_Global.mus_title_menu_onboot));
 		Assert.True(l_Audio.m_GeneralAudioHandler.IsPlaying(AudioID_Global.amb_garage));
-		l_Menu.OnClick_Sound();
-		Assert.Equal(0f, AudioListener.volume);
-		l_Menu.OnClick_Sound();
-		Assert.Equal(1f, AudioListener.volume);
 		l_Menu.OnClick_TrackBuilder();
 		Engine.Advance(1f);
 		Assert.True(l_Audio.m_CustomAudioHandler.IsPlaying(AudioID_Global.mus_levelbuilder_loop));

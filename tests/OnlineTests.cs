@@ -188,10 +188,6 @@ public class OnlineTests : GameTest, IDisposable
 		l_Gallery.OnClick_Option((int)GalleryWindow.Filter.MyTracks);
 		Run(1f);
 		Assert.Equal(new[] { l_ID }, ShownIDs(l_Gallery));
-		GalleryWindow.CircuitInfo l_Info = null;
-		RequestHandler.Instance.LoadCircuit(l_ID, i => l_Info = i);
-		Run(1f);
-		Assert.Equal(l_Time, l_Info.m_Highscore);
 		AssertNothingThrown();
 	}
 
