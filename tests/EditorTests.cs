@@ -146,9 +146,8 @@ public class EditorTests : GameTest
 		Engine.Step();
 		InputHost.TouchUp(0);
 		for (int i = 0; i < 600 && Open<CountdownPopup>() == null; i++) Engine.Step();
-		PointerHost.Press(GameObject.Find("TriggerRight"), new Vector2(900, 300));
+		Throttle(60f);
 		for (int i = 0; i < 3600 && Open<ResultCustomPopup>() == null; i++) Engine.Step();
-		PointerHost.Release();
 		Assert.NotNull(Open<ResultCustomPopup>());
 		Assert.True(CircuitLoader.Instance.m_CurrentCircuitData.m_TimeCompletion > 0f);
 

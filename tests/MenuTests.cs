@@ -49,12 +49,12 @@ public class MenuTests : GameTest
 		return Open<TutorialPopup>();
 	}
 
-	/// <summary>Closes the level start's tutorial, waits out the countdown and holds the throttle to the finish line.</summary>
+	/// <summary>Closes the level start's tutorial, waits out the countdown and holds the throttle at 80 % (full throttle wipes out in the curves) to the finish line.</summary>
 	static void RaceToTheFinish()
 	{
 		WaitForTutorial(10f).OnClick_Back();
 		for (int i = 0; i < 900 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Active; i++) Engine.Step();
-		Throttle(100f);
+		Throttle(60f);
 		for (int i = 0; i < 30 * 120 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Finish; i++)
 		{
 			Engine.Step();
@@ -373,7 +373,7 @@ public class MenuTests : GameTest
 		WaitForTutorial(10f).OnClick_Back();
 		for (int i = 0; i < 900 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Active; i++) Engine.Step();
 		Assert.Equal(0f, l_Distance.ProgressCount);
-		Throttle(100f);
+		Throttle(60f);
 		Transform l_Kart = CircuitManager.Instance.PlayerKart.transform;
 		float l_Path = 0f;
 		for (int i = 0; i < 90; i++)

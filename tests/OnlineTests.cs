@@ -91,7 +91,7 @@ public class OnlineTests : GameTest, IDisposable
 		return i_Gallery.GetComponentsInChildren<GalleryPanel>().Select(p => p.m_TrackID.text).ToArray();
 	}
 
-	/// <summary>Races the circuit now loading to its result: past the intro, then the right trigger held.</summary>
+	/// <summary>Races the circuit now loading to its result: past the intro, then the right trigger held at 80 %.</summary>
 	static void RaceToResult()
 	{
 		for (int i = 0; i < 900 && !(CircuitManager.Exists() && CircuitManager.Instance.CircuitState == CircuitManager.GameState.Active); i++)
@@ -100,7 +100,7 @@ public class OnlineTests : GameTest, IDisposable
 			if (i % 60 == 30) Open<TutorialPopup>()?.OnClick_Back();
 			Run(1f / 30f);
 		}
-		Throttle(100f);
+		Throttle(60f);
 		for (int i = 0; i < 30 * 150 && CircuitManager.Instance.CircuitState != CircuitManager.GameState.Finish; i++)
 		{
 			Run(1f / 30f);

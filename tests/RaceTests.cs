@@ -109,13 +109,13 @@ public class RaceTests : GameTest
 		}
 	}
 
-	/// <summary>Just under full throttle the drift stays in the curve-boost band and each curve ends in a boost: W1_L1 is won first (at full throttle the AI on the inner lane wins).</summary>
+	/// <summary>At 86 % the drift stays just under the top of the curve-boost band and each curve ends in a boost: W1_L1 is won first (slower, the AI on the inner lane wins; faster, the boost is lost).</summary>
 	[Fact]
 	public void AWellDrivenLevelIsWonFirst()
 	{
 		StartLevel(0, 0);
 		WaitRaceActive();
-		Throttle(80f);
+		Throttle(72f);
 		Kart l_Kart = CircuitManager.Instance.PlayerKart;
 		bool l_Boosted = false;
 		RaceUntil(() => (l_Boosted |= l_Kart.GetSpeed() > l_Kart.m_MaxSpeed * 1.2f) && CircuitManager.Instance.CircuitState == CircuitManager.GameState.Finish);
@@ -134,36 +134,31 @@ public class RaceTests : GameTest
 		Assert.True(ProgressionManager.Instance.IsCircuitPieceUnlocked("Stunt_Jump"));
 	}
 
-	/// <summary>W1_L3 at full throttle: the pendulum takes a hit point on each pass; the third ends the race lost.</summary>
+	/// <summary>W1_L3 at full throttle: the pendulum stops the kart in a wipe-out and takes a hit point, and the kart drives on; too fast in a curve it wipes out and loses another; the third ends the race lost.</summary>
 	[Fact]
 	public void ALevelIsLost()
 	{
 		StartLevel(0, 2);
 		WaitRaceActive();
 		Throttle(100f);
-		RaceUntil(() => CircuitManager.Instance.CircuitState == CircuitManager.GameState.Finish);
-		Assert.Equal(0, CircuitManager.Instance.PlayerKart.GetComponent<PlayerDriver>().HitPoint);
-		Engine.Advance(3f);
-		Assert.NotNull(Open<ResultLevelPopup>());
-		Assert.False(ProgressionManager.Instance.GetLevel(0, 2)?.m_Completed ?? false);
-	}
-
-	/// <summary>A hazard: W1_L3's pendulum stops the kart in a wipe-out and takes a hit point; the kart then drives on.</summary>
-	[Fact]
-	public void ThePendulumWipesTheKartOut()
-	{
-		StartLevel(0, 2);
-		WaitRaceActive();
-		Throttle(100f);
 		Kart l_Kart = CircuitManager.Instance.PlayerKart;
+		PlayerDriver l_Driver = l_Kart.GetComponent<PlayerDriver>();
 		RaceUntil(() => l_Kart.IsInWipeOut(), 20f);
 		Assert.StartsWith("Peril_Pendulum", l_Kart.Actor.m_CurrentPiece.name);
-		Assert.Equal(2, l_Kart.GetComponent<PlayerDriver>().HitPoint);
+		Assert.Equal(2, l_Driver.HitPoint);
 		Engine.Step();
 		Assert.Equal(0f, l_Kart.GetSpeed());
 		RaceUntil(() => !l_Kart.IsInWipeOut(), 10f);
 		Engine.Advance(1f);
 		Assert.True(l_Kart.GetSpeed() > 0f);
+		RaceUntil(() => l_Driver.HitPoint < 2, 20f);
+		Assert.True(l_Kart.IsInWipeOut());
+		Assert.StartsWith("Curve_Classic", l_Kart.Actor.m_CurrentPiece.name);
+		RaceUntil(() => CircuitManager.Instance.CircuitState == CircuitManager.GameState.Finish);
+		Assert.Equal(0, l_Driver.HitPoint);
+		Engine.Advance(3f);
+		Assert.NotNull(Open<ResultLevelPopup>());
+		Assert.False(ProgressionManager.Instance.GetLevel(0, 2)?.m_Completed ?? false);
 	}
 
 	/// <summary>W1_L2's boost (only the player collects it) raises the kart above its max speed; the pickup hides at once and comes back 20 to 30 s later.</summary>
@@ -185,9 +180,9 @@ public class RaceTests : GameTest
 		Assert.InRange(Time.time - l_Collected, 20f, 30.1f);
 	}
 
-	/// <summary>W1_L1 at full throttle: the AI on the inner lane ends its laps first, yet the race goes on to the player's own; placed 2nd, the first-place star is not won but one from an earlier run stays, each star won this run pays its coins (owned or not), and Next opens level 2.</summary>
+	/// <summary>W1_L1 at 80 %: the AI on the inner lane ends its laps first, yet the race goes on to the player's own; placed 2nd, the first-place star is not won but one from an earlier run stays, each star won this run pays its coins (owned or not), and Next opens level 2.</summary>
 	[Fact]
-	public void AtFullThrottleTheAIFinishesFirstAndEarlierStarsStay()
+	public void WhenTheAIFinishesFirstEarlierStarsStay()
 	{
 		StartLevel(0, 0, () =>
 		{
@@ -196,7 +191,7 @@ public class RaceTests : GameTest
 			ProgressionManager.Instance.UnlockCircuitPiece("Stunt_Jump");
 		});
 		WaitRaceActive();
-		Throttle(100f);
+		Throttle(60f);
 		Kart l_Player = CircuitManager.Instance.PlayerKart, l_AI = CircuitManager.Instance.AIKart;
 		RaceUntil(() => l_AI.Actor.m_CurrentLap > 3);
 		Assert.Equal(3, l_Player.Actor.m_CurrentLap);
@@ -259,7 +254,7 @@ public class RaceTests : GameTest
 		Open<LevelPreviewPopup>().OnClick_Accept();
 		for (int i = 0; i < 600 && !(CircuitManager.Exists() && CircuitManager.Instance.PlayerKart != null); i++) Engine.Step();
 		WaitRaceActive();
-		Throttle(100f);
+		Throttle(60f);
 		RaceUntil(() => Open<ItemUnlockedPopup>() != null);
 		Assert.Equal("New piece!", Open<ItemUnlockedPopup>().m_LabelItemName.text);
 		Assert.True(ProgressionManager.Instance.IsCircuitPieceUnlocked("Peril_Shocker"));
