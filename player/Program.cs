@@ -170,6 +170,19 @@ public static class Program
 		return l_Found[l_Index].gameObject;
 	}
 
+	/// <summary>The texts shown under i_Root, one line each.</summary>
+	static void PrintTexts(Component i_Root)
+	{
+		foreach (TMP_Text l_Text in i_Root.GetComponentsInChildren<TMP_Text>())
+		{
+			if (!string.IsNullOrEmpty(l_Text.text)) Console.WriteLine("  " + l_Text.name + ": " + l_Text.text.Replace("\n", " / "));
+		}
+		foreach (UnityEngine.UI.Text l_Text in i_Root.GetComponentsInChildren<UnityEngine.UI.Text>())
+		{
+			if (!string.IsNullOrEmpty(l_Text.text)) Console.WriteLine("  " + l_Text.name + ": " + l_Text.text.Replace("\n", " / "));
+		}
+	}
+
 	/// <summary>The open windows, top first, with the texts they show.</summary>
 	static void PrintScreen()
 	{
@@ -181,21 +194,13 @@ public static class Program
 			try { l_State = l_Window.CurrentState.ToString(); }
 			catch (NullReferenceException) { l_State = "setting up"; }	// a window whose Awake waits for its setup
 			Console.WriteLine("[" + l_Window.GetType().Name + "] " + l_State);
-			foreach (TMP_Text l_Text in l_Window.GetComponentsInChildren<TMP_Text>())
-			{
-				if (!string.IsNullOrEmpty(l_Text.text)) Console.WriteLine("  " + l_Text.name + ": " + l_Text.text.Replace("\n", " / "));
-			}
-			foreach (UnityEngine.UI.Text l_Text in l_Window.GetComponentsInChildren<UnityEngine.UI.Text>())
-			{
-				if (!string.IsNullOrEmpty(l_Text.text)) Console.WriteLine("  " + l_Text.name + ": " + l_Text.text.Replace("\n", " / "));
-			}
+			PrintTexts(l_Window);
 		}
 		foreach (DownloadScreen l_Download in Object.FindObjectsOfType<DownloadScreen>())
 		{
 			// The expansion download's screen, which is no window.
 			Console.WriteLine("[DownloadScreen]");
-			foreach (UnityEngine.UI.Text l_Text in l_Download.GetComponentsInChildren<UnityEngine.UI.Text>())
-				if (!string.IsNullOrEmpty(l_Text.text)) Console.WriteLine("  " + l_Text.name + ": " + l_Text.text);
+			PrintTexts(l_Download);
 		}
 		if (Gameflow.Exists() && Gameflow.Instance.CurrentState == Gameflow.GameState.CircuitEditor && CircuitManager.Exists())
 		{

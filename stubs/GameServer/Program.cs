@@ -77,7 +77,7 @@ public static class Program
 		Console.WriteLine(request.HttpMethod + " " + path);
 
 		if (path.EndsWith("/main.php"))
-			Send(i_Context, 200, MainRequest(body.ToArray(), binary));
+			Send(i_Context, 200, MainRequest());
 		else if (path.EndsWith("/save.php"))
 			Send(i_Context, 200, SaveRequest(body.ToArray(), binary));
 		else if (path.Contains("/api/"))
@@ -97,11 +97,10 @@ public static class Program
 	}
 
 	/// <summary>
-	/// main.php: the body is the binary parts (i_Binary bytes, transformed by the game's DataTransform) then
-	/// {"action", "device_id", "data", "objs": [{"name", "slen"}]}, or "request=" and the JSON without parts.
+	/// main.php: the body (binary parts transformed by the game's DataTransform, then its JSON) is accepted as it comes.
 	/// The reply is binary framed: the JSON's length (4 bytes, big-endian), then {"result": 1, "data": {}}.
 	/// </summary>
-	static byte[] MainRequest(byte[] i_Body, int i_Binary)
+	static byte[] MainRequest()
 	{
 		byte[] reply = Encoding.UTF8.GetBytes("{\"result\":1,\"data\":{}}");
 		byte[] size = BitConverter.GetBytes(reply.Length);
