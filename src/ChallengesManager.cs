@@ -92,17 +92,17 @@ public class ChallengesManager : DRAVATRO.Singleton<ChallengesManager>
 						break;
 				}
 
-				// Returns true only on the first crossing of the goal; later calls clamp progress
+				// Returns true only on the first crossing of the goal; every call clamps progress
 				// to the goal, which the equality checks in ChallengesToCollect rely on.
 				if(ProgressCount >= m_AmountToAchieve)
 				{
+					ProgressCount = m_AmountToAchieve;
+
 					if(!Notify)
 					{
 						Notify = true;
 						return true;
 					}
-
-					ProgressCount = m_AmountToAchieve;
 				}
 			}
 			return false;

@@ -328,7 +328,7 @@ public class MenuTests : GameTest
 		Assert.Equal((5, 1), (DailyRewardManager.Instance.DailyCollected, DailyRewardManager.Instance.GetDay()));
 	}
 
-	/// <summary>Driving counts its distance in metres towards a distance challenge once it is the active one, and nothing before the race runs.</summary>
+	/// <summary>Driving counts its distance in metres towards a distance challenge once it is the active one, and nothing before the race runs; passing the goal makes it collectable.</summary>
 	[Fact]
 	public void DrivingProgressesTheDistanceChallenge()
 	{
@@ -355,6 +355,9 @@ public class MenuTests : GameTest
 		}
 		// A hundred units to the metre, measured along the track while the kart's lane runs beside it.
 		Assert.InRange(l_Distance.ProgressCount, l_Path / 100f * 0.8f, l_Path / 100f * 1.2f);
+		// A frame's distance that passes the goal by half a metre completes it, ready for the menu to collect.
+		l_Challenges.ProgressChallenge(ChallengesManager.ChallengesType.TravelDistance, l_Distance.m_AmountToAchieve - l_Distance.ProgressCount + 0.5f);
+		Assert.True(l_Challenges.ChallengesToCollect());
 	}
 
 	/// <summary>A race completes the first challenge; leaving it pays the challenge's coins, once.</summary>
