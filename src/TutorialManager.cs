@@ -73,7 +73,7 @@ public class TutorialManager : Singleton<TutorialManager>
             foreach (var info in m_AllTutorials)
             {
                 if (info.m_TriggerType == TutorialInfo.TriggerType.Piece && info.m_PiecesFromStart == m_Actor.m_PieceCount
-                && info.m_World == m_CurrentWorld && info.m_Level == m_CurrentLevel)
+                && info.m_World == m_CurrentWorld && info.m_Level == m_CurrentLevel && !m_CompletedTutorials.Contains((int)info.m_TutoID))
                 {
                     ShowPopup(info.m_TutoID, null);
                 }
@@ -106,9 +106,9 @@ public class TutorialManager : Singleton<TutorialManager>
         {
             if (info.m_World == m_CurrentWorld && info.m_Level == m_CurrentLevel)
             {
-                TutoNotCompleted = !m_CompletedTutorials.Contains((int)info.m_TutoID);
+                TutoNotCompleted |= !m_CompletedTutorials.Contains((int)info.m_TutoID);
 
-                if (TutoNotCompleted && info.m_TriggerType == TutorialInfo.TriggerType.Start)
+                if (!m_CompletedTutorials.Contains((int)info.m_TutoID) && info.m_TriggerType == TutorialInfo.TriggerType.Start)
                 {
                     ShowPopup(info.m_TutoID, i_Callback);
                     tutoTriggered = true;
