@@ -86,6 +86,7 @@ public class LevelPanel : MonoBehaviour
         m_BgLock.SetActive(true);
 
         m_LabelLevel.sprite = m_WorldPanel.Window.GetNumber(m_Level, false);
+        m_NextLevelFX.SetActive(false);
 
         foreach(Image star in m_Stars)
         {
@@ -100,6 +101,7 @@ public class LevelPanel : MonoBehaviour
         m_BgLock.SetActive(false);
 
         m_LabelLevel.sprite = m_WorldPanel.Window.GetNumber(m_Level, true);
+        m_NextLevelFX.SetActive(false);
 
         foreach(Image star in m_Stars)
         {

@@ -59,9 +59,9 @@ public class LevelSelectorWindow : BaseWindow
         this.m_WorldPanels.Add(levelPanel);
       }
     }
-    // A selected world past the world count triggers the game-not-over popup. One out-of-range
+    // A selected world past the last one triggers the game-not-over popup. One out-of-range
     // step back, or one step back from a disabled world, is undone before scrolling.
-    if (ProgressionManager.m_SelectedWorld > Singleton<ProgressionManager>.Instance.m_ProgressionData.m_WorldDatas.Count)
+    if (ProgressionManager.m_SelectedWorld >= Singleton<ProgressionManager>.Instance.m_ProgressionData.m_WorldDatas.Count)
     {
       --ProgressionManager.m_SelectedWorld;
       GameNotOverPopup.LoadPopup(new GameNotOverPopup.LoadedCallback(this.OnGameNotOver));

@@ -17,6 +17,9 @@ public class WorldPanel : MonoBehaviour
 
     private List<LevelPanel> m_LevelPanels;
     private static int       m_LEVEL_BY_ROW = 4;
+    // Snake order across three rows of four: row 0 shows levels 0-3, row 1 shows 7 down to 4,
+    // row 2 shows 8-11. With 12 entries, more than three parents would index past the end.
+    private static int[]     m_LEVEL_INDEXES = { 0, 1, 2, 3, 7, 6, 5, 4, 8, 9, 10, 11 };
 
     private int                 m_World;
     public  int                 World   { get { return m_World; } }
@@ -58,9 +61,7 @@ public class WorldPanel : MonoBehaviour
         m_LevelPanels = new List<LevelPanel>();
 
         int cpt = 0;
-        // Snake order across three rows of four: row 0 shows levels 0-3, row 1 shows 7 down to 4,
-        // row 2 shows 8-11. With 12 entries, more than three parents would index past the end.
-        int[] indexes = { 0, 1, 2, 3, 7, 6, 5, 4, 8, 9, 10, 11 };
+        int[] indexes = m_LEVEL_INDEXES;
 
         for(int i = 0; i < m_Parents.Length; i++)
         {
@@ -79,8 +80,8 @@ public class WorldPanel : MonoBehaviour
         int i = 0;
         foreach(LevelPanel panel in m_LevelPanels)
         {
-            // Panels are refreshed with their list position as the level index.
-            panel.SetupPanel(i, ProgressionManager.Instance.GetLevel(m_World, i), this);
+            // Panels are listed in SetupPanel's snake order, so each keeps the level it was built with.
+            panel.SetupPanel(m_LEVEL_INDEXES[i], ProgressionManager.Instance.GetLevel(m_World, m_LEVEL_INDEXES[i]), this);
             i++;
         }
     }
