@@ -82,8 +82,7 @@ public void TrackMovieEvent(int i_EventID, string i_VideoName)
 
 public bool TrackEventMobile(int ai_EventID, string ao_Options = "")
 {
-	_ADMS_TrackEvent(ai_EventID, ao_Options);
-	return false;
+	return _ADMS_TrackEvent(ai_EventID, ao_Options);
 }
 
 public bool TrackEventWeb(string ao_ViewName, string ao_Options, string ao_ViewLevelExtension = "")
@@ -95,8 +94,11 @@ public bool TrackEventWeb(string ao_ViewName, string ao_Options, string ao_ViewL
 
 public bool TrackAppState(string ao_ViewName, string ao_ViewLevelExtension = "")
 {
-	// Prefixes the app name and lowercases the view, e.g. "Menu" becomes "<app>:menu".
+	// Prefixes the app name, lowercases the view and appends the extension, e.g. "Menu" with
+	// "5 min" becomes "<app>:menu:5 min".
 	ao_ViewName = m_AppName + ":" + ao_ViewName.ToLower();
+	if (ao_ViewLevelExtension != string.Empty)
+		ao_ViewName += ":" + ao_ViewLevelExtension;
 
 	return _ADMS_TrackAppState(ao_ViewName);
 }

@@ -40,8 +40,7 @@ public class GAManager : DRAVATRO.Singleton<GAManager>
     }
 
     /// <summary>
-    /// The flag is never read; level and theme dimensions are added whenever the progression values
-    /// are non-empty.
+    /// Level and theme dimensions are added only when the flag asks for them.
     /// </summary>
     public void LogClickEvent(string i_EventCategory, string i_EventAction, string i_EventLabel = "", long i_Value = 0, bool i_IncludeLevelAndTheme = false)
     {
@@ -50,7 +49,8 @@ public class GAManager : DRAVATRO.Singleton<GAManager>
         eventBuilder.SetEventAction(i_EventAction);
         eventBuilder.SetEventLabel(i_EventLabel);
         eventBuilder.SetEventValue(i_Value);
-        AddLevelAndTheme(eventBuilder);
+        if (i_IncludeLevelAndTheme)
+            AddLevelAndTheme(eventBuilder);
         m_GoogleAnalyticsObject.LogEvent(eventBuilder);
     }
 
@@ -66,7 +66,8 @@ public class GAManager : DRAVATRO.Singleton<GAManager>
     {
         AppViewHitBuilder screenBuilder = new AppViewHitBuilder();
         screenBuilder.SetScreenName(i_ScreenName);
-        AddLevelAndTheme(screenBuilder);
+        if (i_IncludeLevelAndTheme)
+            AddLevelAndTheme(screenBuilder);
         m_GoogleAnalyticsObject.LogScreen(screenBuilder);
     }
 

@@ -33,6 +33,14 @@ public class LifeCycleMetricManager : DRAVATRO.Singleton<LifeCycleMetricManager>
     }
 
     /// <summary>
+    /// Adds each frame's real time to the session, which SendLoadInfo starts again.
+    /// </summary>
+    void Update()
+    {
+        m_SessionLength += TimeSpan.FromSeconds(Time.unscaledDeltaTime);
+    }
+
+    /// <summary>
     /// Runs when no save data exists, counting this run as the first launch and sending install
     /// events.
     /// </summary>
@@ -119,9 +127,8 @@ public class LifeCycleMetricManager : DRAVATRO.Singleton<LifeCycleMetricManager>
             // false.
             m_CrashedCheck = false;
             DRAVATRO.Singleton<DRAVATRO.SaveGameManager>.Instance.WriteSaveGame(this.GetType().ToString());
-            // TimeSpan.Minutes is only the minutes component, 0 to 59, and m_SessionLength is only
-            // ever reset here.
-            DRAVATRO.Singleton<ADMSManager>.Instance.TrackAppState("Session Length", m_SessionLength.Minutes + " min");
+            // The whole minutes since the launch or the last return to the game.
+            DRAVATRO.Singleton<ADMSManager>.Instance.TrackAppState("Session Length", (int)m_SessionLength.TotalMinutes + " min");
             DRAVATRO.Singleton<ADMSManager>.Instance.TrackAppState("AppClose: Minimize");
         }
     }
