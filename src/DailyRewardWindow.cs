@@ -72,9 +72,9 @@ public class DailyRewardWindow : BaseWindow
 			}
 		}
 		DRAVATRO.Singleton<DailyRewardManager>.Instance.CollectDaily();
-		// Checked after CollectDaily, so the 5th, 10th and later collections play the
-		// cycle-cleared sounds.
-		if (DRAVATRO.Singleton<DailyRewardManager>.Instance.DailyCollected % 5 == 0)
+		// Checked after CollectDaily, so the fifth day of each week, where the day wraps to 0,
+		// plays the cycle-cleared sounds.
+		if (DRAVATRO.Singleton<DailyRewardManager>.Instance.GetDay() == 0)
 		{
 			DRAVATRO.Singleton<AudioManager>.Instance.m_MenuAudioHandler.Play(AudioID_Global.ui_dailyreward_collect_5thday, null);
 			DRAVATRO.Singleton<AudioManager>.Instance.m_MenuAudioHandler.Play(AudioID_Global.ui_dailyreward_cyclecleared, null);

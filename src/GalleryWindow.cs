@@ -300,7 +300,7 @@ public class GalleryWindow : BaseWindow
         // m_IconSortBy is indexed by the enum value, so it needs one sprite per Filter, in
         // declaration order.
         m_IcoCurrentSortBy.sprite = m_IconSortBy[(int)m_CurrentFilter];
-        m_LabelCurrentSortBy.text = m_CurrentFilter.ToString();
+        m_LabelCurrentSortBy.text = Singleton<LocalizationManager>.Instance.GetString(GetSortByLabel(m_CurrentFilter));
 
         // Changing the sort always starts over from the first page of that filter.
         m_CurrentPage = 0;
@@ -432,7 +432,7 @@ public class GalleryWindow : BaseWindow
         else
         {
 			// This is checked before the new popup loads. If a message popup was already open, the
-			// previous one is hidden and removed after the "no result" popup is requested.
+			// "no result" popup just loaded (GetWindow finds the newest) is hidden and removed again.
 			bool hasOpenedPopup = (WindowManager.Instance.GetWindow(WindowID.ID.MessagePopup) != null);
 
 			MessagePopup.LoadPopup(delegate (MessagePopup popup)

@@ -47,8 +47,9 @@ public class GoldfishServer : ServerManager
 		{
 				if (!InternetConnected())
 				{
-						// If no message popup was open, the one just loaded is hidden and removed
-						// again after use.
+						// If a message popup was already open, the one just loaded (the window loads
+						// at once and GetWindow finds the newest) only serves the callback and is
+						// hidden and removed again.
 						bool useTempPopup = Singleton<WindowManager>.Instance.GetWindow(WindowID.ID.MessagePopup);
 
 						BasePopup<MessagePopup>.LoadPopup((popup) =>

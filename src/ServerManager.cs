@@ -83,6 +83,7 @@ public abstract class ServerManager : Singleton<ServerManager>
                     m_Callback.Invoke(true, WWW.UnEscapeURL(m_Request.downloadHandler.text));
                 }
             }
+            m_Request.Dispose();
         }
     }
 

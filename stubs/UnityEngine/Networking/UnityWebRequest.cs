@@ -52,6 +52,9 @@ namespace UnityEngine.Networking
 
 		/// <summary>The network error, or "HTTP/1.1 code reason" for an HTTP error status; null otherwise.</summary>
 		public string error => m_Reply == null ? null : m_Reply.m_Error ?? (m_Reply.m_Code >= 400 ? "HTTP/1.1 " + m_Reply.m_Status : null);
+
+		/// <summary>Releases the request; nothing native is held here.</summary>
+		public void Dispose() { }
 	}
 
 	/// <summary>The AsyncOperation a coroutine yields on while the request runs.</summary>
