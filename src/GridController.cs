@@ -89,11 +89,12 @@ public class GridController : Singleton<GridController>
 
             // When the hit came from another raycaster, such as a UI one, its world position is
             // not a point on the track. The physics raycaster is run again and its first hit is
-            // used instead.
+            // used instead; with no hit, the tile position is kept.
             if (i_EventData.pointerCurrentRaycast.module != m_PhysicsRaycaster)
             {
                 m_RaycastResults.Clear();
                 m_PhysicsRaycaster.Raycast(i_EventData, m_RaycastResults);
+                if (m_RaycastResults.Count == 0) return;
                 l_WorldPosition = m_RaycastResults[0].worldPosition;
             }
 
@@ -110,8 +111,9 @@ public class GridController : Singleton<GridController>
     }
 
     /// <summary>
-    /// Allocates the arrays only once, then clears them on every call. Shadow objects are returned
-    /// to the pool before the counts are cleared, so they are not left orphaned in the scene.
+    /// Allocates the arrays only once, then clears them on every call. Shadow, blocked and
+    /// bounding-box objects are returned to the pool before the arrays are cleared, so they are not
+    /// left orphaned in the scene.
     /// </summary>
     public void RecreateTrack()
     {
@@ -144,8 +146,10 @@ public class GridController : Singleton<GridController>
                 for (int l_Z = 0; l_Z < m_GridZ; l_Z++)
                 {
                     m_AllTiles[l_X, l_Y, l_Z] = false;
+                    if (m_AllInvalidTiles[l_X, l_Y, l_Z] != null) RemoveInvalidSpot(m_AllInvalidTiles[l_X, l_Y, l_Z]);
                     m_AllInvalidTiles[l_X, l_Y, l_Z] = null;
                     m_BoundingBoxTiles[l_X, l_Y, l_Z] = false;
+                    if (m_BoundingBoxTilesUsed[l_X, l_Y, l_Z] != null) PoolManager.Instance.PoolObject(m_BoundingBoxTilesUsed[l_X, l_Y, l_Z]);
                     m_BoundingBoxTilesUsed[l_X, l_Y, l_Z] = null;
                 }
             }

@@ -93,9 +93,9 @@ public class PiecePanel : MonoBehaviour
         // Check if we are dropping a valid piece
         if(m_LoadedPiece == null)
         {
-            // Layer 5 is Unity's built-in UI layer; the piece spawns only once the pointer leaves
-            // UI and no other piece is held.
-            if(i_Data.pointerCurrentRaycast.gameObject.layer != 5 && PieceConstruct.m_MouseDownPiece == null)
+            // Layer 5 is Unity's built-in UI layer; the piece spawns only once the pointer is over
+            // an object outside the UI and no other piece is held.
+            if(i_Data.pointerCurrentRaycast.gameObject != null && i_Data.pointerCurrentRaycast.gameObject.layer != 5 && PieceConstruct.m_MouseDownPiece == null)
             {
                 CreateObject();
 
