@@ -143,6 +143,7 @@ public class CircuitEditorCamera : Singleton<CircuitEditorCamera> {
 
 
 
+        m_SM.AddCallback((int)States.Normal, StateMachine.CallbackType.FIXED_UPDATE, FixedUpdateTransition);
         m_SM.AddCallback((int)States.Normal, StateMachine.CallbackType.LATE_UPDATE,LateUpdateNormal);
         m_SM.SetState((int)States.Normal);
     }
@@ -223,6 +224,7 @@ public class CircuitEditorCamera : Singleton<CircuitEditorCamera> {
     public override void OnDestroy()
     {
         base.OnDestroy();
+        LoadingWindow.m_CloseCallback -= LoadingWindowClosed;
         m_Input.BeginDrag_Evt -= DragStart;
         m_Input.EndDrag_Evt -= DragEnd;
         m_Input.Down_Evt -= PointerDown;
@@ -239,14 +241,13 @@ public class CircuitEditorCamera : Singleton<CircuitEditorCamera> {
         Vector3 l_Target = Quaternion.Euler(0, 45, 0) * new Vector3(i_Move.x, 0, i_Move.y) * m_UIMoveSpeed;
         Vector3 l_Res = m_Transform.position + l_Target;
         
-        // The ground point is sampled before moving, so Rotate pivots around the point under the
-        // old position.
-        SetCameraTarget();
         if (!m_CurrentBounds.Contains(l_Res))
         {
             l_Res = m_CurrentBounds.ClosestPoint(l_Res);
         }
         m_Transform.position = l_Res;
+        // The ground point is sampled after moving, so Rotate pivots around the point now in view.
+        SetCameraTarget();
     }
 
     public void SetCameraTarget()
@@ -364,7 +365,9 @@ public class CircuitEditorCamera : Singleton<CircuitEditorCamera> {
         m_Raycaster.eventMask = m_DragMask;
         m_RaycastResults.Clear();
         m_Raycaster.Raycast(i_Data, m_RaycastResults);
-        // Takes the first hit as the pointer's raycast; an empty hit list throws here.
+        // Takes the first hit as the pointer's raycast; with no ground under the pointer there is
+        // nothing to pan against, so the pointer is not tracked.
+        if (m_RaycastResults.Count == 0) return;
         i_Data.pointerCurrentRaycast = m_RaycastResults[0];
         m_Pointers.Add(i_Data);
         if (m_Pointers.Count == 1)
