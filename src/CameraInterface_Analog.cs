@@ -37,15 +37,15 @@ public class CameraInterface_Analog : MonoBehaviour, IPointerDownHandler, IPoint
     {
         if(m_PointerData != null)
         {
-            Vector2 pos = m_PointerData.position - m_ScreenPos;
+            // The pixel offset is divided by the canvas scale, so the distances below are canvas
+            // units whatever the screen height.
+            Vector2 pos = (m_PointerData.position - m_ScreenPos) / (Screen.height / 768f);
 
             // Per axis, distances under m_MinDist give 0 and m_MaxDist or beyond give 1, sign
-            // kept; with 25 and 300, a 162.5 px offset gives 0.5.
+            // kept; with 25 and 300, a 162.5 unit offset gives 0.5.
             pos.x = Mathf.Clamp01((Mathf.Abs(pos.x) - m_MinDist) / (m_MaxDist - m_MinDist)) * Mathf.Sign(pos.x);
             pos.y = Mathf.Clamp01((Mathf.Abs(pos.y) - m_MinDist) / (m_MaxDist - m_MinDist)) * Mathf.Sign(pos.y);
-            // Divides by the canvas scale after the dead-zone mapping, so on screens taller than
-            // 768 px the result shrinks; ClampMagnitude then caps diagonals at length 1.
-            pos /= (Screen.height / 768f);
+            // ClampMagnitude caps diagonals at length 1.
             pos = Vector3.ClampMagnitude(pos, 1f);
 
             Singleton<CircuitEditorCamera>.Instance.Move(pos);

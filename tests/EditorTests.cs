@@ -51,6 +51,19 @@ public class EditorTests : GameTest
 		Assert.NotNull(Open<ItemLockWithCoinPopup>());
 	}
 
+	/// <summary>The camera pad held at full deflection moves the view at the camera's full pad speed, whatever the screen height.</summary>
+	[Fact]
+	public void TheCameraPadAtFullDeflectionMovesTheViewAtFullSpeed()
+	{
+		OpenEditor(ThemeType.UnderTheBed);
+		Transform l_Camera = CircuitEditorCamera.Instance.transform;
+		Vector3 l_Start = l_Camera.position;
+		PointerHost.Press(Object.FindObjectOfType<CameraInterface_Analog>().gameObject, new Vector2(540, 960));
+		Engine.Step();
+		PointerHost.Release();
+		Assert.Equal(CircuitEditorCamera.Instance.m_UIMoveSpeed, Vector3.Distance(l_Start, l_Camera.position), 2);
+	}
+
 	/// <summary>The closed loop of the first test, with its start at (10,10).</summary>
 	static void PlaceLoop()
 	{
