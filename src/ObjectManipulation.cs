@@ -67,12 +67,11 @@ public class ObjectManipulation : MonoBehaviour
             switch (m_Type)
             {
                 case Type.Position:
-                    // Position is set to the raw random vector here, while Update aims at initial
-                    // position plus the vector.
-                    m_Object.localPosition = m_RandomVector;
+                    // Placed where Update aims: the initial position plus the vector.
+                    m_Object.localPosition = m_InitialPosition + m_RandomVector;
                     break;
                 case Type.Rotation:
-                    m_Object.localRotation = Quaternion.Euler(m_RandomVector);
+                    m_Object.localRotation = m_InitialRotation * Quaternion.Euler(m_RandomVector);
                     break;
                 case Type.Scale:
                     m_Object.localScale = m_RandomVector;
@@ -97,7 +96,7 @@ public class ObjectManipulation : MonoBehaviour
                     break;
                 case Type.Rotation:
                     m_Object.localRotation = Quaternion.Lerp(m_Object.localRotation,
-                        Quaternion.Euler(m_InitialRotation * m_RandomVector), m_Speed * Time.deltaTime);
+                        m_InitialRotation * Quaternion.Euler(m_RandomVector), m_Speed * Time.deltaTime);
                     break;
                 case Type.Scale:
                     m_Object.localScale = Vector3.Lerp(m_Object.localScale,
