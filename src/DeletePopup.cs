@@ -23,8 +23,6 @@ public class DeletePopup : BasePopup<DeletePopup>
     void Start ()
     {
         m_IsPopup = true;
-        m_Yes = LocalizationManager.Instance.GetString(LocID.id_ConfirmationBtn_Yes);
-        m_No = LocalizationManager.Instance.GetString(LocID.id_ConfirmationBtn_No);
     }
 
     void OnDestroy()
@@ -39,6 +37,9 @@ public class DeletePopup : BasePopup<DeletePopup>
     {
         m_TitleLabel.text = _Title;
         m_MessageLabel.text = _message;
+        // Read here, as the popup's loaded callback calls this before Start.
+        m_Yes = LocalizationManager.Instance.GetString(LocID.id_ConfirmationBtn_Yes);
+        m_No = LocalizationManager.Instance.GetString(LocID.id_ConfirmationBtn_No);
         m_CancelButtonText.text = _buttonCancel ?? m_No;
         m_ConfirmButtonText.text = _buttonConfirm ?? m_Yes;
     }

@@ -87,6 +87,8 @@ public class SelectThemePopup : BasePopup<SelectThemePopup>
 	public void OnClick_Cancel()
 	{
 		if(m_Callback_Cancel != null) m_Callback_Cancel();
+		// Cleared so the OnDestroy that follows Close does not report the cancel again.
+		m_Callback_Cancel = null;
 		Close(false);
 	}
 }
