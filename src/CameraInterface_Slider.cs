@@ -38,7 +38,8 @@ public class CameraInterface_Slider : MonoBehaviour, IPointerDownHandler, IPoint
 
     public void OnPointerUp(PointerEventData i_Data)
     {
-        m_PointerData = null;
+        if (i_Data == m_PointerData)
+            m_PointerData = null;
     }
 
     void LateUpdate()

@@ -100,7 +100,8 @@ public class CircuitEditorWindow : BaseWindow
 		{
 			m_CircuitWarning.SetActive(value: false);
 			// The feedback plays only on the change from not valid to valid, not on every refresh
-			// while the track stays valid.
+			// while the track stays valid; a circuit valid on first load counts as valid already.
+			if (i_Init) m_CircuitValid = true;
 			if (!i_Init && !m_CircuitValid)
 			{
 				bool isMultiSelection = false;

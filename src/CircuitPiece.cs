@@ -153,8 +153,7 @@ public class CircuitPiece : BasePiece
 
     public override void SetStatic(bool i_Static)
     {
-        // The root is always set static whatever i_Static is; only the meshes follow the argument.
-        gameObject.isStatic = true;
+        gameObject.isStatic = i_Static;
 
         for (int i = 0; i < m_PieceMeshList.Count; i++)
         {

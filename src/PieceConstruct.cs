@@ -113,10 +113,12 @@ public abstract class PieceConstruct : MonoBehaviour
     }
 
     /// <summary>
-    /// Detaches from FingerInput so that a destroyed piece gets no more events.
+    /// Detaches from FingerInput and the loading window so that a destroyed piece gets no more
+    /// events.
     /// </summary>
     private void OnDestroy()
     {
+        LoadingWindow.m_CloseCallback -= LoadingWindowClosed;
         if (m_FingerInput != null)
         {
             m_FingerInput.Drag_Evt -= Drag;
