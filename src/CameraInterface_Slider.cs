@@ -61,7 +61,7 @@ public class CameraInterface_Slider : MonoBehaviour, IPointerDownHandler, IPoint
             kp = Mathf.Lerp(kp, t, lerp * Time.deltaTime);
             m_Knob.localPosition = m_TapBounds.min + m_TapBounds.size * kp;
             
-            Singleton<CircuitEditorCamera>.Instance.SetZoomDelta(kp);
+            Singleton<CircuitEditorCamera>.Instance.SetZoomPercent(kp);
         }
     }
 

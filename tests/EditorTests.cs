@@ -51,9 +51,9 @@ public class EditorTests : GameTest
 		Assert.NotNull(Open<ItemLockWithCoinPopup>());
 	}
 
-	/// <summary>The camera pad held at full deflection moves the view at the camera's full pad speed, whatever the screen height.</summary>
+	/// <summary>The camera pad held at full deflection moves the view at the camera's full pad speed, whatever the screen height; the zoom bar's knob sets the zoom from where it is held.</summary>
 	[Fact]
-	public void TheCameraPadAtFullDeflectionMovesTheViewAtFullSpeed()
+	public void TheCameraPadMovesTheViewAtFullSpeedAndTheZoomBarSetsTheZoom()
 	{
 		OpenEditor(ThemeType.UnderTheBed);
 		Transform l_Camera = CircuitEditorCamera.Instance.transform;
@@ -62,6 +62,17 @@ public class EditorTests : GameTest
 		Engine.Step();
 		PointerHost.Release();
 		Assert.Equal(CircuitEditorCamera.Instance.m_UIMoveSpeed, Vector3.Distance(l_Start, l_Camera.position), 2);
+
+		// Held at the right end, then at the left end: the zoom comes back in to its least.
+		GameObject l_Bar = Object.FindObjectOfType<CameraInterface_Slider>().gameObject;
+		foreach (float l_X in new[] { 200f, -200f })
+		{
+			Vector3 l_Point = l_Bar.transform.TransformPoint(new Vector3(l_X, 0f, 0f));
+			PointerHost.Press(l_Bar, new Vector2(l_Point.x, l_Point.y));
+			Engine.Advance(1f);
+			PointerHost.Release();
+		}
+		Assert.InRange(CircuitEditorCamera.Instance.m_CurrentZoom, CircuitEditorCamera.Instance.m_ZoomMinPerspective, CircuitEditorCamera.Instance.m_ZoomMinPerspective + 5f);
 	}
 
 	/// <summary>The closed loop of the first test, with its start at (10,10).</summary>
