@@ -38,7 +38,8 @@ public class CameraInterface_Slider : MonoBehaviour, IPointerDownHandler, IPoint
 
     public void OnPointerUp(PointerEventData i_Data)
     {
-        m_PointerData = null;
+        if (i_Data == m_PointerData)
+            m_PointerData = null;
     }
 
     void LateUpdate()
@@ -60,7 +61,7 @@ public class CameraInterface_Slider : MonoBehaviour, IPointerDownHandler, IPoint
             kp = Mathf.Lerp(kp, t, lerp * Time.deltaTime);
             m_Knob.localPosition = m_TapBounds.min + m_TapBounds.size * kp;
             
-            Singleton<CircuitEditorCamera>.Instance.SetZoomDelta(kp);
+            Singleton<CircuitEditorCamera>.Instance.SetZoomPercent(kp);
         }
     }
 
