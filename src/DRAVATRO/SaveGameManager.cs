@@ -327,7 +327,7 @@ namespace DRAVATRO
 							}
 						}
 
-						if( index >= iterations )
+						if( index > iterations )
 						{
 							throw new Exception( "Corrupted savegame, wrong MD5 match" );
 						}
@@ -374,7 +374,7 @@ namespace DRAVATRO
 				{
 					if( ms == null )
 					{
-						index = iterations;
+						index = iterations + 1;
 						break;
 					}
 
@@ -436,7 +436,7 @@ namespace DRAVATRO
 				}
 			}
 
-			if( index >= iterations )
+			if( index > iterations )
 			{
 				return false;
 			}
