@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Globalization;
+using DRAVATRO.Audio;
 using DRAVATRO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -61,6 +63,38 @@ public class PlatformTests : GameTest
 		}
 	}
 
+	/// <summary>A sound event of i_Length seconds on its own object, as a bank holds it.</summary>
+	static AudioEvent Sound(string i_Name, float i_Length)
+	{
+		GameObject l_Object = new GameObject(i_Name);
+		l_Object.AddComponent<AudioSource>().clip = new AudioClip { m_Length = i_Length };
+		return l_Object.AddComponent<AudioEvent>();
+	}
+
+	/// <summary>Sound containers set up from code: a blend container given its events after Awake, a sequence muted and unmuted, a handler with no bank.</summary>
+	[Fact]
+	public void SoundContainersSetUpFromCodePlayAndMute()
+	{
+		AudioEvent l_Engine = Sound("engine", 5f);
+		AudioBlendContainer l_Blend = new GameObject("Blend").AddComponent<AudioBlendContainer>();
+		l_Blend.m_AudioEventGroupList.Add(new AudioBlendContainer.AudioEventGroup());
+		l_Blend.m_AudioEventGroupList[0].m_BlendAudioEvents.Add(new AudioBlendContainer.BlendAudioEvent { m_AudioEvent = l_Engine, m_EndPower = 100f });
+		l_Blend.Play();
+		Assert.True(l_Blend.IsPlaying() && l_Engine.IsPlaying());
+
+		AudioEvent l_Horn = Sound("horn", 5f);
+		AudioIncrementalPlay l_Sequence = new GameObject("Sequence").AddComponent<AudioIncrementalPlay>();
+		l_Sequence.m_Sequence.Add(new AudioIncrementalPlay.SequenceItem { m_AudioEvent = l_Horn });
+		l_Sequence.Play();
+		l_Sequence.Mute(true);
+		l_Sequence.Mute(false);
+		Assert.Equal(1f, l_Horn.m_MySource.volume);
+
+		AudioHandler l_Handler = new GameObject("Handler").AddComponent<AudioHandler>();
+		Engine.Step();
+		l_Handler.StopAll();
+	}
+
 	/// <summary>The Android build's first scene, started as the player starts it: the device's downloader is refused the licence.</summary>
 	[Fact]
 	public void TheDownloadSceneAsksForATouchAndStopsAtTheRefusedLicence()
@@ -98,6 +132,12 @@ public class PlatformTests : GameTest
 		l_Device.SendMessage("NewState", "DOWNLOADING");
 		l_Device.SendMessage("DownloadProgress", "200;50;4000;1.5");
 		Assert.Equal(("25.00% (4.00 s)", 0.25f, "DOWNLOADING"), (l_Screen.m_DownloadLabel.text, l_Screen.m_DownloadSlider.fillAmount, l_Screen.m_DownloadStatusLabel.text));
+		// On a device whose decimal separator is a comma, the speed is still read as the plugin writes it.
+		CultureInfo l_Culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+		l_Device.SendMessage("DownloadProgress", "200;100;2000;1.5");
+		CultureInfo.CurrentCulture = l_Culture;
+		Assert.Equal(0.5f, l_Screen.m_DownloadSlider.fillAmount);
 
 		l_Device.SendMessage("DownloadFinished", "");
 		Assert.Equal("ERROR: OBB data is not ready", l_Screen.m_DownloadStatusLabel.text);

@@ -158,7 +158,7 @@ namespace DRAVATRO
 			m_CurrentProgress.m_Progress = (float)((float)((float)l_CurrentBytes / (float)m_CurrentProgress.m_TotalBytes));
 
 			m_CurrentProgress.m_RemainingTime = long.Parse(ls_Parts[2]) / 1000.0f;
-			m_CurrentProgress.m_Speed = float.Parse(ls_Parts[3]);
+			m_CurrentProgress.m_Speed = float.Parse(ls_Parts[3], System.Globalization.CultureInfo.InvariantCulture);
 
 			m_DownloadProgressCB(m_CurrentState, m_CurrentProgress, string.Empty);
 		}

@@ -100,15 +100,15 @@ namespace DRAVATRO.Audio
 		}
 
 		/// <summary>
-		/// With no blend events this returns whether any group has events, which is false, so an
-		/// empty container never counts as playing.
+		/// Blend events added after Awake are picked up here. An empty container never counts as
+		/// playing.
 		/// </summary>
 		public override bool IsPlaying()
 		{
 			if (m_ContainAudioSource)
 				return !Paused && m_IsPlaying;
 			else
-				return CheckForAudioSource();
+				return CheckForAudioSource() && m_IsPlaying;
 		}
 
 		public override void SetVolume(float i_Volume)

@@ -157,12 +157,12 @@ namespace DRAVATRO.Audio
 		//=============================================================================
 		public void StopAll()
 		{
-			// Unlike the other calls, this does not check that resources are loaded and reads the
-			// controller directly.
-			foreach (KeyValuePair<AudioID_Global, AudioEventBase> lpair in m_controller.m_AudioEvents)
-			{
-				lpair.Value.Stop();
-			}
+			// Like the other calls, this is ignored until a controller is available.
+			if (m_RessourcesLoaded)
+				foreach (KeyValuePair<AudioID_Global, AudioEventBase> lpair in m_controller.m_AudioEvents)
+				{
+					lpair.Value.Stop();
+				}
 		}
 		//=============================================================================
 		//Pause

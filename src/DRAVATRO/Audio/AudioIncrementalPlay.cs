@@ -99,7 +99,8 @@ namespace DRAVATRO.Audio
 					}
 				}
 				Paused = false;
-				enabled = true;
+				// The timers resume only for a sound played since the last reset.
+				enabled = m_CurrentSequenceItem != null;
 				return;
 			}
 
@@ -191,8 +192,12 @@ namespace DRAVATRO.Audio
 			
 			if (i_Enable)
 			{
-				// Unmuting does not restore volume; only the mute flag is cleared.
 				SetVolume(0f);
+			}
+			else
+			{
+				// Unmuting restores full volume, as AudioEvent does.
+				SetVolume(1f);
 			}
 		}
 
