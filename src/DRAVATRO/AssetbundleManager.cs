@@ -23,7 +23,6 @@ namespace DRAVATRO
         [SerializeField, EnumFlags] private ManifestLocation m_ManifestLocation = ManifestLocation.Local;
         [SerializeField] private string m_ServerPath = string.Empty;
         public readonly Dictionary<string, LoadedAssetbundle> m_Bundles = new Dictionary<string, LoadedAssetbundle>();
-        private List<string> m_DependenciesUnloader = new List<string>();
 
         public override void Awake()
         {
@@ -51,7 +50,18 @@ namespace DRAVATRO
 #if UNITY_ANDROID && !UNITY_EDITOR
 		    m_LocalPath = "jar:file://" + Application.dataPath + "!/assets/";
 #endif
-#if !UNITY_WEBGL
+            // Bundles are built per platform, each in its own folder.
+#if UNITY_IOS
+            m_Platform = "ios";
+#elif UNITY_TVOS
+            m_Platform = "tvos";
+#elif UNITY_STANDALONE_OSX
+            m_Platform = "osx";
+#elif UNITY_STANDALONE_WIN
+            m_Platform = "windows";
+#elif UNITY_STANDALONE_LINUX
+            m_Platform = "linux";
+#elif !UNITY_WEBGL
             m_Platform = "android";
 #else
             m_Platform = "webgl";
@@ -222,20 +232,20 @@ namespace DRAVATRO
         {
             if (m_Bundles.ContainsKey(bundleName))
             {
-                m_DependenciesUnloader.Clear();
-                m_DependenciesUnloader.Add(bundleName);
-                var count = m_DependenciesUnloader.Count;
+                var dependenciesUnloader = new List<string>();
+                dependenciesUnloader.Add(bundleName);
+                var count = dependenciesUnloader.Count;
                 for (int i = 0; i < count;)
                 {
-                    var dependency = m_DependenciesUnloader[i];
+                    var dependency = dependenciesUnloader[i];
                     var manifest = GetManifest(dependency);
                     var added = false;
                     foreach (var asset in manifest.GetDirectDependencies(dependency))
                     {
-                        if (!m_DependenciesUnloader.Contains(asset))
+                        if (!dependenciesUnloader.Contains(asset))
                         {
                             added = true;
-                            m_DependenciesUnloader.Insert(i, asset);
+                            dependenciesUnloader.Insert(i, asset);
                             ++count;
                         }
                     }
@@ -261,7 +271,7 @@ namespace DRAVATRO
 
         private IEnumerator UnLoadAllAssetBundleCoroutine(bool forceUnload)
         {
-            foreach (var entry in m_Bundles)
+            foreach (var entry in m_Bundles.ToList())
             {
                 while (!m_Bundles[entry.Key].m_IsLoaded)
                     yield return null;
