@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Globalization;
 using DRAVATRO.Audio;
+using DRAVATRO.UI;
 using DRAVATRO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -93,6 +94,45 @@ public class PlatformTests : GameTest
 		AudioHandler l_Handler = new GameObject("Handler").AddComponent<AudioHandler>();
 		Engine.Step();
 		l_Handler.StopAll();
+	}
+
+	/// <summary>A UI object under i_Parent at local i_X, given a size.</summary>
+	static RectTransform Rect(string i_Name, Transform i_Parent, float i_X, float i_Width)
+	{
+		RectTransform l_Rect = new GameObject(i_Name).AddComponent<RectTransform>();
+		l_Rect.SetParent(i_Parent, false);
+		l_Rect.localPosition = new Vector3(i_X, 0f, 0f);
+		l_Rect.sizeDelta = new Vector2(i_Width, 100f);
+		return l_Rect;
+	}
+
+	/// <summary>A paged scroll view away from the world origin, as on a screen-space canvas, rebuilt every frame: a tap keeps its page; emptied, then refilled, it shows its dots again.</summary>
+	[Fact]
+	public void APagedScrollViewOffTheOriginKeepsItsPageAndItsDots()
+	{
+		RectTransform l_View = Rect("Scroll", null, 640f, 100f);
+		l_View.gameObject.SetActive(false);
+		ScrollRect l_Scroll = l_View.gameObject.AddComponent<ScrollRect>();
+		l_Scroll.vertical = false;
+		l_Scroll.content = Rect("Content", l_View, 0f, 1500f);
+		for (int i = 0; i < 3; i++) Rect("Panel", l_Scroll.content, i * 500f - 500f, 100f).gameObject.AddComponent<LayoutElement>();
+		ScrollRectHelper l_Helper = l_View.gameObject.AddComponent<ScrollRectHelper>();
+		(l_Helper.m_ScrollType, l_Helper.m_RuntimeUpdate) = (ScrollRectHelper.Focus.FastFocus, true);
+		l_Helper.m_Dot = Rect("Dot", l_View, 0f, 10f).gameObject;
+		l_Helper.m_Dot.AddComponent<Image>();
+		l_View.gameObject.SetActive(true);
+		Engine.Step();
+		l_Helper.SetPanel(1, true);
+		l_Helper.OnBeginDrag(null);
+		l_Helper.OnEndDrag(null);
+		Engine.Advance(1f);
+		Assert.Equal(1, l_Helper.CurrentPanel);
+
+		foreach (LayoutElement l_Panel in l_Scroll.content.GetComponentsInChildren<LayoutElement>()) Object.Destroy(l_Panel.gameObject);
+		Engine.Advance(0.1f);
+		for (int i = 0; i < 2; i++) Rect("Panel", l_Scroll.content, i * 500f, 100f).gameObject.AddComponent<LayoutElement>();
+		Engine.Advance(0.1f);
+		Assert.Equal(2, l_View.GetComponentsInChildren<Image>().Length);
 	}
 
 	/// <summary>The Android build's first scene, started as the player starts it: the device's downloader is refused the licence.</summary>

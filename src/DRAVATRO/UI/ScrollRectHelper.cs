@@ -331,7 +331,9 @@ namespace DRAVATRO.UI
             {
                 for (int i = m_DotsList.Count - 1; i >= layoutElements.Count; i--)
                 {
-                    Destroy(m_DotsList[i].gameObject);
+                    // The first dot is the template, kept for a later rebuild.
+                    if (i > 0)
+                        Destroy(m_DotsList[i].gameObject);
                     m_DotsList.RemoveAt(i);
                 }
                 // Active/Instantiate the rest of Dots
@@ -389,7 +391,7 @@ namespace DRAVATRO.UI
             
             if (m_ScrollRect.horizontal)
             {
-                pos = m_Panels[i_PanelRef].position.x;
+                pos = m_Panels[i_PanelRef].position.x - m_MaskCenterPos.x;
                 if (m_ScrollRect.horizontalNormalizedPosition < 0.0f)
                 {
                     return 0;
@@ -403,7 +405,7 @@ namespace DRAVATRO.UI
             {
                 // Y is negated, and normalized position 1 is the top, so below 0 maps to the last
                 // page.
-                pos = -m_Panels[i_PanelRef].position.y;
+                pos = -(m_Panels[i_PanelRef].position.y - m_MaskCenterPos.y);
                 if (m_ScrollRect.verticalNormalizedPosition < 0.0f)
                 {
                     return m_Panels.Count - 1;       // Inverted
