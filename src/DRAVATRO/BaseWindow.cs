@@ -109,8 +109,8 @@ namespace DRAVATRO
 			}
 			else
 			{
-	            // With no intro animation, the window goes straight to Idle. StateIdle_Enter then
-	            // enables the buttons, and the EnableButtons(false) call runs after it.
+	            // With no intro animation, the window goes to Idle on the next update; its
+	            // StateIdle_Enter enables the buttons again after the EnableButtons(false) below.
 	            m_WindowSM.SetState((int)WindowState.Idle);
 	            EnableButtons(false);
 			}

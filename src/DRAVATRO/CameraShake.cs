@@ -69,8 +69,9 @@ namespace DRAVATRO
         /// <summary> Called to shake the camera, in a normalized direction </summary>
         public void Shake(Vector3 i_HitDirection)
         {
-            // Stores back curretn camera position
-            m_Position = m_CameraTransform.position;
+            // Stores back curretn camera position, unless a shake is still moving it
+            if (!enabled)
+                m_Position = m_CameraTransform.position;
             // Adds an external force
             m_Spring.ApplyForce(i_HitDirection);
             // Activates this object

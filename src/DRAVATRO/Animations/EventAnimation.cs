@@ -27,7 +27,8 @@ namespace DRAVATRO.Animations
             {
                 if (i_Animation != null && m_Clip != null)
                 {
-                    i_Animation.Play(m_Clip.name);
+                    if (i_Animation.Play(m_Clip.name))
+                        i_Animation[m_Clip.name].speed = m_Speed;
                 }
             }
         }
