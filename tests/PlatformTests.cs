@@ -1,4 +1,7 @@
 using System.Collections;
+using System.Globalization;
+using DRAVATRO.Audio;
+using DRAVATRO.UI;
 using DRAVATRO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -61,6 +64,77 @@ public class PlatformTests : GameTest
 		}
 	}
 
+	/// <summary>A sound event of i_Length seconds on its own object, as a bank holds it.</summary>
+	static AudioEvent Sound(string i_Name, float i_Length)
+	{
+		GameObject l_Object = new GameObject(i_Name);
+		l_Object.AddComponent<AudioSource>().clip = new AudioClip { m_Length = i_Length };
+		return l_Object.AddComponent<AudioEvent>();
+	}
+
+	/// <summary>Sound containers set up from code: a blend container given its events after Awake, a sequence muted and unmuted, a handler with no bank.</summary>
+	[Fact]
+	public void SoundContainersSetUpFromCodePlayAndMute()
+	{
+		AudioEvent l_Engine = Sound("engine", 5f);
+		AudioBlendContainer l_Blend = new GameObject("Blend").AddComponent<AudioBlendContainer>();
+		l_Blend.m_AudioEventGroupList.Add(new AudioBlendContainer.AudioEventGroup());
+		l_Blend.m_AudioEventGroupList[0].m_BlendAudioEvents.Add(new AudioBlendContainer.BlendAudioEvent { m_AudioEvent = l_Engine, m_EndPower = 100f });
+		l_Blend.Play();
+		Assert.True(l_Blend.IsPlaying() && l_Engine.IsPlaying());
+
+		AudioEvent l_Horn = Sound("horn", 5f);
+		AudioIncrementalPlay l_Sequence = new GameObject("Sequence").AddComponent<AudioIncrementalPlay>();
+		l_Sequence.m_Sequence.Add(new AudioIncrementalPlay.SequenceItem { m_AudioEvent = l_Horn });
+		l_Sequence.Play();
+		l_Sequence.Mute(true);
+		l_Sequence.Mute(false);
+		Assert.Equal(1f, l_Horn.m_MySource.volume);
+
+		AudioHandler l_Handler = new GameObject("Handler").AddComponent<AudioHandler>();
+		Engine.Step();
+		l_Handler.StopAll();
+	}
+
+	/// <summary>A UI object under i_Parent at local i_X, given a size.</summary>
+	static RectTransform Rect(string i_Name, Transform i_Parent, float i_X, float i_Width)
+	{
+		RectTransform l_Rect = new GameObject(i_Name).AddComponent<RectTransform>();
+		l_Rect.SetParent(i_Parent, false);
+		l_Rect.localPosition = new Vector3(i_X, 0f, 0f);
+		l_Rect.sizeDelta = new Vector2(i_Width, 100f);
+		return l_Rect;
+	}
+
+	/// <summary>A paged scroll view away from the world origin, as on a screen-space canvas, rebuilt every frame: a tap keeps its page; emptied, then refilled, it shows its dots again.</summary>
+	[Fact]
+	public void APagedScrollViewOffTheOriginKeepsItsPageAndItsDots()
+	{
+		RectTransform l_View = Rect("Scroll", null, 640f, 100f);
+		l_View.gameObject.SetActive(false);
+		ScrollRect l_Scroll = l_View.gameObject.AddComponent<ScrollRect>();
+		l_Scroll.vertical = false;
+		l_Scroll.content = Rect("Content", l_View, 0f, 1500f);
+		for (int i = 0; i < 3; i++) Rect("Panel", l_Scroll.content, i * 500f - 500f, 100f).gameObject.AddComponent<LayoutElement>();
+		ScrollRectHelper l_Helper = l_View.gameObject.AddComponent<ScrollRectHelper>();
+		(l_Helper.m_ScrollType, l_Helper.m_RuntimeUpdate) = (ScrollRectHelper.Focus.FastFocus, true);
+		l_Helper.m_Dot = Rect("Dot", l_View, 0f, 10f).gameObject;
+		l_Helper.m_Dot.AddComponent<Image>();
+		l_View.gameObject.SetActive(true);
+		Engine.Step();
+		l_Helper.SetPanel(1, true);
+		l_Helper.OnBeginDrag(null);
+		l_Helper.OnEndDrag(null);
+		Engine.Advance(1f);
+		Assert.Equal(1, l_Helper.CurrentPanel);
+
+		foreach (LayoutElement l_Panel in l_Scroll.content.GetComponentsInChildren<LayoutElement>()) Object.Destroy(l_Panel.gameObject);
+		Engine.Advance(0.1f);
+		for (int i = 0; i < 2; i++) Rect("Panel", l_Scroll.content, i * 500f, 100f).gameObject.AddComponent<LayoutElement>();
+		Engine.Advance(0.1f);
+		Assert.Equal(2, l_View.GetComponentsInChildren<Image>().Length);
+	}
+
 	/// <summary>The Android build's first scene, started as the player starts it: the device's downloader is refused the licence.</summary>
 	[Fact]
 	public void TheDownloadSceneAsksForATouchAndStopsAtTheRefusedLicence()
@@ -98,6 +172,12 @@ public class PlatformTests : GameTest
 		l_Device.SendMessage("NewState", "DOWNLOADING");
 		l_Device.SendMessage("DownloadProgress", "200;50;4000;1.5");
 		Assert.Equal(("25.00% (4.00 s)", 0.25f, "DOWNLOADING"), (l_Screen.m_DownloadLabel.text, l_Screen.m_DownloadSlider.fillAmount, l_Screen.m_DownloadStatusLabel.text));
+		// On a device whose decimal separator is a comma, the speed is still read as the plugin writes it.
+		CultureInfo l_Culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+		l_Device.SendMessage("DownloadProgress", "200;100;2000;1.5");
+		CultureInfo.CurrentCulture = l_Culture;
+		Assert.Equal(0.5f, l_Screen.m_DownloadSlider.fillAmount);
 
 		l_Device.SendMessage("DownloadFinished", "");
 		Assert.Equal("ERROR: OBB data is not ready", l_Screen.m_DownloadStatusLabel.text);
