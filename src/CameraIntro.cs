@@ -68,8 +68,10 @@ public class CameraIntro : DRAVATRO.Singleton<CameraIntro>
 
 	void Update()
 	{
-		m_Timer += Time.deltaTime;
-		// A touch can skip the intro only after m_DisplayMinTime seconds, and only once.
+		// The timer runs only while the intro shows, after the loading window has closed; a touch
+		// can skip the intro only after m_DisplayMinTime seconds of it, and only once.
+		if(m_AnimatorCallback.enabled)
+			m_Timer += Time.deltaTime;
 		if(m_Timer > m_DisplayMinTime && !m_IntroOver)
 		{
 			if(Input.touchCount > 0)
@@ -109,9 +111,9 @@ public class CameraIntro : DRAVATRO.Singleton<CameraIntro>
 	{
 		Rect captureRect = new Rect ();
 		
-		// Capture area is m_ScreenWidthRatio times the screen height wide, inset by 20 pixels; on
-		// a 1080-high screen that is 3220 by 1060, centred.
-		captureRect.width 	= Screen.height * m_ScreenWidthRatio - 20.0f;
+		// Capture area is m_ScreenWidthRatio times the screen height wide but no wider than the
+		// screen, inset by 20 pixels; on a 1920 by 1080 screen that is 1900 by 1060, centred.
+		captureRect.width 	= Mathf.Min(Screen.height * m_ScreenWidthRatio, Screen.width) - 20.0f;
 		captureRect.height 	= Screen.height - 20.0f;
 		
 		captureRect.x = (Screen.width - captureRect.width) / 2.0f;
@@ -128,6 +130,7 @@ public class CameraIntro : DRAVATRO.Singleton<CameraIntro>
 		tex.Apply();
 
 		CircuitLoader.Instance.m_CurrentCircuitData.m_Screenshot = ScreenshotHelper.EncodeTexture(tex);
+		Destroy(tex);
 	}
 	
 	//--------------------------------------------------------------------------------

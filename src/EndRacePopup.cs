@@ -37,6 +37,9 @@ public class EndRacePopup : BaseWindow
 	private void SetInfo()
 	{
 		m_Timer = 0f;
+		// Touches from the race or an earlier showing do not count.
+		m_InputRelease = false;
+		m_InputDone = false;
 		// Progress is recorded only when coming from these states.
 		if (DRAVATRO.Singleton<Gameflow>.Instance.PreviousState == Gameflow.GameState.LevelSelector || DRAVATRO.Singleton<Gameflow>.Instance.PreviousState == Gameflow.GameState.CircuitPlay || DRAVATRO.Singleton<Gameflow>.Instance.PreviousState == Gameflow.GameState.Restart)
 		{
@@ -98,8 +101,8 @@ public class EndRacePopup : BaseWindow
 	protected override void WindowIdle()
 	{
 		m_Timer += Time.deltaTime;
-		// Any current touch also closes the popup here, even without an earlier release.
-		if (m_Timer > m_DisplayTime || m_InputDone || Input.touchCount > 0)
+		// Only a touch after a release closes the popup early.
+		if (m_Timer > m_DisplayTime || m_InputDone)
 		{
 			Close(false);
 		}

@@ -41,11 +41,14 @@ public class RaceTests : GameTest
 		Assert.Equal(CircuitManager.GameState.Active, CircuitManager.Instance.CircuitState);
 	}
 
-	/// <summary>Restart from pause, confirmed: the level starts again with its karts and the race runs at its AI strength.</summary>
+	/// <summary>A finger down through the loading window does not skip the camera intro before it shows; restart from pause, confirmed: the level starts again with its karts and the race runs at its AI strength.</summary>
 	[Fact]
 	public void APausedRaceRestarts()
 	{
-		StartLevel(0, 0);
+		StartLevel(0, 0, () => InputHost.TouchDown(2, Vector2.zero));
+		for (int i = 0; i < 300 && WindowManager.Instance.GetWindow(WindowID.ID.LoadingWindow) != null; i++) Engine.Step();
+		Assert.True(CameraIntro.Instance.m_IntroAnimatorInstance != null && CameraIntro.Instance.m_IntroAnimatorInstance.gameObject.activeSelf);
+		InputHost.TouchUp(2);
 		WaitRaceActive();
 		HUDWindow l_Hud = Open<HUDWindow>();
 		PointerHost.Press(l_Hud.m_TriggerRight.gameObject, Vector2.zero);
@@ -193,6 +196,8 @@ public class RaceTests : GameTest
 		});
 		WaitRaceActive();
 		Throttle(60f);
+		// A finger stays on the screen from here on, as the throttle's.
+		InputHost.TouchDown(2, Vector2.zero);
 		Kart l_Player = CircuitManager.Instance.PlayerKart, l_AI = CircuitManager.Instance.AIKart;
 		RaceUntil(() => l_AI.Actor.m_CurrentLap > 3);
 		Assert.Equal(3, l_Player.Actor.m_CurrentLap);
@@ -201,6 +206,9 @@ public class RaceTests : GameTest
 		Assert.Equal(4, l_Player.Actor.m_CurrentLap);
 		Assert.True(((EndRacePopup)WindowManager.Instance.GetWindow(WindowID.ID.EndRace_2ndPopup)).m_Container.activeSelf);
 		Assert.False(((EndRacePopup)WindowManager.Instance.GetWindow(WindowID.ID.EndRace_1stPopup)).m_Container.activeSelf);
+		// The finger still down from the race does not close the popup: it shows until its display time.
+		Engine.Advance(4f);
+		Assert.Equal(BaseWindow.WindowState.Idle, WindowManager.Instance.GetWindow(WindowID.ID.EndRace_2ndPopup).CurrentState);
 		// The reward piece is owned already: no unlock popup before the result.
 		for (int i = 0; i < 30 * 30 && Open<ResultLevelPopup>() == null; i++)
 		{
