@@ -43,14 +43,10 @@ public class PerilPoliceCar : PerilPiece {
             return;
         }
 
-        if (m_DontChange) {
-            return;
-        }
-
         float l_CurrentSpeed = m_PlayerKart.GetSpeedRatio();
         // Trigger-zone and sign colours follow only the player's speed, not the speed of the karts
         // inside. They stay frozen while a stop is showing.
-        if (l_CurrentSpeed < m_StopSpeed && !m_PlayerIsSlow) {
+        if (!m_DontChange && l_CurrentSpeed < m_StopSpeed && !m_PlayerIsSlow) {
             m_PlayerIsSlow = true;
             m_TriggerZone.color = m_SlowSpeedColor;
 
@@ -59,7 +55,7 @@ public class PerilPoliceCar : PerilPiece {
             }
 
             m_SignAnimator.SetTrigger("Good");
-        } else if (l_CurrentSpeed >= m_StopSpeed) {
+        } else if (!m_DontChange && l_CurrentSpeed >= m_StopSpeed) {
             if (m_PlayerIsSlow) {
                 m_SignAnimator.SetTrigger("SlowDown");
             }

@@ -184,6 +184,21 @@ public class RaceTests : GameTest
 		Assert.InRange(Time.time - l_Collected, 20f, 30.1f);
 	}
 
+	/// <summary>W2_L1 at 86 %: the police car stops the player, too fast in its zone, and the AI driving in its zone too fast is stopped as well while the player's stop shows.</summary>
+	[Fact]
+	public void ThePoliceCarStopsTheAIWhileThePlayersStopShows()
+	{
+		StartLevel(1, 0, () => { for (int l = 0; l < 12; l++) ProgressionManager.Instance.CompleteLevel(0, l, false, false, false); });
+		WaitRaceActive();
+		Throttle(72f);
+		Kart l_Player = CircuitManager.Instance.PlayerKart, l_AI = CircuitManager.Instance.AIKart;
+		RaceUntil(() => l_Player.IsInputLocked(), 20f);
+		Assert.StartsWith("Peril_PoliceCar", l_Player.Actor.m_CurrentPiece.name);
+		RaceUntil(() => l_AI.IsInputLocked(), 2f);
+		Assert.True(l_AI.IsInputLocked());
+		Assert.StartsWith("Peril_PoliceCar", l_AI.Actor.m_CurrentPiece.name);
+	}
+
 	/// <summary>W1_L1 at 80 %: the AI on the inner lane ends its laps first, yet the race goes on to the player's own; placed 2nd, the first-place star is not won but one from an earlier run stays, each star won this run pays its coins (owned or not), and Next opens level 2 at its AI strength.</summary>
 	[Fact]
 	public void WhenTheAIFinishesFirstEarlierStarsStay()
