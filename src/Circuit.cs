@@ -316,7 +316,8 @@ public class Circuit
 				// Carries the leftover distance into the next piece, starting at its beginning.
 				remaining_distance = (currentPosition - 1) * (double)spline_length;
 				currentPosition = 0.0;
-				i_Actor.NextPiece(i_Actor.EvaluatePosition(i_Actor.m_LaneDirection ? 1f : 0f), true);
+				i_Actor.NextPiece(i_Actor.EvaluatePosition(1f), true);
+				spline_length = i_Actor.m_CurrentPiece.GetSplineLength(i_Actor.m_CurrentLane);
 			}
 			else
 			{

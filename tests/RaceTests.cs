@@ -199,6 +199,33 @@ public class RaceTests : GameTest
 		Assert.StartsWith("Peril_PoliceCar", l_AI.Actor.m_CurrentPiece.name);
 	}
 
+	/// <summary>W1_L2 at 80 %: a dash from near the end of a piece, in either lane direction, lands on the next piece as far along the other lane as the circuit's look-ahead puts it.</summary>
+	[Fact]
+	public void ADashAcrossAPieceEndLandsAtItsDistance()
+	{
+		StartLevel(0, 1);
+		WaitRaceActive();
+		Throttle(80f);
+		Circuit.CircuitActor l_Actor = CircuitManager.Instance.PlayerKart.Actor;
+		bool[] l_Seen = new bool[2];
+		for (int i = 0; i < 30 * 40 && !(l_Seen[0] && l_Seen[1]); i++)
+		{
+			Engine.Step();
+			float l_Length = l_Actor.m_CurrentPiece.GetSplineLength(l_Actor.m_CurrentLane);
+			if ((1 - l_Actor.m_LanePosition) * l_Length > 4f || l_Actor.m_PosInfo.m_InDash) continue;
+			// The kart's dash from here: 15 along the other lane less the step across to it.
+			Circuit.CircuitActor l_Dash = new Circuit.CircuitActor();
+			l_Dash.Reposition(l_Actor, 0f);
+			float l_Across = Vector3.Distance(l_Actor.m_PosInfo.m_Position, l_Actor.m_CurrentPiece.GetOtherLane(l_Actor.m_CurrentLane).EvaluatePosition(l_Actor.m_LaneDirection ? l_Actor.m_LanePosition : 1 - l_Actor.m_LanePosition));
+			Vector3 l_Expected = Circuit.PosAfterActor(l_Actor, 15f - l_Across, true).m_Position;
+			bool l_Direction = l_Actor.m_LaneDirection;
+			l_Dash.StartDash(15f);
+			Assert.True(Vector3.Distance(l_Expected, l_Dash.m_CurrentTarget.position) < 0.5f);
+			l_Seen[l_Direction ? 1 : 0] = true;
+		}
+		Assert.True(l_Seen[0] && l_Seen[1]);
+	}
+
 	/// <summary>W1_L1 at 80 %: the AI on the inner lane ends its laps first, yet the race goes on to the player's own; placed 2nd, the first-place star is not won but one from an earlier run stays, each star won this run pays its coins (owned or not), and Next opens level 2 at its AI strength.</summary>
 	[Fact]
 	public void WhenTheAIFinishesFirstEarlierStarsStay()
