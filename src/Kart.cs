@@ -1046,7 +1046,7 @@ public class Kart : MonoBehaviour
 	{
 		// Invincibility only blocks the wipe-out when the caller allows it. PushWipeOut uses this
 		// to force hits.
-		if (m_SM.CurrentState == (int)State.WipeOut)
+		if (IsInWipeOut())
 		{
 			return;
 		}
@@ -1160,7 +1160,7 @@ public class Kart : MonoBehaviour
 		}
 
 		//When the player switch the same time a kart, swap the lane so the player can be trapped
-		if (!IsPlayer && m_ColliderBounds.Intersects(Singleton<CircuitManager>.Instance.PlayerKart.ColliderBounds))
+		if (!IsPlayer && GetComponent<BoxCollider>().bounds.Intersects(Singleton<CircuitManager>.Instance.PlayerKart.GetComponent<BoxCollider>().bounds))
 		{
 			// Only AI karts move lanes, so a kart respawning on top of the player does not stay
 			// overlapped.

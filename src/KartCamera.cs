@@ -358,6 +358,7 @@ public class KartCamera : MonoBehaviour
 	{
 		m_TimeLerpDone = 0;
 		m_CurrentPiece = i_CircuitPiece;
+		m_CurrentCameraData = null;
 		if (m_CurrentPiece != null)
 		{
 			m_CurrentCameraData = i_CircuitPiece.GetComponent<CircuitPieceCameraData>();
@@ -506,6 +507,7 @@ public class KartCamera : MonoBehaviour
 		
 		if (i_State != AnimatorState.Idle)
 		{
+			CancelInvoke("RevertSideCam");
 			m_PerilAnimator.SetFloat(m_SideFloat, i_Side);
 		}
 		else

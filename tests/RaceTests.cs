@@ -184,11 +184,32 @@ public class RaceTests : GameTest
 		Assert.InRange(Time.time - l_Collected, 20f, 30.1f);
 	}
 
+	/// <summary>Completes the first world's levels, so the second world's levels are open.</summary>
+	static void WorldOneDone()
+	{
+		for (int l = 0; l < 12; l++) ProgressionManager.Instance.CompleteLevel(0, l, false, false, false);
+	}
+
+	/// <summary>W2_L1 at full throttle: the AI wipes out at the air blower far from the player and respawns on the lane nearest where it left the track; only an AI respawning on the player changes lanes.</summary>
+	[Fact]
+	public void AnAIRespawningFarFromThePlayerKeepsItsLane()
+	{
+		StartLevel(1, 0, WorldOneDone);
+		WaitRaceActive();
+		Throttle(100f);
+		Kart l_Player = CircuitManager.Instance.PlayerKart, l_AI = CircuitManager.Instance.AIKart;
+		RaceUntil(() => l_AI.IsInWipeOut(), 40f);
+		Vector3 l_WipedOutAt = l_AI.Actor.m_PosInfo.m_Position;
+		RaceUntil(() => !l_AI.IsInWipeOut(), 10f);
+		Assert.True(Vector3.Distance(l_AI.transform.position, l_Player.transform.position) > 20f);
+		Assert.Equal(Circuit.ClosestSpline(l_AI.Actor.m_CurrentPiece, l_WipedOutAt, out bool _), l_AI.Actor.m_CurrentLane);
+	}
+
 	/// <summary>W2_L1 at 86 %: the police car stops the player, too fast in its zone, and the AI driving in its zone too fast is stopped as well while the player's stop shows.</summary>
 	[Fact]
 	public void ThePoliceCarStopsTheAIWhileThePlayersStopShows()
 	{
-		StartLevel(1, 0, () => { for (int l = 0; l < 12; l++) ProgressionManager.Instance.CompleteLevel(0, l, false, false, false); });
+		StartLevel(1, 0, WorldOneDone);
 		WaitRaceActive();
 		Throttle(72f);
 		Kart l_Player = CircuitManager.Instance.PlayerKart, l_AI = CircuitManager.Instance.AIKart;
