@@ -205,6 +205,7 @@ public class AIDriver : Driver
 		{
 			if (CircuitManager.Instance.InCircuit())
 			{
+				m_BesideKart = Circuit.PosAfterActor(m_Kart.Actor, 0.1f, true);
 				m_DiagonalToKart = Circuit.PosAfterActor(m_Kart.Actor, 20f, true);
 				RaycastHit hitInfo;
 

@@ -589,9 +589,9 @@ public class HUDWindow : BaseWindow
                 {
                     m_CurrentTime += Time.deltaTime;
                     m_CurrentTimeLabels.text = TimeFormat.TimeString(m_CurrentTime);
-                    // The failed-objective sound plays once per race. m_TimeOut is set here and
-                    // never cleared in this class.
-                    if (m_CurrentTime > CircuitLoader.Instance.m_CurrentCircuitData.m_TimeCompletion && m_TimeOut == false)
+                    // The failed-objective sound plays once per race, and only when there is a
+                    // target time. m_TimeOut is set here and never cleared in this class.
+                    if (m_TimeToBeat != 0 && m_CurrentTime > CircuitLoader.Instance.m_CurrentCircuitData.m_TimeCompletion && m_TimeOut == false)
                     {
                         AudioManager.Instance.m_RaceAudioHandler.Play(AudioID_Global.fx_timeobjective_failed);
                         m_TimeOut = true;

@@ -17,7 +17,7 @@ public class KartAudioController : MonoBehaviour
 	
 	/// <summary>
 	/// Waits one fixed step at a time until an AudioController child exists, since the engine event
-	/// handle can only be read from it; Update is gated by m_IsEngineStarted, not by this wait.
+	/// handle can only be read from it; Update waits for that handle as well as for m_IsEngineStarted.
 	/// </summary>
 	IEnumerator Start()
 	{
@@ -43,7 +43,7 @@ public class KartAudioController : MonoBehaviour
 	
 	void Update()
 	{
-		if (m_IsEngineStarted)
+		if (m_IsEngineStarted && m_EngineAudio != null)
 		{
 			// Speed over max speed, so 0 at rest and 1 at top speed; pitch then runs 1 to 2 and
 			// volume 0.5 to 1 (half speed gives pitch 1.5, volume 0.75).

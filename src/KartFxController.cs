@@ -211,6 +211,7 @@ public class KartFxController : MonoBehaviour
             {
                 m_KartFxList[i].TimeDone = 0;
                 m_KartFxList[i].TimeToDo = i_TimeToDo;
+                m_KartFxList[i].DidStopTrigger = false;
 
                 if (m_KartFxList[i].FxAnimator != null && m_KartFxList[i].m_StartTrigger != string.Empty)
                 {

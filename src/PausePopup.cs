@@ -108,6 +108,10 @@ public class PausePopup : BaseWindow
         if (Singleton<AudioManager>.Exists())
             Singleton<AudioManager>.Instance.SetSnapshot(Singleton<AudioManager>.Instance.m_ResultPauseScreen, 0);
 
+        // Set before the early Close() below may run, so WindowClosed sets the scale back to 1
+        // after it; otherwise the game stays frozen until WindowClosed.
+        Time.timeScale = 0;
+
         if (Singleton<CircuitManager>.Exists() && Singleton<CircuitManager>.Instance.PlayerKart != null
         && Singleton<CircuitManager>.Instance.PlayerKart.PowerUp != null
         && Singleton<CircuitManager>.Instance.PlayerKart.m_KartAudio != null)
@@ -126,11 +130,6 @@ public class PausePopup : BaseWindow
             // sound.
             Close();
         }
-
-        // Set last, after the early Close() above may already have run, so the game stays frozen
-        // until WindowClosed sets the scale back to 1; a paused game is never left running behind
-        // the popup.
-        Time.timeScale = 0;
     }
 
     #endregion

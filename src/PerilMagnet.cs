@@ -84,9 +84,9 @@ public class PerilMagnet : PerilPiece {
                 if (m_KartTweenList[i].m_TimeDone > m_KartTweenList[i].m_TimeToDo) {
                     // Release kart
                     m_KartTweenList[i].m_Kart.MagnetRelease();
-                    // Removing inside a forward loop shifts the next entry into slot i, and that
-                    // entry is skipped until the next frame.
-                    m_KartTweenList.Remove(m_KartTweenList[i]);
+                    // Removing inside a forward loop shifts the next entry into slot i, so i steps
+                    // back to check that entry this frame too.
+                    m_KartTweenList.RemoveAt(i--);
                 }
             }
         }

@@ -64,14 +64,14 @@ public class PerilShockerLaneFx : MonoBehaviour
 			m_Timer = Time.time;
 			m_IsWarningOver = true;
 		}
-		else if (m_Timer != -1 && Time.time - m_Timer >= m_ReturnIn)
+		else if (m_Timer != -1 && m_IsWarningOver && Time.time - m_Timer >= m_ReturnIn)
 		{
 			// Reset after pooling so the next use starts in the warning phase.
 			PoolManager.Instance.PoolObject(gameObject);
 			m_IsWarningOver = false;
 			m_Timer = -1;
 		}
-		else if (m_Timer != -1 && Time.time - m_Timer >= m_ReturnIn - 1 && !m_ShownOutTrigger)
+		else if (m_Timer != -1 && m_IsWarningOver && Time.time - m_Timer >= m_ReturnIn - 1 && !m_ShownOutTrigger)
 		{
 			m_Anim.SetTrigger(m_LaneTrigger_OUT);
 			m_ShownOutTrigger = true;
