@@ -184,6 +184,30 @@ public class RaceTests : GameTest
 		Assert.InRange(Time.time - l_Collected, 20f, 30.1f);
 	}
 
+	/// <summary>A custom circuit not yet completed has no target time: its race shows "--:--" and plays no failed-objective sound.</summary>
+	[Fact]
+	public void AnUncompletedCustomCircuitHasNoTimeObjective()
+	{
+		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+		Engine.Advance(15f);
+		CircuitSave l_Level = Resources.Load<LevelData>("Data/Levels/W1_L1").m_CircuitData;
+		CircuitLoader.Instance.m_CustomList[0] = new CircuitSave { m_CircuitPieceList = l_Level.m_CircuitPieceList.ToList(), m_Theme = l_Level.m_Theme, m_Playable = true };
+		Open<MainMenuWindow>().OnClick_TrackBuilder();
+		Engine.Advance(2f);
+		Open<CircuitCustomWindow>().GetComponentsInChildren<LoadGamePanel>().Single(p => p.m_LoadCircuitGroup.activeSelf).OnClick_Circuit();
+		Engine.Advance(1f);
+		Open<CustomCircuitPopup>().OnClick_Race();
+		for (int i = 0; i < 600 && !(CircuitManager.Exists() && CircuitManager.Instance.PlayerKart != null); i++) Engine.Step();
+		int l_Failed = 0;
+		foreach (DRAVATRO.Audio.AudioEventBase l_Event in Object.FindObjectsOfType<DRAVATRO.Audio.AudioEventBase>().Where(e => e.m_EventName == "fx_timeobjective_failed"))
+			l_Event.m_AudioPlay += e => l_Failed++;
+		WaitRaceActive();
+		Throttle(60f);
+		Engine.Advance(3f);
+		Assert.Equal("--:--", Open<HUDWindow>().m_TimeToBeatLabels.text);
+		Assert.Equal(0, l_Failed);
+	}
+
 	/// <summary>Completes the first world's levels, so the second world's levels are open.</summary>
 	static void WorldOneDone()
 	{
