@@ -41,11 +41,14 @@ public class RaceTests : GameTest
 		Assert.Equal(CircuitManager.GameState.Active, CircuitManager.Instance.CircuitState);
 	}
 
-	/// <summary>Restart from pause, confirmed: the level starts again with its karts and the race runs at its AI strength.</summary>
+	/// <summary>A finger down through the loading window does not skip the camera intro before it shows; restart from pause, confirmed: the level starts again with its karts and the race runs at its AI strength.</summary>
 	[Fact]
 	public void APausedRaceRestarts()
 	{
-		StartLevel(0, 0);
+		StartLevel(0, 0, () => InputHost.TouchDown(2, Vector2.zero));
+		for (int i = 0; i < 300 && WindowManager.Instance.GetWindow(WindowID.ID.LoadingWindow) != null; i++) Engine.Step();
+		Assert.True(CameraIntro.Instance.m_IntroAnimatorInstance != null && CameraIntro.Instance.m_IntroAnimatorInstance.gameObject.activeSelf);
+		InputHost.TouchUp(2);
 		WaitRaceActive();
 		HUDWindow l_Hud = Open<HUDWindow>();
 		PointerHost.Press(l_Hud.m_TriggerRight.gameObject, Vector2.zero);
@@ -181,6 +184,93 @@ public class RaceTests : GameTest
 		Assert.InRange(Time.time - l_Collected, 20f, 30.1f);
 	}
 
+	/// <summary>A custom circuit not yet completed has no target time: its race shows "--:--" and plays no failed-objective sound.</summary>
+	[Fact]
+	public void AnUncompletedCustomCircuitHasNoTimeObjective()
+	{
+		Object.Instantiate(Resources.Load<GameObject>("ApplicationManager"));
+		Engine.Advance(15f);
+		CircuitSave l_Level = Resources.Load<LevelData>("Data/Levels/W1_L1").m_CircuitData;
+		CircuitLoader.Instance.m_CustomList[0] = new CircuitSave { m_CircuitPieceList = l_Level.m_CircuitPieceList.ToList(), m_Theme = l_Level.m_Theme, m_Playable = true };
+		Open<MainMenuWindow>().OnClick_TrackBuilder();
+		Engine.Advance(2f);
+		Open<CircuitCustomWindow>().GetComponentsInChildren<LoadGamePanel>().Single(p => p.m_LoadCircuitGroup.activeSelf).OnClick_Circuit();
+		Engine.Advance(1f);
+		Open<CustomCircuitPopup>().OnClick_Race();
+		for (int i = 0; i < 600 && !(CircuitManager.Exists() && CircuitManager.Instance.PlayerKart != null); i++) Engine.Step();
+		int l_Failed = 0;
+		foreach (DRAVATRO.Audio.AudioEventBase l_Event in Object.FindObjectsOfType<DRAVATRO.Audio.AudioEventBase>().Where(e => e.m_EventName == "fx_timeobjective_failed"))
+			l_Event.m_AudioPlay += e => l_Failed++;
+		WaitRaceActive();
+		Throttle(60f);
+		Engine.Advance(3f);
+		Assert.Equal("--:--", Open<HUDWindow>().m_TimeToBeatLabels.text);
+		Assert.Equal(0, l_Failed);
+	}
+
+	/// <summary>Completes the first world's levels, so the second world's levels are open.</summary>
+	static void WorldOneDone()
+	{
+		for (int l = 0; l < 12; l++) ProgressionManager.Instance.CompleteLevel(0, l, false, false, false);
+	}
+
+	/// <summary>W2_L1 at full throttle: the AI wipes out at the air blower far from the player and respawns on the lane nearest where it left the track; only an AI respawning on the player changes lanes.</summary>
+	[Fact]
+	public void AnAIRespawningFarFromThePlayerKeepsItsLane()
+	{
+		StartLevel(1, 0, WorldOneDone);
+		WaitRaceActive();
+		Throttle(100f);
+		Kart l_Player = CircuitManager.Instance.PlayerKart, l_AI = CircuitManager.Instance.AIKart;
+		RaceUntil(() => l_AI.IsInWipeOut(), 40f);
+		Vector3 l_WipedOutAt = l_AI.Actor.m_PosInfo.m_Position;
+		RaceUntil(() => !l_AI.IsInWipeOut(), 10f);
+		Assert.True(Vector3.Distance(l_AI.transform.position, l_Player.transform.position) > 20f);
+		Assert.Equal(Circuit.ClosestSpline(l_AI.Actor.m_CurrentPiece, l_WipedOutAt, out bool _), l_AI.Actor.m_CurrentLane);
+	}
+
+	/// <summary>W2_L1 at 86 %: the police car stops the player, too fast in its zone, and the AI driving in its zone too fast is stopped as well while the player's stop shows.</summary>
+	[Fact]
+	public void ThePoliceCarStopsTheAIWhileThePlayersStopShows()
+	{
+		StartLevel(1, 0, WorldOneDone);
+		WaitRaceActive();
+		Throttle(72f);
+		Kart l_Player = CircuitManager.Instance.PlayerKart, l_AI = CircuitManager.Instance.AIKart;
+		RaceUntil(() => l_Player.IsInputLocked(), 20f);
+		Assert.StartsWith("Peril_PoliceCar", l_Player.Actor.m_CurrentPiece.name);
+		RaceUntil(() => l_AI.IsInputLocked(), 2f);
+		Assert.True(l_AI.IsInputLocked());
+		Assert.StartsWith("Peril_PoliceCar", l_AI.Actor.m_CurrentPiece.name);
+	}
+
+	/// <summary>W1_L2 at 80 %: a dash from near the end of a piece, in either lane direction, lands on the next piece as far along the other lane as the circuit's look-ahead puts it.</summary>
+	[Fact]
+	public void ADashAcrossAPieceEndLandsAtItsDistance()
+	{
+		StartLevel(0, 1);
+		WaitRaceActive();
+		Throttle(80f);
+		Circuit.CircuitActor l_Actor = CircuitManager.Instance.PlayerKart.Actor;
+		bool[] l_Seen = new bool[2];
+		for (int i = 0; i < 30 * 40 && !(l_Seen[0] && l_Seen[1]); i++)
+		{
+			Engine.Step();
+			float l_Length = l_Actor.m_CurrentPiece.GetSplineLength(l_Actor.m_CurrentLane);
+			if ((1 - l_Actor.m_LanePosition) * l_Length > 4f || l_Actor.m_PosInfo.m_InDash) continue;
+			// The kart's dash from here: 15 along the other lane less the step across to it.
+			Circuit.CircuitActor l_Dash = new Circuit.CircuitActor();
+			l_Dash.Reposition(l_Actor, 0f);
+			float l_Across = Vector3.Distance(l_Actor.m_PosInfo.m_Position, l_Actor.m_CurrentPiece.GetOtherLane(l_Actor.m_CurrentLane).EvaluatePosition(l_Actor.m_LaneDirection ? l_Actor.m_LanePosition : 1 - l_Actor.m_LanePosition));
+			Vector3 l_Expected = Circuit.PosAfterActor(l_Actor, 15f - l_Across, true).m_Position;
+			bool l_Direction = l_Actor.m_LaneDirection;
+			l_Dash.StartDash(15f);
+			Assert.True(Vector3.Distance(l_Expected, l_Dash.m_CurrentTarget.position) < 0.5f);
+			l_Seen[l_Direction ? 1 : 0] = true;
+		}
+		Assert.True(l_Seen[0] && l_Seen[1]);
+	}
+
 	/// <summary>W1_L1 at 80 %: the AI on the inner lane ends its laps first, yet the race goes on to the player's own; placed 2nd, the first-place star is not won but one from an earlier run stays, each star won this run pays its coins (owned or not), and Next opens level 2 at its AI strength.</summary>
 	[Fact]
 	public void WhenTheAIFinishesFirstEarlierStarsStay()
@@ -193,6 +283,8 @@ public class RaceTests : GameTest
 		});
 		WaitRaceActive();
 		Throttle(60f);
+		// A finger stays on the screen from here on, as the throttle's.
+		InputHost.TouchDown(2, Vector2.zero);
 		Kart l_Player = CircuitManager.Instance.PlayerKart, l_AI = CircuitManager.Instance.AIKart;
 		RaceUntil(() => l_AI.Actor.m_CurrentLap > 3);
 		Assert.Equal(3, l_Player.Actor.m_CurrentLap);
@@ -201,6 +293,9 @@ public class RaceTests : GameTest
 		Assert.Equal(4, l_Player.Actor.m_CurrentLap);
 		Assert.True(((EndRacePopup)WindowManager.Instance.GetWindow(WindowID.ID.EndRace_2ndPopup)).m_Container.activeSelf);
 		Assert.False(((EndRacePopup)WindowManager.Instance.GetWindow(WindowID.ID.EndRace_1stPopup)).m_Container.activeSelf);
+		// The finger still down from the race does not close the popup: it shows until its display time.
+		Engine.Advance(4f);
+		Assert.Equal(BaseWindow.WindowState.Idle, WindowManager.Instance.GetWindow(WindowID.ID.EndRace_2ndPopup).CurrentState);
 		// The reward piece is owned already: no unlock popup before the result.
 		for (int i = 0; i < 30 * 30 && Open<ResultLevelPopup>() == null; i++)
 		{
