@@ -106,7 +106,7 @@ public class OnlineTests : GameTest, IDisposable
 			Run(1f / 30f);
 			if (i % 30 == 0) Open<TutorialPopup>()?.OnClick_Back();
 		}
-		Run(5f);
+		Run(10f);
 	}
 
 	[Fact]
