@@ -357,9 +357,11 @@ namespace DRAVATRO.UI
         {
             if (m_DotsList.Count > i_NumberElements)
             {
-                for (int i = m_DotsList.Count - 1; i >= i_NumberElements - 1; i--)
+                for (int i = m_DotsList.Count - 1; i >= i_NumberElements; i--)
                 {
-                    Destroy(m_DotsList[i].gameObject);
+                    // The first dot is the template, kept for a later rebuild.
+                    if (i > 0)
+                        Destroy(m_DotsList[i].gameObject);
                     m_DotsList.RemoveAt(i);
                 }
             }
